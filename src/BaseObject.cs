@@ -10,7 +10,6 @@ using System.Windows.Forms;
 using System.Runtime.InteropServices;
 using IxdaLio.DrariRix.Searching;
 using IxdaLio.DrariRix.Geometry2D;
-using IxdaLio.DrariRix.SelectionObjects;
 using IxdaLio.DrariRix.Design;
 using IxdaLio.Serialization;
 using IxdaLio.Utility;
@@ -551,7 +550,8 @@ namespace IxdaLio.DrariRix
 		}
 		public bool HasEventHandler( string eventName )
 		{
-			return true;
+			EventBag bag = Events;
+			return bag != null && bag.HasEventHandler( eventName );
 		}
 		
 		public bool HasTimer( string timerName )
@@ -1049,9 +1049,8 @@ namespace IxdaLio.DrariRix
 				Timer timer = (Timer)sender;
 				DateTime elapsedTime = e.SignalTime;
 				// Drops a tick whose signal time lies too far behind now, as when it waited on the
-				// synchronizing object. Only the Milliseconds component of the TimeSpan is
-				// compared, so a lag of 1 s 50 ms counts as 50.
-				if ( ( DateTime.Now - elapsedTime ).Milliseconds > timer.Interval )
+				// synchronizing object.
+				if ( ( DateTime.Now - elapsedTime ).TotalMilliseconds > timer.Interval )
 					return;
 				if ( Disposed || Disposing )
 					return;

@@ -626,11 +626,11 @@ namespace IxdaLio.DrariRix
 		/// <param name="e">An PropertyChangedEventArgs that provides informaiton about the change in the contents of the collection.</param>
 		protected override void OnPropertyChanging( BaseObject source, PropertyChangedEventArgs e )
 		{
-			if ( IsCollectionChangedEventDelayed || ContentsBeingChanged || ElementBeingAdded == source || ElementBeingRemoved == source )
-				return;
-			if ( source.Parent != this )
-				return; // no access to list
-			if ( List.Contains( source ) )
+			// The same conditions as OnPropertyChanged decide the Refresh; the change is passed
+			// up the parent chain in every case.
+			if ( !( IsCollectionChangedEventDelayed || ContentsBeingChanged || ElementBeingAdded == source || ElementBeingRemoved == source )
+				&& source.Parent == this // no access to list otherwise
+				&& List.Contains( source ) )
 				RaiseCollectionChangingEvent( CollectionChangeAction.Refresh, source );
 			base.OnPropertyChanging( source, e );
 		}

@@ -433,6 +433,7 @@ namespace IxdaLio.DrariRix
 					// property it relies on, and the color is reassigned here on every call.
 					OutlineProperties outlineProperties = Border.SolidOutlineProperties;
 					outlineProperties.Color = this.Color;
+					outlineProperties.CompoundStyle = LineCompoundStyle.OneLine;
 
 					switch (this.Type)
 					{

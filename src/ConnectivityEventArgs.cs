@@ -76,8 +76,8 @@ namespace IxdaLio.DrariRix
         {
             get
             {
-                // Any plug type other than Outgoing is reported as Incoming.
-                if (this.AffectedPlugPoint.Type == PlugType.Outgoing)
+                // The start plug of a connector is the outgoing side; any other plug is incoming.
+                if (this.AffectedPlugPoint.Type == PlugPointType.Start)
                     return ConnectionFlow.Outgoing;
                 else
                     return ConnectionFlow.Incoming;

@@ -10,11 +10,9 @@ using IxdaLio.Serialization;
 using IxdaLio.ToolboxCore;
 
 using IxdaLio.DrariRix.Actions;
-using IxdaLio.DrariRix.Styles;
 using IxdaLio.DrariRix.Logging;
 using IxdaLio.DrariRix.Geometry2D;
 using IxdaLio.DrariRix.Measurement;
-using IxdaLio.DrariRix.GraphicExport;
 
 
 namespace IxdaLio.DrariRix
@@ -217,9 +215,9 @@ namespace IxdaLio.DrariRix
                 }
             }
 
-            // The convert, delete-point and rotate changes below apply only to the real context
+            // The convert, delete-point and rotate changes below apply only to the element's own
             // menu. Other contexts get only the base items.
-            if (context == ContextMenuContext.ContextMenu)
+            if (context == ContextMenuContext.Element)
             {
                 // Now build the rest
 

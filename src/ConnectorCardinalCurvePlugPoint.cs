@@ -4,13 +4,10 @@ using System.Windows.Forms;
 using System.Drawing.Drawing2D;
 using IxdaLio.Serialization;
 
-using IxdaLio.DrariRix.Resources;
 using IxdaLio.DrariRix.Actions;
-using IxdaLio.DrariRix.Styles;
 using IxdaLio.DrariRix.Logging;
 using IxdaLio.DrariRix.Geometry2D;
 using IxdaLio.DrariRix.Measurement;
-using IxdaLio.DrariRix.Validation;
 
 namespace IxdaLio.DrariRix
 {

@@ -8,9 +8,7 @@ using System.Collections.Generic;
 using IxdaLio.Serialization;
 
 using IxdaLio.DrariRix.Actions;
-using IxdaLio.DrariRix.Styles;
 using IxdaLio.DrariRix.Geometry2D;
-using IxdaLio.DrariRix.GraphicExport;
 using IxdaLio.DrariRix.Measurement;
 using IxdaLio.DrariRix.Design;
 
@@ -24,7 +22,7 @@ namespace IxdaLio.DrariRix
     // Attributes
     [PropertyGridFriendlyTypeName("(Collection)")]
     [Editor(typeof(ElementCollectionEditor), typeof(System.Drawing.Design.UITypeEditor))]
-    public sealed class ContainerElementCollection : BaseObjectCollection, ITraversableHierarchicalObject {
+    public sealed class ContainerElementCollection : BaseObjectCollection, ITraversableHierarchicalObject, IList {
 
 
 

@@ -1,10 +1,7 @@
 using System.ComponentModel;
 using IxdaLio.Serialization;
-using IxdaLio.DrariRix.Database;
-using IxdaLio.DrariRix.History;
 using IxdaLio.DrariRix.Measurement;
 using IxdaLio.DrariRix.Geometry2D;
-using IxdaLio.DrariRix.Geometry2D.Connection;
 
 namespace IxdaLio.DrariRix
 {

@@ -1,9 +1,6 @@
 using System;
 using System.Collections;
-using IxdaLio.DrariRix.Database;
-using IxdaLio.DrariRix.Font;
 using IxdaLio.ToolBox;
-using IxdaLio.ToolBox.Properties;
 
 namespace IxdaLio.DrariRix
 {

@@ -4,7 +4,6 @@ using System.IO;
 using System.Collections.Specialized;
 using System.ComponentModel;
 using IxdaLio.ToolboxCore;
-using IxdaLio.DrariRix.Database;
 
 namespace IxdaLio.DrariRix
 {

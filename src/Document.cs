@@ -13,9 +13,7 @@ using System.Xml.Serialization;
 using IxdaLio.DrariRix.Actions;
 using IxdaLio.DrariRix.Design;
 using IxdaLio.DrariRix.Geometry2D;
-using IxdaLio.DrariRix.Mapping;
 using IxdaLio.DrariRix.Measurement;
-using IxdaLio.DrariRix.Scripting;
 using IxdaLio.Serialization;
 using IxdaLio.Utility;
 
@@ -1284,7 +1282,7 @@ namespace IxdaLio.DrariRix
 					{
 						// The thumbnail is stored in the header as PNG bytes encoded in Base64.
 						documentInfo.ThumbnailImage.Image.Save(tStream, System.Drawing.Imaging.ImageFormat.Png);
-						documentProperties.Add("Thumbnail", System.Convert.ToBase64String(tStream.GetBuffer()));
+						documentProperties.Add("Thumbnail", System.Convert.ToBase64String(tStream.ToArray()));
 					}
 				}
 				if ((documentInfo.Description != null) && (documentInfo.Description.Length > 0))
@@ -1322,7 +1320,7 @@ namespace IxdaLio.DrariRix
 			}
 			catch (Exception exception)
 			{
-				throw exception;
+				throw;
 			}
 			
 			//only if save-as then do this, we don't want application recovery to do this.
@@ -1354,7 +1352,7 @@ namespace IxdaLio.DrariRix
 
 				File.Delete(filename);
 
-				throw exception;
+				throw;
 			}
 
 			//only if save-as then do this, we don't want application recovery to do this.
@@ -1402,7 +1400,7 @@ namespace IxdaLio.DrariRix
 			{	
 				this.SaveDocument(memoryStream);
 				// "blob" is the key that the serialization constructor reads back.
-				info.AddValue("blob", memoryStream.GetBuffer());
+				info.AddValue("blob", memoryStream.ToArray());
 			}
 		}
 

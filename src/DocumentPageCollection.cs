@@ -76,7 +76,7 @@ namespace IxdaLio.DrariRix
 					RaiseHierarchyChangingEvent();
 					// The name has to be unique within the new document, so it is regenerated
 					// before the owner changes.
-					if(!value.IsUniqueChildObjectName(this, Name))
+					if(value != null && !value.IsUniqueChildObjectName(this, Name))
 						Name = ObjectNameGenerator.CreateUniqueObjectName(this, value);
 
 					// The owner is set before the pages are updated, so each page receives the new

@@ -104,7 +104,7 @@ namespace IxdaLio.DrariRix
         ShapeSize = ShapeSize,
         ShapeType = ShapeType,
         ConnectionsLimit = ConnectionsLimit,
-
+        Name = Name,
         AllowNoConnections = AllowNoConnections,
         Locked = Locked,
         rarelyModifiedPropertiesNeedSerialization = rarelyModifiedPropertiesNeedSerialization

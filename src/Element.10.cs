@@ -12,15 +12,10 @@ using IxdaLio.Utility;
 using IxdaLio.DrariRix;
 using IxdaLio.DrariRix.Measurement;
 using IxdaLio.DrariRix.Design;
-using IxdaLio.DrariRix.Collections;
 using IxdaLio.DrariRix.Geometry2D;
-using IxdaLio.DrariRix.InferenceEngine;
 using IxdaLio.Serialization;
 using IxdaLio.DrariRix.Actions;
-using IxdaLio.DrariRix.Design.Dialogs;
 using IxdaLio.ToolBox;
-using IxdaLio.ToolBox.Diagnostics;
-using IxdaLio.ToolBox.Drawing;
 
 namespace IxdaLio.DrariRix
 {
@@ -936,7 +931,7 @@ namespace IxdaLio.DrariRix
 						// Only nodes, or elements whose text has margins, have a render area that
 						// depends on the text, so only those raise render-area events. Text
 						// geometry and hit-test caches are dropped for every element.
-						if(ShapeType == ElementShapeType.Node || !Style.TextProperties.Margins.IsEmpty)
+						if(ShapeType == ElementShapeType.TwoDimensional || !Style.TextProperties.Margins.IsEmpty)
 						{
 							RaiseRenderAreaChangingEvent();
 							Cache.Remove("Bounds", false);
@@ -951,7 +946,7 @@ namespace IxdaLio.DrariRix
 
 					if(!Deserializing)
 					{
-						if(ShapeType == ElementShapeType.Node || !Style.TextProperties.Margins.IsEmpty)
+						if(ShapeType == ElementShapeType.TwoDimensional || !Style.TextProperties.Margins.IsEmpty)
 							RaiseRenderAreaChangedEvent();
 					}
 
@@ -1073,6 +1068,131 @@ namespace IxdaLio.DrariRix
 		protected internal bool UsingTemporaryStyle
 		{
 			get{ return usingTemporaryStyle; }
+		}
+
+		/// <summary>
+		/// Gets or sets whether the element is shown. An element is shown only if its own flag is
+		/// set and its layers (the master layer, when set) show it on the screen.
+		/// </summary>
+		[Recordable(true)]
+		[Hookable(true)]
+		[InvalidateOnChanging(true), InvalidateOnChanged(true)]
+		[System.ComponentModel.Category("Appearance")]
+		[System.ComponentModel.Description("Determines whether the element is visible.")]
+		[System.ComponentModel.DefaultValue(true)]
+		public virtual bool Visible
+		{
+			get
+			{
+				return IsVisible("Screen");
+			}
+			set
+			{
+				if(visible != value)
+				{
+					// As for the master layer, events and container notices are sent only when
+					// the effective visibility changes.
+					bool raiser = (IsVisible("Screen") != (value && IsLayerVisible("Screen")));
+
+					if(raiser)
+					{
+						RaisePropertyChangingEvent("Visible");
+						if(ProxyOwner == null && Container != null && FinalizedForContainer)
+							Container.ElementVisibilityChanging(this);
+					}
+
+					visible = value;
+
+					if(raiser)
+					{
+						if(ProxyOwner == null && Container != null && FinalizedForContainer)
+							Container.ElementVisibilityChanged(this);
+						RaisePropertyChangedEvent("Visible");
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Gets or sets the width of the diagram element.
+		/// </summary>
+		/// <remarks>
+		/// The dimensions of the element's selection outline and/or bounding rectangle also change. This 
+		/// property returns the width of the rectangle that encloses the element, irrespective of the 
+		/// element's rotation angle.
+		/// </remarks>
+		/// <value>The width value.</value>
+		[ Recordable(false) ]
+		[ Hookable(false) ]
+		[ System.ComponentModel.Category("Size and location") ]
+		[ System.ComponentModel.Description("Width of the element.") ]
+		[ System.ComponentModel.Browsable(false) ]
+		[ XmlIgnore ]
+		public virtual MeasurementUnit Width
+		{
+			get
+			{
+				// Width is the distance between the transformed top-left and top-right frame
+				// corners, so it is measured along the rotated side.
+				Point2D startPoint = FrameRectangle.Location;
+				Point2D endPoint = new Point2D(FrameRectangle.Right, FrameRectangle.Top);
+				startPoint = GetTransformedPoint(startPoint);
+				endPoint = GetTransformedPoint(endPoint);
+				MeasurementUnit widthValue = new Line(startPoint, endPoint).Length;
+
+				// When a width unit is recorded (not -1) and differs from the measured unit, the
+				// width is converted into the recorded unit.
+				if (WidthUnitType != -1 && (int) widthValue.UnitType != WidthUnitType)
+				{
+					MeasurementUnitType sourceUnit = (MeasurementUnitType) WidthUnitType;
+					return new MeasurementUnit(MeasurementUnit.ConvertValue(widthValue, sourceUnit), sourceUnit);
+				}
+				else
+					return widthValue;
+			}
+			set
+			{
+				Size = new Size2D(value, Size.Height);
+			}
+		}
+
+		[ System.ComponentModel.Browsable(false) ]
+		[ Recordable(true) ]
+		protected internal int WidthUnitType
+		{
+			get
+			{
+				return widthUnitType;
+			}
+			set
+			{
+				if (widthUnitType != value)
+				{
+					RaisePropertyChangingEvent("WidthUnitType");
+
+					widthUnitType = value;
+
+					RaisePropertyChangedEvent("WidthUnitType");
+				}
+			}
+		}
+
+		/// <summary>
+		/// Returns whether the element's layers show it on the given device, ignoring its own flag.
+		/// </summary>
+		private bool IsLayerVisible(string deviceName)
+		{
+			if (MasterLayer != null)
+				return MasterLayer.RenderVisibility[deviceName];
+			if (layers != null)
+			{
+				foreach (Layer layer in layers)
+				{
+					if (!layer.RenderVisibility[deviceName])
+						return false;
+				}
+			}
+			return true;
 		}
 	}
 }

@@ -8,20 +8,9 @@ using System.Windows.Forms;
 using System.Security.Permissions;
 using IxdaLio.DrariRix;
 using IxdaLio.DrariRix.Design;
-using IxdaLio.DrariRix.Drawing;
 using IxdaLio.DrariRix.Geometry2D;
 using IxdaLio.DrariRix.Library;
-using IxdaLio.DrariRix.Property;
-using IxdaLio.DrariRix.Property.Design;
-using IxdaLio.DrariRix.Value;
 using IxdaLio.DrariRix.Measurement;
-using XmlDocument = IxdaLio.DrariRix.XmlDOM.XmlDocument;
-using XmlNode = IxdaLio.DrariRix.XmlDOM.XmlNode;
-using XmlElement = IxdaLio.DrariRix.XmlDOM.XmlElement;
-using XmlText = IxdaLio.DrariRix.XmlDOM.XmlText;
-using XmlCDataSection = IxdaLio.DrariRix.XmlDOM.XmlCDataSection;
-using XmlComment = IxdaLio.DrariRix.XmlDOM.XmlComment;
-using IxdaLio.DrariRix.Geometry2D.Feature3D;
 
 namespace IxdaLio.DrariRix
 {
@@ -251,7 +240,7 @@ namespace IxdaLio.DrariRix
             if (connectionPoint == null)
                 throw new ArgumentNullException("connectionPoint");
 
-            if (connectionPoint.Owner != (ElementPointOwner)this)
+            if (connectionPoint.Owner != (Element)this)
                 throw new ArgumentException("Specified connection point must belong to this element", "connectionPoint");
 
             // Check with the source
@@ -418,7 +407,7 @@ namespace IxdaLio.DrariRix
                 throw new ArgumentNullException("connectionPoint");
 
             // Verify that the specified connection point is owned by this element
-            if (connectionPoint.Owner != (ElementPointOwner)this)
+            if (connectionPoint.Owner != (Element)this)
                 return false;
 
             // Verify that this element can connect to another element
@@ -460,7 +449,7 @@ namespace IxdaLio.DrariRix
                 return false;
 
             // Do not connect to yourself
-            if (plugPoint.Owner == (ElementPointOwner)this)
+            if (plugPoint.Owner == (Element)this)
                 return false;
 
             // Both the plug and the connection points need to be connection points
@@ -517,7 +506,7 @@ namespace IxdaLio.DrariRix
             return (plugPoint is PlugPoint) &&
                    plugPoint.Owner != null &&
                    plugPoint.Owner.IsConnector &&
-                   (plugPoint.Owner != (ElementPointOwner)this);
+                   (plugPoint.Owner != (Element)this);
         }
 
         /// <summary>Determines if this element can be merged with another.</summary>
@@ -638,7 +627,7 @@ namespace IxdaLio.DrariRix
             if (connectionPoint == null)
                 throw new ArgumentNullException("connectionPoint");
 
-            if (connectionPoint.Owner != (ElementPointOwner)this)
+            if (connectionPoint.Owner != (Element)this)
                 throw new ArgumentException("Specified connection point must belong to this element", "connectionPoint");
 
             // As with broadcasting, only output connection points rebroadcast.
@@ -761,7 +750,7 @@ namespace IxdaLio.DrariRix
             Scale scaleXObj = new Scale(scaleX, 1);
             Scale scaleYObj = new Scale(scaleY, 1);
 
-            Scale none = Scale.NoScale;
+            Scale none = IxdaLio.DrariRix.Scale.NoScale;
 
             // Check if scaling at all
             if (((scaleXObj == none) && !CanScaleY()) ||
@@ -1395,13 +1384,13 @@ namespace IxdaLio.DrariRix
             if (connectionPoint == null)
                 throw new ArgumentNullException("connectionPoint");
 
-            if (connectionPoint.Owner != (ElementPointOwner)this)
+            if (connectionPoint.Owner != (Element)this)
                 throw new ArgumentException("Specified connection point must be owned by this element", "connectionPoint");
 
             if (plugPoint == null)
                 throw new ArgumentNullException("plugPoint");
 
-            if (plugPoint.Owner == (ElementPointOwner)this)
+            if (plugPoint.Owner == (Element)this)
                 throw new ArgumentException("Specified plug point cannot be owned by this element", "plugPoint");
 
             // Runs after the connection is made. ConnectingToPlugPoint is the counterpart that
@@ -1421,13 +1410,13 @@ namespace IxdaLio.DrariRix
             if (connectionPoint == null)
                 throw new ArgumentNullException("connectionPoint");
 
-            if (connectionPoint.Owner != (ElementPointOwner)this)
+            if (connectionPoint.Owner != (Element)this)
                 throw new ArgumentException("Specified connection point must be owned by this element", "connectionPoint");
 
             if (plugPoint == null)
                 throw new ArgumentNullException("plugPoint");
 
-            if (plugPoint.Owner == (ElementPointOwner)this)
+            if (plugPoint.Owner == (Element)this)
                 throw new ArgumentException("Specified plug point cannot be owned by this element", "plugPoint");
 
             OnConnectingToPlugPoint(connectionPoint, plugPoint);

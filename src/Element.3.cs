@@ -291,7 +291,9 @@ namespace IxdaLio.DrariRix {
             if (elementTo == null) {
                 throw new ArgumentNullException("elementTo");
             }
-            string[] allEntries = Cache.GetAllEntries();
+            System.Collections.Specialized.StringCollection entries = this.Cache.GetAllEntries();
+            string[] allEntries = new string[entries.Count];
+            entries.CopyTo(allEntries, 0);
             string[] array = allEntries;
             foreach (string text in array) {
                 if (text == "FrameRectangle") {

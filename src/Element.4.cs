@@ -6,14 +6,9 @@ using System.Drawing.Drawing2D;
 using System.Security;
 using System.Security.Permissions;
 using System.Xml.Serialization;
-using IxdaLio.DrariRix.Collections;
-using IxdaLio.DrariRix.CustomAction;
 using IxdaLio.DrariRix.Design;
-using IxdaLio.DrariRix.Exceptions;
 using IxdaLio.DrariRix.Geometry2D;
-using IxdaLio.DrariRix.Geometry2D.ClippingEngine;
 using IxdaLio.DrariRix.Measurement;
-using IxdaLio.DrariRix.SerializationHelpers;
 using IxdaLio.Utility;
 using Point = System.Drawing.Point;
 using Rectangle = System.Drawing.Rectangle;
@@ -36,7 +31,7 @@ namespace IxdaLio.DrariRix
 
 				// Only box shapes let the text box grow past the frame. Other shapes draw the
 				// caption clipped to the frame as it stands.
-				if (this.ShapeType == ElementShapeType.Box)
+				if (this.ShapeType == ElementShapeType.TwoDimensional)
 				{
 					Size2D textSize = frameRectangle.Size;
 
@@ -796,7 +791,7 @@ namespace IxdaLio.DrariRix
 				// A connection point whose Type includes the matching In or Out flag is included,
 				// so points that carry both flags count for either flow.
 				ConnectionPointType connPointType = (connectionFlow == ConnectionFlow.Incoming) ?
-					ConnectionPointType.In : ConnectionPointType.Out;
+					ConnectionPointType.Input : ConnectionPointType.Output;
 				foreach (ConnectionPoint connPoint in this.ConnectionPoints)
 				{
 					if ((connPoint.Type & connPointType) != 0)
@@ -841,7 +836,7 @@ namespace IxdaLio.DrariRix
 					{
 						// A connector's Begin plug on this point means the flow goes outgoing from
 						// this element; an End plug means it comes incoming.
-						ConnectionFlow connFlow = plugPoint.Type == PlugPointType.Begin ?
+						ConnectionFlow connFlow = plugPoint.Type == PlugPointType.Start ?
 							ConnectionFlow.Outgoing : ConnectionFlow.Incoming;
 						if (connFlow == connectionFlow)
 						{
@@ -882,7 +877,7 @@ namespace IxdaLio.DrariRix
 			{
 				// For an incoming flow the element at the connector's Begin end is collected, and
 				// for an outgoing flow the element at its End end.
-				if (connectionFlow == ConnectionFlow.Incoming && plugPoint.Type != PlugPointType.Begin)
+				if (connectionFlow == ConnectionFlow.Incoming && plugPoint.Type != PlugPointType.Start)
 					continue;
 				if (connectionFlow == ConnectionFlow.Outgoing && plugPoint.Type != PlugPointType.End)
 					continue;
@@ -1153,7 +1148,7 @@ namespace IxdaLio.DrariRix
 						// For a non-box shape with the pin centred and no offset, the rotation
 						// points are assumed to lie inside the padded rectangle and are not
 						// checked one by one.
-						if (this.ShapeType == ElementShapeType.Box || // always pass if the shape type is box
+						if (this.ShapeType == ElementShapeType.TwoDimensional || // always pass if the shape type is box
 							this.PinPoint.PositionType != ElementPointPositionType.MiddleCenter || // always pass if the pin point position type is not at the center
 							!this.PinPoint.Offset.IsEmpty) // always pass if the pin point offset is not empty
 						{

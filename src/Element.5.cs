@@ -8,8 +8,6 @@ namespace IxdaLio.DrariRix
 	using IxdaLio.DrariRix.Geometry2D;
 	using IxdaLio.DrariRix.Measurement;
 	using IxdaLio.Utility;
-	using IxdaLio.DrariRix.Updating;
-	using IxdaLio.DrariRix.Collections;
 	using Design;
 
 	/// <summary>
@@ -89,7 +87,7 @@ namespace IxdaLio.DrariRix
 				// example, a 1 point pen grows it by 1 point on each side.
 				if (frameRectangleRenderArea.IsEmpty)
 				{
-					MeasurementUnit penWidth = this.FrameOutlineProperties.Weight.Weight;
+					MeasurementUnit penWidth = FrameOutlineProperties.Weight.Weight;
 					Size2D borderDistance = new Size2D(penWidth, penWidth);
 					borderDistance = CoordinateConverter.PageToContainer(this, borderDistance);
 					frameRectangleRenderArea.Inflate(borderDistance);
@@ -377,11 +375,11 @@ namespace IxdaLio.DrariRix
 				Pen pen = new Pen(Color.Black, (float)MeasurementUnit.ConvertValue(penWidth, unitType));
 				// Custom caps are only set for non-flat caps, because they enlarge the widened
 				// outline path.
-				if (this.Style.OutlineProperties.StartCap.Style != LineCapShape.Flat)
+				if (this.Style.OutlineProperties.StartCap.Style != LineCapStyle.Flat)
 				{
 					pen.CustomStartCap = this.Style.OutlineProperties.StartCap.GetCustomLineCap(zoomLevel, penWidth);
 				}
-				if (this.Style.OutlineProperties.EndCap.Style != LineCapShape.Flat)
+				if (this.Style.OutlineProperties.EndCap.Style != LineCapStyle.Flat)
 				{
 					pen.CustomEndCap = this.Style.OutlineProperties.EndCap.GetCustomLineCap(zoomLevel, penWidth);
 				}
@@ -392,7 +390,7 @@ namespace IxdaLio.DrariRix
 					{
 						using (Path outlineGeometryPath = new Path(outlinePath, unitType, true))
 						{
-							Path outlineRenderPath = this.CoordinateConverter.PageToContainer(this, outlineGeometryPath) as Path;
+							Path outlineRenderPath = CoordinateConverter.PageToContainer(this, outlineGeometryPath) as Path;
 							renderArea.Union(outlineRenderPath.Bounds);
 							// PageToContainer may hand back the same instance. That one is
 							// disposed by the enclosing using, so only a separate result is
@@ -405,7 +403,7 @@ namespace IxdaLio.DrariRix
 					}
 				}
 
-				if (this.Style.OutlineProperties.StartCap.Style != LineCapShape.Flat)
+				if (this.Style.OutlineProperties.StartCap.Style != LineCapStyle.Flat)
 				{
 					SizeF capRelativeSize = this.Style.OutlineProperties.StartCap.CalculateRelativeSize(zoomLevel, penWidth);
 					double capRelativeMaxSize = Math.Max(capRelativeSize.Width, capRelativeSize.Height);
@@ -413,17 +411,17 @@ namespace IxdaLio.DrariRix
 					// cap dimension times 2. For example, pen 2 with relative size 3 x 1.5 gives a
 					// 12 x 12 square centred on the line end.
 					Size2D borderDistance = new Size2D(penWidth * capRelativeMaxSize * 2, penWidth * capRelativeMaxSize * 2);
-					borderDistance = this.CoordinateConverter.PageToContainer(this, borderDistance);
+					borderDistance = CoordinateConverter.PageToContainer(this, borderDistance);
 					Rectangle2D capRectangle = Rectangle2D.FromCenter(this.StartPoint, borderDistance);
 					renderArea.Union(capRectangle);
 				}
 
-				if (this.Style.OutlineProperties.EndCap.Style != LineCapShape.Flat)
+				if (this.Style.OutlineProperties.EndCap.Style != LineCapStyle.Flat)
 				{
 					SizeF capRelativeSize = this.Style.OutlineProperties.EndCap.CalculateRelativeSize(zoomLevel, penWidth);
 					double capRelativeMaxSize = Math.Max(capRelativeSize.Width, capRelativeSize.Height);
 					Size2D borderDistance = new Size2D(penWidth * capRelativeMaxSize * 2, penWidth * capRelativeMaxSize * 2);
-					borderDistance = this.CoordinateConverter.PageToContainer(this, borderDistance);
+					borderDistance = CoordinateConverter.PageToContainer(this, borderDistance);
 					Rectangle2D capRectangle = Rectangle2D.FromCenter(this.EndPoint, borderDistance);
 					renderArea.Union(capRectangle);
 				}
@@ -439,7 +437,7 @@ namespace IxdaLio.DrariRix
 					if (!this.Page.ShadowOffset.IsEmpty && this.NeedRenderShadow)
 					{
 						Size2D shadowOffset = this.Page.ShadowOffset;
-						shadowOffset = this.CoordinateConverter.PageToContainer(this, shadowOffset);
+						shadowOffset = CoordinateConverter.PageToContainer(this, shadowOffset);
 
 						// The shadow only grows the area on the side its offset points to. An
 						// offset of (-3, 4) moves the left edge by -3 and the bottom edge by 4,
@@ -782,8 +780,8 @@ namespace IxdaLio.DrariRix
 			// The plug location is local to its owner's container. It is lifted to world space and
 			// then brought into this element's container space, where the new connection point
 			// lives.
-			plugPointLocation = this.CoordinateConverter.ContainerToWorld(plugPoint.Owner, plugPointLocation);
-			plugPointLocation = this.CoordinateConverter.WorldToContainer(this, plugPointLocation);
+			plugPointLocation = CoordinateConverter.ContainerToWorld(plugPoint.Owner, plugPointLocation);
+			plugPointLocation = CoordinateConverter.WorldToContainer(this, plugPointLocation);
 
 			// Add the dynamic connection point
 			ConnectionPoint connectionPoint = this.CreateDynamicConnectionPoint(plugPointLocation);
@@ -831,14 +829,14 @@ namespace IxdaLio.DrariRix
 			{
 				// An inward plug looks for inward elements on the connection side and outward
 				// elements on the far side. An outward plug uses the reverse.
-				ConnectionFlow innerConnectionFlow = (plugPoint.Type == PlugPointType.InwardRelation) ? ConnectionFlow.Inward : ConnectionFlow.Outward;
+				ConnectionFlow innerConnectionFlow = (plugPoint.Type == PlugPointType.End) ? ConnectionFlow.Incoming : ConnectionFlow.Outgoing;
 				SimpleElementCollection plugPointOwnerConnectedElements = connectionPointOwner.GetConnectedElements(plugPointOwner, innerConnectionFlow, false);
 				SimpleElementCollection connectionPointOwnerConnectedElements = null;
 				// When both owners are connectors, events are passed along both chains to the end
 				// nodes, rather than being raised on the connection point owner.
 				if (connectionPointOwner.IsConnector)
 				{
-					ConnectionFlow outerConnectionFlow = (plugPoint.Type == PlugPointType.InwardRelation) ? ConnectionFlow.Outward : ConnectionFlow.Inward;
+					ConnectionFlow outerConnectionFlow = (plugPoint.Type == PlugPointType.End) ? ConnectionFlow.Outgoing : ConnectionFlow.Incoming;
 					connectionPointOwnerConnectedElements = plugPointOwner.GetConnectedElements(connectionPointOwner, outerConnectionFlow, false);
 
 					// Link owner is the plug point owner

@@ -5,12 +5,7 @@ using System.Drawing.Drawing2D;
 using System.ComponentModel;
 using IxdaLio.DrariRix.Geometry2D;
 using IxdaLio.DrariRix.Measurement;
-using IxdaLio.DrariRix.Styles;
 using IxdaLio.DrariRix.Design;
-using IxdaLio.DrariRix.Modification;
-using IxdaLio.DrariRix.Modification.Actions;
-using IxdaLio.DrariRix.Modification.Actions.UndoActions;
-using IxdaLio.DrariRix.UndoRedo;
 using IxdaLio.Serialization;
 using IxdaLio.Utility;
 
@@ -520,7 +515,7 @@ namespace IxdaLio.DrariRix
         protected virtual void InitializeCoordinates()
         {
             Size2D defSize = this.GetDefaultElementSizeToInitializeCoordinates();
-            if (this.ShapeType == ElementShapeType.Line)
+            if (this.ShapeType == ElementShapeType.OneDimensional)
             {
                 this.EndPoint = new Point2D(this.StartPoint.X + defSize.Width, this.StartPoint.Y);
             }
@@ -818,7 +813,9 @@ namespace IxdaLio.DrariRix
         protected virtual void OffsetCachedGeometry(Point2D offset)
         {
             Point2D invertedOffset = this.GetInvertedVector(offset);
-            string[] cacheKeys = this.Cache.GetAllEntries();
+            System.Collections.Specialized.StringCollection entries = this.Cache.GetAllEntries();
+            string[] cacheKeys = new string[entries.Count];
+            entries.CopyTo(cacheKeys, 0);
             foreach (string key in cacheKeys)
             {
                 if (key != null)

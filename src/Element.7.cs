@@ -13,10 +13,6 @@ namespace IxdaLio.DrariRix
 	using IxdaLio.DrariRix.Geometry2D;
 	using IxdaLio.DrariRix.Library;
 	using IxdaLio.DrariRix.Measurement;
-	using IxdaLio.DrariRix.Selection;
-	using IxdaLio.DrariRix.Serialization;
-	using IxdaLio.DrariRix.Settings;
-	using IxdaLio.Process.Registrar;
 	using IxdaLio.Serialization;
 	using IxdaLio.Utility;
 
@@ -1304,7 +1300,7 @@ namespace IxdaLio.DrariRix
 						{
 							// Bounds change only for text shapes, margin edits, or when margins
 							// are already set.
-							if (this.ShapeType == ElementShapeType.Text || styleProperty.Name == "Margins" || !(style.TextProperties.Margins.IsEmpty))
+							if (this.ShapeType == ElementShapeType.TwoDimensional || styleProperty.Name == "Margins" || !(style.TextProperties.Margins.IsEmpty))
 							{
 								if (!(stateChanged))
 								{

@@ -7,12 +7,9 @@ using System.Drawing;
 using System.Drawing.Design;
 using System.Xml.Schema;
 using IxdaLio.Serialization;
-using IxdaLio.DrariRix.ComponentModel;
 using IxdaLio.DrariRix.Design;
-using IxdaLio.DrariRix.Drawing;
 using IxdaLio.DrariRix.Geometry2D;
 using IxdaLio.DrariRix.Measurement;
-using IxdaLio.DrariRix.Styling;
 using IxdaLio.DrariRix.Actions;
 namespace IxdaLio.DrariRix
 {
@@ -144,7 +141,7 @@ namespace IxdaLio.DrariRix
             {
                 switch (ShapeType)
                 {
-                    case ShapeType.Line :
+                    case ElementShapeType.OneDimensional :
                         // Reset the cached hit test area points 
                         Cache.Remove("HitTestArea", true);
                         break;
@@ -1082,7 +1079,7 @@ namespace IxdaLio.DrariRix
 			{
                 // The Data part is rewritten only when it is dirty or forced. Any old Data file is
                 // deleted first, and the dirty flag is cleared only after SerializeData succeeds.
-                if ((DirtyParts & DirtyTarget.Data) == DirtyTarget.Data || archive.Context.SerializationStorage.ForceSerialization)
+                if ((DirtyParts & (int)ObjectPart.Visual) == (int)ObjectPart.Visual || archive.Context.SerializationStorage.ForceSerialization)
                 {
 					if (archive.Context.ObjectInfoFile.Parent.ContainsFile("Data"))
 					{
@@ -1093,7 +1090,7 @@ namespace IxdaLio.DrariRix
 					folder.Flush();
 					StructuredSerializationArchive dataArchive = new StructuredSerializationArchive(newDataFile.Stream, archive.Context);
 					SerializeData(dataArchive);
-					DirtyParts &= ~DirtyTarget.Data; // Clear dirty flag for data
+					DirtyParts &= ~(int)ObjectPart.Visual; // Clear dirty flag for data
 				}
 			}
 			finally

@@ -296,7 +296,7 @@ namespace IxdaLio.DrariRix
 					// Added the element-type check to force including
 					// the glued text into the bounds for connectors
 					if (Style.TextProperties.Margins.IsEmpty == false
-						|| ShapeType == ElementShapeType.Connector)
+						|| ShapeType == ElementShapeType.OneDimensional)
 					{
 						// A temporary paragraph text is created with this element as proxy owner
 						// so its geometry is measured in this element's context, and disposed

@@ -62,7 +62,7 @@ namespace IxdaLio.DrariRix
             base.CompleteContextMenu(activeObjects, context, interactiveLogicalLocation,
                 menu);
 
-            if (context == ContextMenuContext.Header)
+            if (context == ContextMenuContext.Element)
             {
                 bool enabled = CanBeConverted();
                 // With a multiple selection the item is shown only when all objects are artistic

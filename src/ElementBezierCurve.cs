@@ -6,7 +6,6 @@ namespace IxdaLio.DrariRix
 	using System.Windows.Forms;
 	using System.Xml.Serialization;
 	using IxdaLio.DrariRix.Actions;
-	using IxdaLio.DrariRix.ErrorHandling;
 	using IxdaLio.DrariRix.Geometry2D;
 	using IxdaLio.DrariRix.Measurement;
 	using IxdaLio.Serialization;
@@ -548,9 +547,9 @@ namespace IxdaLio.DrariRix
 				if (e.Button == MouseButtons.Left || e.Button == MouseButtons.Right)
 				{
 					// Pressing the left or right button on a plug point reveals the matching
-					// control point. Any type other than ControlPoint1 is treated as control point
-					// 2.
-					if (((PlugPoint)elementPoint).Type == BezierCurveControlPointType.ControlPoint1)
+					// control point: the start plug point shows control point 1, the end one control
+					// point 2.
+					if (((PlugPoint)elementPoint).Type == PlugPointType.Start)
 					{
 						this.BezierControlPoint1.SetVisibility(true);
 					}

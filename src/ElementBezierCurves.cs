@@ -10,8 +10,6 @@ using IxdaLio.DrariRix.Actions;
 using IxdaLio.DrariRix.Design;
 using IxdaLio.DrariRix.Geometry2D;
 using IxdaLio.DrariRix.Measurement;
-using IxdaLio.DrariRix.Operations;
-using IxdaLio.DrariRix.Rendering;
 using IxdaLio.Serialization;
 using IxdaLio.Utility;
 
@@ -300,13 +298,10 @@ namespace IxdaLio.DrariRix
 			throw new NotSupportedException("Adding or removing geometry points is not supported");
 		}
 
-		/// <summary>
-		/// The index argument is not used; copying always starts at array position 0.
-		/// </summary>
 		void IExposeGeometryPoints.CopyPointsTo(Point2D[] array, int index)
 		{
 			BezierCurves curves = GetTransformedGeometryPrimitive(InternalCurve) as BezierCurves;
-			curves.CopyTo(array, 0);
+			curves.CopyTo(array, index);
 			// The transformed copy is only disposed when it is a distinct object, so the live
 			// geometry is never disposed here.
 			if (curves != InternalCurve)
@@ -422,7 +417,7 @@ namespace IxdaLio.DrariRix
 
 		protected internal override void DrawShape(IRenderEngine engine)
 		{
-			Rendering.Rendering.DrawGeometryPrimitive(engine, InternalCurve);
+			Rendering.DrawGeometryPrimitive(engine, InternalCurve);
 		}
 
 		protected override void ExecuteDispose()
@@ -626,7 +621,7 @@ namespace IxdaLio.DrariRix
 		[Description("Handles the MenuItem Click event for the context menu Asymmetric shared point item.")]
 		private void OnContextMenuAsymmetricSharedPointClicked(object sender, EventArgs e)
 		{
-			ActionUtility.RaiseStartAtomicActionEvent(Document.DiagramHostInstanceId, "Change Shared Point Type", "Change the shared point type to symmetrical");
+			ActionUtility.RaiseStartAtomicActionEvent(DiagramHostInstanceId, "Change Shared Point Type", "Change the shared point type to asymmetrical");
 			bool success = false;
 			try
 			{
@@ -636,7 +631,7 @@ namespace IxdaLio.DrariRix
 			finally
 			{
 				// Passing !success cancels the atomic action when the change threw.
-				ActionUtility.RaiseEndAtomicActionEvent(Document.DiagramHostInstanceId, !success);
+				ActionUtility.RaiseEndAtomicActionEvent(DiagramHostInstanceId, !success);
 			}
 		}
 
@@ -657,7 +652,7 @@ namespace IxdaLio.DrariRix
 		[Description("Handles the MenuItem Click event for the context menu Cubic shared point item.")]
 		private void OnContextMenuCubicSharedPointClicked(object sender, EventArgs e)
 		{
-			ActionUtility.RaiseStartAtomicActionEvent(Document.DiagramHostInstanceId, "Change Shared Point Type", "Change the shared point type to symmetrical");
+			ActionUtility.RaiseStartAtomicActionEvent(DiagramHostInstanceId, "Change Shared Point Type", "Change the shared point type to cubic");
 			bool success = false;
 			try
 			{
@@ -666,7 +661,7 @@ namespace IxdaLio.DrariRix
 			}
 			finally
 			{
-				ActionUtility.RaiseEndAtomicActionEvent(Document.DiagramHostInstanceId, !success);
+				ActionUtility.RaiseEndAtomicActionEvent(DiagramHostInstanceId, !success);
 			}
 		}
 
@@ -703,7 +698,7 @@ namespace IxdaLio.DrariRix
 		[Description("Handles the MenuItem Click event for the context menu 'Delete curve' item.")]
 		private void OnContextMenuDeleteCurveItemClicked(object sender, EventArgs e)
 		{
-			ActionUtility.RaiseStartAtomicActionEvent(Document.DiagramHostInstanceId, "Delete Curve", "Delete the curve from the curves");
+			ActionUtility.RaiseStartAtomicActionEvent(DiagramHostInstanceId, "Delete Curve", "Delete the curve from the curves");
 			bool success = false;
 			try
 			{
@@ -712,7 +707,7 @@ namespace IxdaLio.DrariRix
 			}
 			finally
 			{
-				ActionUtility.RaiseEndAtomicActionEvent(Document.DiagramHostInstanceId, !success);
+				ActionUtility.RaiseEndAtomicActionEvent(DiagramHostInstanceId, !success);
 			}
 		}
 
@@ -722,7 +717,7 @@ namespace IxdaLio.DrariRix
 		[Description("Handles the MenuItem Click event for the context menu 'Delete point' item.")]
 		private void OnContextMenuDeleteSharedPointItemClicked(object sender, EventArgs e)
 		{
-			ActionUtility.RaiseStartAtomicActionEvent(Document.DiagramHostInstanceId, "Delete Shared Point Type", "Delete the shared point from the curve");
+			ActionUtility.RaiseStartAtomicActionEvent(DiagramHostInstanceId, "Delete Shared Point Type", "Delete the shared point from the curve");
 			bool success = false;
 			try
 			{
@@ -731,7 +726,7 @@ namespace IxdaLio.DrariRix
 			}
 			finally
 			{
-				ActionUtility.RaiseEndAtomicActionEvent(Document.DiagramHostInstanceId, !success);
+				ActionUtility.RaiseEndAtomicActionEvent(DiagramHostInstanceId, !success);
 			}
 		}
 
@@ -757,7 +752,7 @@ namespace IxdaLio.DrariRix
 		[Description("Handles the MenuItem Click event for the context menu Symmetric shared point item.")]
 		private void OnContextMenuSymmetricSharedPointClicked(object sender, EventArgs e)
 		{
-			ActionUtility.RaiseStartAtomicActionEvent(Document.DiagramHostInstanceId, "Change Shared Point Type", "Change the shared point type to symmetrical");
+			ActionUtility.RaiseStartAtomicActionEvent(DiagramHostInstanceId, "Change Shared Point Type", "Change the shared point type to symmetrical");
 			bool success = false;
 			try
 			{
@@ -766,7 +761,7 @@ namespace IxdaLio.DrariRix
 			}
 			finally
 			{
-				ActionUtility.RaiseEndAtomicActionEvent(Document.DiagramHostInstanceId, !success);
+				ActionUtility.RaiseEndAtomicActionEvent(DiagramHostInstanceId, !success);
 			}
 		}
 

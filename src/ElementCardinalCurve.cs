@@ -101,7 +101,7 @@ namespace IxdaLio.DrariRix
 		{
 			base.CompleteContextMenu(activeObjects, context, interactiveLogicalLocation, menu);
 
-			if (context == ContextMenuContext.None)
+			if (context == ContextMenuContext.Element)
 			{
 				bool appendSeparator = menu.MenuItems.Count > 0;
 				int itemIndex = 0;

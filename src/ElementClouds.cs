@@ -5,7 +5,6 @@ using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
 using System.Drawing.Drawing2D;
 using System.Security.Permissions;
-using IxdaLio.DrariRix.ComponentModel;
 using IxdaLio.DrariRix.Geometry2D;
 using IxdaLio.DrariRix.Actions;
 using IxdaLio.DrariRix.Measurement;
@@ -249,7 +248,7 @@ namespace IxdaLio.DrariRix
         {
             base.CompleteContextMenu(activeObjects, context, interactiveLogicalLocation, menu);
 
-            if (context == ContextMenuContext.LogicalCanvas)
+            if (context == ContextMenuContext.Element)
             {
                 Boolean isPopulated = menu.MenuItems.Count > 0;
 

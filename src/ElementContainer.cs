@@ -8,16 +8,12 @@ using System.Drawing.Drawing2D;
 using System.Xml.Serialization;
 
 using IxdaLio.Utility;
-using IxdaLio.Win32.Utility;
-using IxdaLio.ToolboxCore.Exceptions;
-using IxdaLio.ToolboxCore.Diagnostics;
 using IxdaLio.Serialization;
 using IxdaLio.DrariRix.Geometry2D;
 using IxdaLio.DrariRix.Measurement;
 using IxdaLio.DrariRix.Actions;
 using IxdaLio.DrariRix.Library;
 using IxdaLio.DrariRix.Clipboard;
-using IxdaLio.DorneNor.Diagnostics;
 
 namespace IxdaLio.DrariRix
 {
@@ -725,10 +721,10 @@ namespace IxdaLio.DrariRix
             {
                 containerList.Add(container);
 
-                // Compares only the FrameVisibility bit of the two states; other option bits are
+                // Compares only the Frame bit of the two states; other option bits are
                 // ignored.
-                bool RenNormalChangingVisibility = (((ShowInSelectedStateOptions)container.Behavior.ShowInSelectedState & ShowInSelectedStateOptions.FrameVisibility) !=
-                    ((ShowInSelectedStateOptions)container.Behavior.ShowInNormalState & ShowInSelectedStateOptions.FrameVisibility));
+                bool RenNormalChangingVisibility = ((container.Behavior.ShowInSelectedState & ShowElementAttributes.Frame) !=
+                    (container.Behavior.ShowInNormalState & ShowElementAttributes.Frame));
 
                 if (RenNormalChangingVisibility)
                 {
@@ -800,8 +796,8 @@ namespace IxdaLio.DrariRix
 
             foreach (ElementContainer container in containerList)
             {
-                bool RenSelectedChangingVisibility = (((ShowInSelectedStateOptions)container.Behavior.ShowInSelectedState & ShowInSelectedStateOptions.FrameVisibility) !=
-                    ((ShowInSelectedStateOptions)container.Behavior.ShowInNormalState & ShowInSelectedStateOptions.FrameVisibility));
+                bool RenSelectedChangingVisibility = ((container.Behavior.ShowInSelectedState & ShowElementAttributes.Frame) !=
+                    (container.Behavior.ShowInNormalState & ShowElementAttributes.Frame));
 
                 if (RenSelectedChangingVisibility)
                     container.Invalidate();

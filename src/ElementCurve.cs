@@ -116,7 +116,7 @@ namespace IxdaLio.DrariRix
 		{
             base.CompleteContextMenu(activeObjects, context, interactiveLogicalLocation, menu);
 
-			if (context == ContextMenuContext.SelectedObject)
+			if (context == ContextMenuContext.Element)
 			{
                 bool haveMenuItems = menu.MenuItems.Count > 0;
                 int ind = 0;

@@ -110,8 +110,8 @@ namespace IxdaLio.DrariRix
 			// Pass to base
 			base.CompleteContextMenu(activeObjects, context, interactiveLogicalLocation, menu);
 
-			// Do nothing further if not a layout context
-			if (context != ContextMenuContext.LayoutView)
+			// Do nothing further if not an element context
+			if (context != ContextMenuContext.Element)
 			{
 				return;
 			}

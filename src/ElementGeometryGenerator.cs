@@ -4,7 +4,6 @@ using System.Drawing.Drawing2D;
 using System.Collections;
 using IxdaLio.DrariRix.Measurement;
 using IxdaLio.DrariRix.Geometry2D;
-using IxdaLio.DrariRix.CodeComments;
 using IxdaLio.Serialization;
 using IxdaLio.Utility;
 
@@ -141,20 +140,20 @@ namespace IxdaLio.DrariRix
 				Point2D offsetPoint = -( new Point2D( originPoint, pageUnitType ) );
 				offsetPoint = CoordinateConverter.PageToContainer(
 					element, offsetPoint
-				) as Point2D;
-				offsetPoint = element.GetInvertedVector( offsetPoint ) as Point2D;
+				);
+				offsetPoint = element.GetInvertedVector( offsetPoint );
 
 				// Walks outward through the nesting; it stops at the first container that is not
 				// an ElementContainer.
 				for( ElementContainer cont = element.Container as ElementContainer;
 					cont != null; cont = cont.Container as ElementContainer )
 				{
-					offsetPoint = cont.GetInvertedVector( offsetPoint ) as Point2D;
+					offsetPoint = cont.GetInvertedVector( offsetPoint );
 				}
 
 				offsetPoint = CoordinateConverter.ContainerToPage(
 					element, offsetPoint
-				) as Point2D;
+				);
 
 				if( customDrawnElement )
 				{

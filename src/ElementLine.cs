@@ -127,7 +127,7 @@ namespace IxdaLio.DrariRix
             // First perform the base implementation.
             base.CompleteContextMenu(activeObjects, context, interactiveLogicalLocation, menu);
             //
-            if (context == ContextMenuContext.DiagramSurfaceElement)
+            if (context == ContextMenuContext.Element)
             {
                 bool needsSeparator = menu.MenuItems.Count > 0;
                 int separatorLocation = 0;

@@ -188,7 +188,7 @@ namespace IxdaLio.DrariRix {
 		public override void CompleteContextMenu(IList activeObjects, ContextMenuContext context, Point2D interactiveLogicalLocation, ContextMenu menu) {
 			base.CompleteContextMenu(activeObjects, context, interactiveLogicalLocation, menu);
 
-			if (context == ContextMenuContext.WorkspaceMouseHover) {
+			if (context == ContextMenuContext.Element) {
 				bool addSeparator = menu.MenuItems.Count > 0;
 				int nextItemIndex = 0;
 

@@ -359,7 +359,7 @@ namespace IxdaLio.DrariRix
 		{
 			base.CompleteContextMenu( activeObjects, context, interactiveLogicalLocation, menu );
 
-			if( context == ContextMenuContext.DiagramElement )
+			if( context == ContextMenuContext.Element )
 			{
 				//indicates whether existing context menu items should be separated from the items that are shared/discovered for multiple objects and that will be added here
 				bool separateExisitingFromNew = ( menu.MenuItems.Count > 0 );
@@ -462,7 +462,7 @@ namespace IxdaLio.DrariRix
 		{
 			base.DeserializeData( archive );
 
-			byte dataVersion1 = archive.ReadVersion( 1, 0, 0, 1 );
+			int dataVersion1 = archive.ReadVersion( 1, 0, 0, 1 );
 			if( dataVersion1 < DottedVersion.BuildVersion( 1, 0, 0, 1 ) )
 			{
 				layoutRect = ( Rectangle2D )archive.ReadObject();

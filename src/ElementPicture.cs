@@ -4,10 +4,7 @@ using System.ComponentModel;
 using System.Drawing;
 using IxdaLio.DrariRix.Measurement;
 using IxdaLio.DrariRix.Geometry2D;
-using IxdaLio.DrariRix.Collections;
 using IxdaLio.Serialization;
-using IxdaLio.ToolboxCore.Licensing;
-using DesignUtility = IxdaLio.ToolBox.Design.DesignUtility;
 using System.Collections;
 using IxdaLio.DrariRix.Actions;
 
@@ -188,7 +185,7 @@ namespace IxdaLio.DrariRix
         {
             base.CompleteContextMenu(activeObjects, context, interactiveLogicalLocation, menu);
 
-            if (context == ContextMenuContext.Root)
+            if (context == ContextMenuContext.Element)
             {
                 // Recorded before any insertion so the separator further down is added only when
                 // the base class already put items in the menu.

@@ -6,8 +6,6 @@ using IxdaLio.DrariRix.Actions;
 using IxdaLio.DrariRix.Geometry2D;
 using IxdaLio.DrariRix.Measurement;
 using IxdaLio.Serialization;
-using IxdaLio.ToolboxCore.Licensing;
-using DesignUtility = IxdaLio.ToolBox.Design.DesignUtility;
 
 namespace IxdaLio.DrariRix
 {
@@ -110,7 +108,7 @@ namespace IxdaLio.DrariRix
         {
             base.CompleteContextMenu(activeObjects, context, interactiveLogicalLocation, menu);
 
-            if (context == ContextMenuContext.Root)
+            if (context == ContextMenuContext.Element)
             {
                 // setup the 'To arc' and to 'To polyline' options        
                 bool setupToArcToPolyline = this.CanBeConverted();

@@ -1457,7 +1457,7 @@ namespace IxdaLio.DrariRix
 		{
 			base.CompleteContextMenu(activeObjects, context, interactiveLogicalLocation, menu);
 
-			if (context == ContextMenuContext.Document)
+			if (context == ContextMenuContext.Element)
 			{
 				MenuItem siblingMenuItem= null;
 				// This records whether earlier items exist, so a separator is inserted only
@@ -1544,7 +1544,7 @@ namespace IxdaLio.DrariRix
 			if (indexElement < 0 || indexElement >= InternalPolyspline.Elements.Count)
 				throw new ArgumentOutOfRangeException("indexElement");
 
-			if (context == ContextMenuContext.Document)
+			if (context == ContextMenuContext.Element)
 			{
 				MenuItem menuItem= null;
 				IGeometry1DPrimitive geometry = InternalPolyspline.Elements[indexElement];

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using IxdaLio.DrariRix.Geometry2D;
 using IxdaLio.DrariRix.Measurement;
 using IxdaLio.DrariRix.Actions;
-using IxdaLio.DrariRix.GraphicalInterface;
 using System.Drawing;
 using System.Collections;
 using IxdaLio.Serialization;
@@ -625,6 +624,7 @@ namespace IxdaLio.DrariRix
                         }
                         else
                         {
+                            actionId = rect.DiagramHostInstanceId;
                             ActionUtility.RaiseStartAtomicActionEvent(actionId, "Convert to polyspline", "Convert the element to polyspline");
                         }
                         ElementPolyspline newPolyspline = new ElementPolyspline();

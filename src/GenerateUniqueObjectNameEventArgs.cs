@@ -10,8 +10,9 @@ namespace IxdaLio.DrariRix
 	{
 		/// <summary>
 		/// Specifies the current name of the object where empty string is specified when no name has been provided.
+		/// Handlers may replace it with the name to use.
 		/// </summary>
-		public readonly string Name;
+		public string Name;
 		/// <summary>
 		/// Identifies the parent of the <see cref="Target"/> object that provides the current naming scope.
 		/// </summary>

@@ -427,7 +427,8 @@ namespace IxdaLio.DrariRix
 					? (rect.Bottom.Millimeter - origin.Millimeter) / interval.Millimeter
 					: (rect.Right.Millimeter - origin.Millimeter) / interval.Millimeter);
 
-				for (int i = startingGridLineIndex; i <= endingGridLineIndex; i++)
+				// An empty interval (style None, or Fixed without an interval) draws no lines.
+				for (int i = startingGridLineIndex; !interval.IsEmpty && i <= endingGridLineIndex; i++)
 				{
 					MeasurementUnit position = interval * i + origin;
 

@@ -3,14 +3,10 @@ using System;
 using System.Collections;
 using System.ComponentModel;
 using IxdaLio.Serialization;
-using DorneNor.Registrar.Manager;
-using DorneNor.Registrar.Native;
 using IxdaLio.DrariRix.Actions;
 using IxdaLio.Utility;
-using IxdaLio.ToolboxCore.Properties;
 using IxdaLio.ToolboxCore;
 using IxdaLio.DrariRix.Design;
-using IxdaLio.DrariRix.Properties;
 using IxdaLio.DrariRix;
 using System.Data;
 

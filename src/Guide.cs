@@ -3,16 +3,12 @@ using System.ComponentModel;
 using System.Drawing.Design;
 using System.Drawing;
 using IxdaLio.Serialization;
-using DorneNor.Registrar.Manager;
-using DorneNor.Registrar.Native;
 using IxdaLio.DrariRix.Actions;
 using IxdaLio.Utility;
 using IxdaLio.ToolBox.Design;
-using IxdaLio.ToolboxCore.Properties;
 using IxdaLio.ToolboxCore;
 using IxdaLio.DrariRix.Measurement;
 using IxdaLio.DrariRix.Design;
-using IxdaLio.DrariRix.Properties;
 using IxdaLio.DrariRix;
 
 namespace IxdaLio.DrariRix

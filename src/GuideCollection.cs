@@ -3,12 +3,9 @@ using System.Collections;
 using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
 using IxdaLio.Serialization;
-using DorneNor.Registrar.Manager;
-using DorneNor.Registrar.Native;
 using IxdaLio.DrariRix.Measurement;
 using IxdaLio.Utility;
 using IxdaLio.DrariRix.Actions;
-using IxdaLio.ToolboxCore.Properties;
 using IxdaLio.ToolboxCore;
 using IxdaLio.DrariRix;
 

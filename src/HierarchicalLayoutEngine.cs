@@ -3,17 +3,12 @@ using System.Collections;
 using System.ComponentModel;
 using IxdaLio.DrariRix.Geometry2D;
 using IxdaLio.Serialization;
-using DorneNor.Registrar.Manager;
-using DorneNor.Registrar.Native;
 using System.Drawing.Design;
 using IxdaLio.DrariRix.Generator;
 using IxdaLio.Utility;
 using IxdaLio.DrariRix.Design;
-using Status = IxdaLio.DrariRix.Generator.Status;
-using IxdaLio.ToolboxCore.Properties;
 using IxdaLio.ToolboxCore;
 using IxdaLio.DrariRix.Measurement;
-using IxdaLio.DrariRix.Properties;
 using IxdaLio.DrariRix;
 
 namespace IxdaLio.DrariRix

@@ -1,13 +1,9 @@
 using IxdaLio.Serialization;
-using DorneNor.Registrar.Manager;
-using DorneNor.Registrar.Native;
 using IxdaLio.DrariRix.Actions;
 using IxdaLio.Utility;
-using IxdaLio.ToolboxCore.Properties;
 using IxdaLio.ToolboxCore;
 using IxdaLio.DrariRix.Design;
 using IxdaLio.DrariRix.Geometry2D;
-using IxdaLio.DrariRix.Properties;
 using IxdaLio.DrariRix;
 
 namespace IxdaLio.DrariRix

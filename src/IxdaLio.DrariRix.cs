@@ -43,7 +43,7 @@ namespace IxdaLio.DrariRix {
     ///<summary>Completes a context menu for a specific context.</summary>
     public override void CompleteContextMenu(IList activeObjects, ContextMenuContext context, IxdaLio.DrariRix.Geometry2D.Point2D interactiveLogicalLocation, System.Windows.Forms.ContextMenu menu) {
       base.CompleteContextMenu(activeObjects, context, interactiveLogicalLocation, menu);
-      if (context == ContextMenuContext.ActiveElement) {
+      if (context == ContextMenuContext.Element) {
         bool canBeConverted=CanBeConverted();
         // With several objects selected, the menu is offered only if every one of them is a
         // circular arc and at least one of them can be converted. A single non-arc object hides

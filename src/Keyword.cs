@@ -3,7 +3,6 @@ using System.Drawing.Design;
 using System.ComponentModel;
 using System.ComponentModel.Design;
 using System.Windows.Forms;
-using IxdaLio.ToolBox.Balloon;
 using IxdaLio.Serialization;
 using IxdaLio.DrariRix.Design;
 using IxdaLio.Utility;

@@ -30,11 +30,11 @@ namespace IxdaLio.DrariRix {
 	}
 
 	/// <summary>
-	/// Layers is private, so handlers cannot read it. Both arguments are required.
+	/// Passed when a layered graph layout starts: the graph and its layers. Both arguments are required.
 	/// </summary>
 	public class InitializeLayeredGraphLayoutEventArgs: EventArgs {
 		public readonly Graph Graph;
-		private readonly GraphLayerCollection Layers;
+		public readonly GraphLayerCollection Layers;
 
 		private InitializeLayeredGraphLayoutEventArgs() {
 			this.Graph = null;

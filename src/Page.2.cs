@@ -8,7 +8,6 @@ using IxdaLio.DrariRix.Design;
 using IxdaLio.DrariRix.Geometry2D;
 using IxdaLio.DrariRix.Measurement;
 using IxdaLio.Serialization;
-using IxdaLio.UndoRedo;
 
 namespace IxdaLio.DrariRix {
 	public partial class Page : BaseObject, IElementContainer, ITraversableHierarchicalObject, ICloneable {

@@ -8,8 +8,6 @@ using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 
 using IxdaLio.DrariRix.Design;
-using IxdaLio.DrariRix.Design.Forms;
-using IxdaLio.DrariRix.Drawing;
 using IxdaLio.DrariRix.Geometry2D;
 using IxdaLio.DrariRix.Measurement;
 

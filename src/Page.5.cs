@@ -538,7 +538,7 @@ namespace IxdaLio.DrariRix
                     // Switches to threshold mode only when more than one element was added at once
                     // and the total passes SelectedElementThreshold. With a threshold of 10, going
                     // from 3 to 12 selected turns it on, but going from 11 to 12 does not.
-                    if ((currentCount - prevCount) > 1 && currentCount > this.SelectedElementThreshold &&
+                    if ((currentCount - prevCount) > 1 && currentCount > SelectedElementThreshold &&
                         !UseSelectedElementThreshold)
                     {
                         UseSelectedElementThreshold = true;

@@ -9,31 +9,13 @@ using System.ComponentModel.Design;
 using System.ComponentModel.Design.Serialization;
 using System.Windows.Forms;
 
-using IxdaLio.Interception;
-using IxdaLio.Interception.Composition;
 using IxdaLio.Serialization;
-using IxdaLio.Remoting;
-using IxdaLio.Remoting.Messaging;
 using IxdaLio.Utility;
-using IxdaLio.Utility.Collections;
 using IxdaLio.DrariRix;
 using IxdaLio.DrariRix.Actions;
-using IxdaLio.DrariRix.Adapters;
-using IxdaLio.DrariRix.Behaviors;
-using IxdaLio.DrariRix.Binding;
-using IxdaLio.DrariRix.Binding.AutomatedSourcing;
 using IxdaLio.DrariRix.Design;
-using IxdaLio.DrariRix.Drawing;
 using IxdaLio.DrariRix.Geometry2D;
-using IxdaLio.DrariRix.Layout;
 using IxdaLio.DrariRix.Measurement;
-using IxdaLio.DrariRix.Routing;
-using IxdaLio.DrariRix.Security;
-using IxdaLio.DrariRix.Serialization;
-using IxdaLio.DrariRix.Shapes;
-using IxdaLio.DrariRix.UI;
-using IxdaLio.DrariRix.UI.Docking;
-using IxdaLio.DrariRix.UI.Diagram;
 
 
 
@@ -969,7 +951,7 @@ namespace IxdaLio.DrariRix
 				{
 					// With no view yet, 100 percent is reported.
 					if (this.pageView == null)
-						return ZoomLevel.Level100;
+						return new ZoomLevel(PredefinedZoomValue.Zoom_100);
 					else
 						return this.pageView.ZoomLevel;
 				}

@@ -10,7 +10,6 @@ using IxdaLio.DrariRix;
 using IxdaLio.DrariRix.Geometry2D;
 using IxdaLio.DrariRix.Measurement;
 using IxdaLio.DrariRix.Design;
-using IxdaLio.ToolBoxCore;
 using IxdaLio.Serialization;
 
 namespace IxdaLio.DrariRix

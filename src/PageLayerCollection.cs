@@ -434,8 +434,7 @@ namespace IxdaLio.DrariRix
         {
           RaisePropertyChangingEvent("Owner");
           RaiseHierarchyChangingEvent();
-          // value is used without a null check, so assigning null here throws.
-          if (!value.IsUniqueChildObjectName(this, this.Name))
+          if (value != null && !value.IsUniqueChildObjectName(this, this.Name))
             this.Name = ObjectNameGenerator.CreateUniqueObjectName(this, value);
           page = value;
           // Every layer's Page is updated inside the changing and changed events, so listeners

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using IxdaLio.Serialization;
 using IxdaLio.ToolBox;
-using IxdaLio.ToolBox.Internal;
 using IxdaLio.DrariRix.Geometry2D;
 using IxdaLio.DrariRix.Design;
 using Geometry2D = IxdaLio.DrariRix.Geometry2D;
@@ -19,7 +18,7 @@ namespace IxdaLio.DrariRix
 	/// element geometry into account when they are dragged, so they change the element's geometry as they are moved.
 	/// Plug-points used as element points do not modify the element geometry	when they are dragged.
 	/// </remarks>
-	[TypeConverter(typeof(ConnectionPointConverter))]
+	[TypeConverter(typeof(Design.PlugPointConverter))]
 	public class PlugPoint : ElementPoint, ICloneable
 	{
 		#region Fields

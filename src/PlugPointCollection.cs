@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using IxdaLio.Serialization;
 using IxdaLio.ToolBox;
-using IxdaLio.ToolBox.Internal;
 using IxdaLio.DrariRix.Geometry2D;
 using IxdaLio.DrariRix.Design;
 

@@ -5,15 +5,10 @@ using System.Windows.Forms;
 
 using IxdaLio.DrariRix.Measurement;
 using IxdaLio.DrariRix.Geometry2D;
-using IxdaLio.DrariRix.Visitors;
-using IxdaLio.DrariRix.Layers;
-using IxdaLio.DrariRix.Editing;
 using IxdaLio.DrariRix.Design;
 using IxdaLio.Serialization;
 
-using IxdaLio.DrariRix.Printing;
 
-using Toolbox;
 
 namespace IxdaLio.DrariRix
 {

@@ -1,6 +1,5 @@
 using System;
 
-using IxdaLio.DrariRix.Editing;
 using IxdaLio.DrariRix.Geometry2D;
 using IxdaLio.DrariRix.Measurement;
 

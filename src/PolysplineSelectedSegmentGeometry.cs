@@ -2,10 +2,8 @@ using System;
 using System.Collections;
 using System.ComponentModel;
 
-using IxdaLio.DrariRix.Editing;
 using IxdaLio.DrariRix.Geometry2D;
 using IxdaLio.DrariRix.Measurement;
-using IxdaLio.DrariRix.Design.Tools;
 
 namespace IxdaLio.DrariRix
 {

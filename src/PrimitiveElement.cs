@@ -174,9 +174,9 @@ namespace IxdaLio.DrariRix
 							clonedElement.InternalGeometry = polyspline;
 					}
 
-					// This clears the source's own saved outline, not the clone's, and it still
-					// goes through the property setter and its events.
-					this.SavedGeometryForScaling = null;
+					// The saved outline belongs to the source's geometry type, so the copy of
+					// another type starts without one.
+					clonedElement.SavedGeometryForScaling = null;
 				}
 			}
 		}

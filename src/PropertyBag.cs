@@ -6,7 +6,6 @@ using System.Drawing.Design;
 using System.Reflection;
 using System.Collections.Generic;
 using IxdaLio.ToolBox;
-using IxdaLio.ToolBox.Basic;
 using IxdaLio.Utility;
 using IxdaLio.Serialization;
 using IxdaLio.DrariRix.Design;

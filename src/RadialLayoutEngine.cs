@@ -73,9 +73,9 @@ namespace IxdaLio.DrariRix
 						MeasurementUnit parentSize = parentData.Diameter / 2;
 						// Margin is asin(parent radius / distance to furthest descendant).
 						// Example: radius 0.5 in and distance 2 in give asin(0.25), about 14.5
-						// degrees, added on each side. The ratio must stay within 1 for Asin to
-						// return a number.
-						Angle margin = new Angle(Math.Asin((parentSize.Inch ) / (maxDistance.Inch)), AngleUnitType.Radian);
+						// degrees, added on each side. The ratio is capped at 1 so Asin always
+						// returns a number.
+						Angle margin = new Angle(Math.Asin(Math.Min(1.0, (parentSize.Inch ) / (maxDistance.Inch))), AngleUnitType.Radian);
 						double dMarginSweepAngle = Math.Abs(margin.Degree);
 
 						dStartAngleDecrease += dMarginSweepAngle;

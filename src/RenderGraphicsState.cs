@@ -207,6 +207,7 @@ namespace IxdaLio.DrariRix
 			Graphics.Filter = filter;
 			Graphics.Transform = transform;
 			Graphics.FillMode = fillMode;
+			Graphics.RenderShadow = renderShadow;
 			Graphics.ShadowOffset = shadowOffset;
 			Graphics.Origin = origin;
 			Graphics.ZoomLevel = zoomLevel;

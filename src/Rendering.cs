@@ -911,9 +911,9 @@ namespace IxdaLio.DrariRix
 					brush.CenterColor = shadowColor;
 					brush.SurroundColors = new Color[] { Color.Transparent };
 					brush.CenterPoint = size.Center.ToPointF(graphics);
-					// When the shape is not taller than twice the offset, both focus scales fall
-					// back to zero, so the gradient fades from a single center point.
-					Single wscale = size.Height > 2 * shadowOffset.Height ? 
+					// Along an axis where the shape is not larger than twice the offset, the focus
+					// scale falls back to zero, so the gradient fades from the center line.
+					Single wscale = size.Width > 2 * shadowOffset.Width ? 
 						(Single)new Scale(size.Width - 2 * shadowOffset.Width, size.Width).Value : 0.0f;
 					Single hscale = size.Height > 2 * shadowOffset.Height ? 
 						(Single)new Scale(size.Height - 2 * shadowOffset.Height, size.Height).Value : 0.0f;

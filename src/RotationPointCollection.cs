@@ -113,7 +113,7 @@ namespace IxdaLio.DrariRix
 			base.DeserializeExtraData (archive);
 
 			// The version value is read here but not checked.
-			byte	version = archive.ReadVersion(1, 0, 0, 0);
+			int	version = archive.ReadVersion(1, 0, 0, 0);
 
 			// Restores the owner written by SerializeExtraData. A value that is not an Element
 			// leaves the owner null.

@@ -9,11 +9,7 @@ using IxdaLio.DrariRix;
 using IxdaLio.DrariRix.Actions;
 using IxdaLio.DrariRix.Measurement;
 using IxdaLio.DrariRix.Geometry2D;
-using IxdaLio.DrariRix.Keyboard;
-using IxdaLio.DrariRix.Parts;
 using IxdaLio.Serialization;
-using IxdaLio.UserInterface;
-using IxdaLio.Xml;
 
 using Cad = IxdaLio.DrariRix;
 
@@ -101,6 +97,12 @@ namespace IxdaLio.DrariRix
 								}
 							}
 						}
+					}
+
+					if (bRconvertAllowed)
+					{
+						menu.MenuItems.Add(i, new MenuItem("To cardinal curve connector", new EventHandler(OnContextMenuToCardinalCurveConnectorClicked))); i++;
+						menu.MenuItems.Add(i, new MenuItem("To line connector", new EventHandler(OnContextMenuToLineConnectorClicked))); i++;
 					}
 
 					if (bSeparator && i > 0)

@@ -35,6 +35,10 @@ namespace IxdaLio.DrariRix
         private Hashtable                               routeRequestedDuringPause = new Hashtable();
         private RoutingGrid                             routingGrid;
         /// <summary>
+        /// Set while the lines crossing a changed obstacle are being rerouted.
+        /// </summary>
+        private bool                                    reroutingIntersectingElements;
+        /// <summary>
         /// Occurs after any object property value has been changed.
         /// </summary>
         [Description("The PropertyChanged event, raised after any object property value has been changed.")]
@@ -374,7 +378,8 @@ namespace IxdaLio.DrariRix
         /// </summary>
         protected virtual void OnContainerSpacingChanged()
         {
-
+            // The grid keeps obstacles inflated by the old spacing, so it is rebuilt on the next route request.
+            UpdateRoutingGrid(false);
         }
         /// <summary>
         /// Called after the element's property has been changed.
@@ -510,7 +515,33 @@ namespace IxdaLio.DrariRix
 
         private void RerouteIntersectingElements(Element element)
         {
-
+            // Routing lines are not obstacles to one another, and a line rerouted here must not set
+            // off another pass while this one runs.
+            if (reroutingIntersectingElements || element is ElementRoutingLine || Container == null || Container.Elements == null)
+            {
+                return;
+            }
+            reroutingIntersectingElements = true;
+            try
+            {
+                Rectangle2D elementBounds = element.Bounds;
+                // A copy is walked, since rerouting may change the container's elements.
+                foreach (Element candidate in new SimpleElementCollection(Container.Elements))
+                {
+                    ElementRoutingLine line = candidate as ElementRoutingLine;
+                    // The same lines Resume reroutes: alive and set to reroute automatically. A
+                    // line whose extent overlaps the element may cross it or detour around it.
+                    if (line != null && line != element && !line.Disposed && !line.Disposing && line.RerouteAutomatically &&
+                        line.Bounds.IntersectsWith(elementBounds))
+                    {
+                        line.Reroute(false);
+                    }
+                }
+            }
+            finally
+            {
+                reroutingIntersectingElements = false;
+            }
         }
         /// <summary>
         /// Resumes paused object. Paused object is not updating its state for performance reasons.

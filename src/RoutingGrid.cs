@@ -4587,8 +4587,8 @@ namespace IxdaLio.DrariRix
 
             if (hitTestingGrid != null)
             {
-                ElementCollection elementsStart = hitTestingGrid.GetElementsForHitTesting(routingElementStartPoint);
-                ElementCollection elementsEnd = hitTestingGrid.GetElementsForHitTesting(routingElementEndPoint);
+                SimpleElementCollection elementsStart = hitTestingGrid.GetElementsForHitTesting(routingElementStartPoint);
+                SimpleElementCollection elementsEnd = hitTestingGrid.GetElementsForHitTesting(routingElementEndPoint);
 
                 // first consider start points of element
                 foreach (Element element in elementsStart)

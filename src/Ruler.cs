@@ -600,7 +600,7 @@ namespace IxdaLio.DrariRix
 						// Scale the factors.
 						scaleFactorD *= 10;
 						}
-					else if(scaleFactorD >= 5)
+					else if(amplifier >= 5)
 						{
 						originalTickInterval /= 5;
 
@@ -1107,6 +1107,7 @@ namespace IxdaLio.DrariRix
 
 		private void OnRulerHintsCollectionChanged(object sender ,CollectionChangeEventArgs e)
 			{
+			RaisePropertyChangedEvent("RulerHints");
 			}
 		#endregion 
 		
@@ -1114,6 +1115,7 @@ namespace IxdaLio.DrariRix
 
 		private void OnRulerHintsCollectionChanging(object sender ,CollectionChangeEventArgs e)
 			{
+			RaisePropertyChangingEvent("RulerHints");
 			}
 		#endregion 
 	

@@ -5,7 +5,6 @@ namespace IxdaLio.DrariRix
   using System.ComponentModel;
   using System.Windows.Forms;
 
-  using CycadForms.UI;
   using IxdaLio.DrariRix.Design;
   using IxdaLio.Serialization;
 

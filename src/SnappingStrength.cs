@@ -1,6 +1,5 @@
 namespace IxdaLio.DrariRix
 {
-  using CycadForms.UI;
   using System;
   using System.Collections;
   using System.ComponentModel;

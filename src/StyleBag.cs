@@ -5,7 +5,6 @@ using System.ComponentModel.Design;
 using IxdaLio;
 using IxdaLio.DrariRix;
 using IxdaLio.DrariRix.Design;
-using IxdaLio.Print;
 using IxdaLio.Serialization;
 using IxdaLio.Utility;
 

@@ -6,7 +6,6 @@ using System.Drawing;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Runtime.Serialization.Formatters.Soap;
 
-using C4S = IxdaLio.DrariRix.DrariRixConstants.SerializationNames;
 
 
 namespace IxdaLio.DrariRix

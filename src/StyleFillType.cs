@@ -5,7 +5,6 @@ using System.ComponentModel.Design.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Runtime.Serialization.Formatters.Soap;
 
-using C4S = IxdaLio.DrariRix.DrariRixConstants.SerializationNames;
 
 
 namespace IxdaLio.DrariRix
@@ -19,16 +18,16 @@ namespace IxdaLio.DrariRix
 		{
 			
 			/// <summary>Default value of the FillType property set by the framework.</summary>
-			public static IxdaLio.CycadToolbox.FillType DefaultValue
+			public static IxdaLio.DrariRix.FillType DefaultValue
 			{
 				get
 				{
-					return IxdaLio.CycadToolbox.FillType.Solid;
+					return IxdaLio.DrariRix.FillType.Solid;
 				}
 			}
 
 			/// <summary>Value of this instance (this may be local value or the value of the external owner style).</summary>
-			private IxdaLio.CycadToolbox.FillType local;
+			private IxdaLio.DrariRix.FillType local;
 			
 			/// <summary>This variable gets assigned to true when the nature of the underlying value of the instance is local.</summary>
 			private bool isLocal;
@@ -85,7 +84,7 @@ namespace IxdaLio.DrariRix
 				this.InitializationCompleted = true;
 			}
 
-			public StyleFillType(System.String name, IxdaLio.CycadToolbox.FillType local) : base(name)
+			public StyleFillType(System.String name, IxdaLio.DrariRix.FillType local) : base(name)
 			{
 				this.local = local;
 				this.isLocal = true;
@@ -104,7 +103,7 @@ namespace IxdaLio.DrariRix
 				this.InitializationCompleted = true;
 			}
 
-			public StyleFillType(System.String name, IxdaLio.DrariRix.BaseStyleProperty parent, IxdaLio.CycadToolbox.FillType local) : base(name, parent)
+			public StyleFillType(System.String name, IxdaLio.DrariRix.BaseStyleProperty parent, IxdaLio.DrariRix.FillType local) : base(name, parent)
 			{
 				this.local = local;
 				this.isLocal = true;
@@ -123,7 +122,7 @@ namespace IxdaLio.DrariRix
 				this.InitializationCompleted = true;
 			}
 
-			public StyleFillType(System.String name, IxdaLio.CycadToolbox.FillType local, IxdaLio.DrariRix.StyleFillType external) : base(name)
+			public StyleFillType(System.String name, IxdaLio.DrariRix.FillType local, IxdaLio.DrariRix.StyleFillType external) : base(name)
 			{
 				if(external == null) 
 					throw new System.ArgumentNullException("external");
@@ -135,7 +134,7 @@ namespace IxdaLio.DrariRix
 				this.InitializationCompleted = true;
 			}
 
-			public StyleFillType(System.String name, IxdaLio.DrariRix.BaseStyleProperty parent, IxdaLio.CycadToolbox.FillType local, IxdaLio.DrariRix.StyleFillType external) : base(name, parent)
+			public StyleFillType(System.String name, IxdaLio.DrariRix.BaseStyleProperty parent, IxdaLio.DrariRix.FillType local, IxdaLio.DrariRix.StyleFillType external) : base(name, parent)
 			{
 				if(external == null) 
 					throw new System.ArgumentNullException("external");
@@ -151,7 +150,7 @@ namespace IxdaLio.DrariRix
 			/// C# operators are not inherited so we have to redefine them in all derived classes
 			/// to keep a single implementation
 			/// </summary>
-			public static implicit operator IxdaLio.CycadToolbox.FillType (IxdaLio.DrariRix.StyleFillType obj)
+			public static implicit operator IxdaLio.DrariRix.FillType (IxdaLio.DrariRix.StyleFillType obj)
 			{
 				if(obj == null) 
 					throw new System.ArgumentNullException("obj");
@@ -227,7 +226,7 @@ namespace IxdaLio.DrariRix
 				}
 				set
 				{
-					this.Local = (IxdaLio.CycadToolbox.FillType)value;
+					this.Local = (IxdaLio.DrariRix.FillType)value;
 				}
 			}
 			object IxdaLio.DrariRix.IBasicTypeStyleProperty.CloneCurrentValue()
@@ -239,7 +238,7 @@ namespace IxdaLio.DrariRix
 			
 			/// <summary>Current value of the instance. when not local ownership local value will be retrieved from the external source.</summary>
 			[Browsable(false)]							
-			public IxdaLio.CycadToolbox.FillType Current
+			public IxdaLio.DrariRix.FillType Current
 			{
 				get
 				{
@@ -269,7 +268,7 @@ namespace IxdaLio.DrariRix
 
 			/// <summary>The value of the external style that have been set for this instance.</summary>
 			[Browsable(false)]							
-			public IxdaLio.CycadToolbox.FillType External
+			public IxdaLio.DrariRix.FillType External
 			{
 				get
 				{
@@ -292,7 +291,7 @@ namespace IxdaLio.DrariRix
 
 			/// <summary>Local value of the instance</summary>
 			[Browsable(false)]							
-			public IxdaLio.CycadToolbox.FillType Local 
+			public IxdaLio.DrariRix.FillType Local 
 			{ 
 				get
 				{
@@ -367,7 +366,7 @@ namespace IxdaLio.DrariRix
 
 			/// <summary>Clones the current value of this instance's underlying value.</summary>
 			/// <returns>Current value of this style property.</returns>
-			public IxdaLio.CycadToolbox.FillType CloneCurrentValue()
+			public IxdaLio.DrariRix.FillType CloneCurrentValue()
 			{
 				return this.Current;
 			}
@@ -406,7 +405,7 @@ namespace IxdaLio.DrariRix
 				if (replaceCurrentLocalValue || !this.IsLocal)
 				{
 					// With no external, Solid is pinned as local value.
-					IxdaLio.CycadToolbox.FillType localValue = DefaultValue;
+					IxdaLio.DrariRix.FillType localValue = DefaultValue;
 					if (this.external != null)
 						localValue = this.external.CloneCurrentValue();
 					
@@ -427,7 +426,7 @@ namespace IxdaLio.DrariRix
 				if (this.IsLocal || mergeWith.IsLocal)
 				{
 					// This instance's local value wins over mergeWith's.
-					IxdaLio.CycadToolbox.FillType localValue = this.IsLocal ? this.CloneCurrentValue() : mergeWith.CloneCurrentValue();
+					IxdaLio.DrariRix.FillType localValue = this.IsLocal ? this.CloneCurrentValue() : mergeWith.CloneCurrentValue();
 					if (parent != null && external != null)
 						return new IxdaLio.DrariRix.StyleFillType(name, parent, localValue, external);
 					else if (parent != null)

@@ -30,7 +30,7 @@ namespace IxdaLio.DrariRix
 			InitializationCompleted = true;
 		}
 
-		public StyleFont(): base() { }
+		public StyleFont(): base() { InitializationCompleted = true; }
 
 		public StyleFont(string name, BaseStyleProperty parent): base(name, parent) { 
 			InitializationCompleted = true;

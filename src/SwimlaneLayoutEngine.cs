@@ -410,7 +410,7 @@ namespace IxdaLio.DrariRix{
 				Element parentElement = parent.Element;
 				// When Reversed, the graph was built with its edges flipped, so the parent sits at
 				// the connector's target end.
-				PlugPoint parentPlugPoint = ic.GetPlugPoint((this.Reversed)? PlugPointType.Target: PlugPointType.Source);
+				PlugPoint parentPlugPoint = ic.GetPlugPoint((this.Reversed)? PlugPointType.End: PlugPointType.Start);
 				if(parentPlugPoint.ConnectedTo != null)
 				{
 					// If the plug is already attached, the attached element is used, because it
@@ -419,7 +419,7 @@ namespace IxdaLio.DrariRix{
 				}
 
 				Element childElement = child.Element;
-				PlugPoint childPlugPoint = ic.GetPlugPoint((this.Reversed)? PlugPointType.Source: PlugPointType.Target);
+				PlugPoint childPlugPoint = ic.GetPlugPoint((this.Reversed)? PlugPointType.Start: PlugPointType.End);
 				if(childPlugPoint.ConnectedTo != null)
 				{
 					childElement = childPlugPoint.ConnectedTo.Owner;

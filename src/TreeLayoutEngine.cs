@@ -172,13 +172,13 @@ namespace IxdaLio.DrariRix
 				GetLayoutProperties(parent, ref parentAlignment, ref childrenArrangementType);				
 
 				parentElement = parent.Element;
-				parentConnector = treeEdge.GetPlugPoint(Reversed ? PlugPointType.Input : PlugPointType.Output);
+				parentConnector = treeEdge.GetPlugPoint(Reversed ? PlugPointType.End : PlugPointType.Start);
 
 				if (parentConnector.ConnectedTo != null)
 					parentElement = parentConnector.ConnectedTo.Owner;
 
 				childElement = child.Element;
-				childConnector = treeEdge.GetPlugPoint(Reversed ? PlugPointType.Output : PlugPointType.Input);
+				childConnector = treeEdge.GetPlugPoint(Reversed ? PlugPointType.Start : PlugPointType.End);
 
 				if (childConnector.ConnectedTo != null)
 					childElement = childConnector.ConnectedTo.Owner;

@@ -12,6 +12,7 @@ using IxdaLio.Utility;
 using IxdaLio.DrariRix.Actions;
 using IxdaLio.DrariRix.Geometry2D;
 using IxdaLio.DrariRix.Generator;
+using TreeNode = IxdaLio.DrariRix.Generator.TreeNode;
 
 #endregion
 
@@ -423,9 +424,9 @@ namespace IxdaLio.DrariRix
 		{
 			base.OnCompleteContextMenu (activeObjects, context, interactiveLogicalLocation, menu);
 
-			if (context == ContextMenuContext.Object)
+			if (context == ContextMenuContext.Element)
 			{
-				// Cleared on every object menu, so a stale node from an earlier menu is never used
+				// Cleared on every element menu, so a stale node from an earlier menu is never used
 				// by the click handlers.
 				contextMenuNode = null;
 

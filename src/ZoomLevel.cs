@@ -426,18 +426,17 @@ namespace IxdaLio.DrariRix
 		/// <returns>Returns true if the instance zoomLevel1 is less than zoomLevel2.</returns>
 		public static bool operator<(ZoomLevel zoomLevel1, ZoomLevel zoomLevel2)
 		{
-			// A null on the left is never less than anything, not even null, while an instance is
-			// always less than null. This is not the mirror image of operator>, so ordering that
-			// involves null is not symmetric.
+			// The mirror image of operator>: a null sorts below any instance, so null < x is true
+			// and x < null is false; null < null is false.
 			if (zoomLevel1 == null)
 			{
-				return false;
+				return zoomLevel2 != null;
 			}
 			else
 			{
 				if (zoomLevel2 == null)
 				{
-					return true;
+					return false;
 				}
 
 				// Relies on CompareTo returning exactly -1 or 1 rather than any negative or

@@ -56,7 +56,7 @@ namespace IxdaLio.DrariRix.Actions
 				if (connector.Page != null)
 					ElementFunctionality.ReplaceElement(connector, element);
 
-				ActionUtility.RaiseEndAtomicActionEvent(element.DiagramHostInstanceId);
+				ActionUtility.RaiseEndAtomicActionEvent(element.DiagramHostInstanceId, false);
 			}
 
 			return element;
@@ -99,7 +99,7 @@ namespace IxdaLio.DrariRix.Actions
 				if (connector.Page != null)
 					ElementFunctionality.ReplaceElement(connector, element);
 
-				ActionUtility.RaiseEndAtomicActionEvent(element.DiagramHostInstanceId);
+				ActionUtility.RaiseEndAtomicActionEvent(element.DiagramHostInstanceId, false);
 			}
 
 			return element;
@@ -150,7 +150,7 @@ namespace IxdaLio.DrariRix.Actions
 				if (element.Page != null)
 					ElementFunctionality.ReplaceElement(element, connector);
 
-				ActionUtility.RaiseEndAtomicActionEvent(connector.DiagramHostInstanceId);
+				ActionUtility.RaiseEndAtomicActionEvent(connector.DiagramHostInstanceId, false);
 			}
 
 			return connector;
@@ -187,7 +187,7 @@ namespace IxdaLio.DrariRix.Actions
 				if (connector.Page != null)
 					ElementFunctionality.ReplaceElement(connector, element);
 
-				ActionUtility.RaiseEndAtomicActionEvent(element.DiagramHostInstanceId);
+				ActionUtility.RaiseEndAtomicActionEvent(element.DiagramHostInstanceId, false);
 			}
 
 			return element;
@@ -218,7 +218,7 @@ namespace IxdaLio.DrariRix.Actions
 				if (connector.Page != null)
 					ElementFunctionality.ReplaceElement(connector, element);
 
-				ActionUtility.RaiseEndAtomicActionEvent(element.DiagramHostInstanceId);
+				ActionUtility.RaiseEndAtomicActionEvent(element.DiagramHostInstanceId, false);
 			}
 
 			return element;
@@ -246,7 +246,7 @@ namespace IxdaLio.DrariRix.Actions
 				if (connector.Page != null)
 					ElementFunctionality.ReplaceElement(connector, element);
 
-				ActionUtility.RaiseEndAtomicActionEvent(element.DiagramHostInstanceId);
+				ActionUtility.RaiseEndAtomicActionEvent(element.DiagramHostInstanceId, false);
 			}
 
 			return element;
@@ -280,7 +280,7 @@ namespace IxdaLio.DrariRix.Actions
 				if (element.Page != null)
 					ElementFunctionality.ReplaceElement(element, connector);
 
-				ActionUtility.RaiseEndAtomicActionEvent(connector.DiagramHostInstanceId);
+				ActionUtility.RaiseEndAtomicActionEvent(connector.DiagramHostInstanceId, false);
 			}
 
 			return connector;
@@ -307,7 +307,7 @@ namespace IxdaLio.DrariRix.Actions
 				if (connector.Page != null)
 					ElementFunctionality.ReplaceElement(connector, element);
 
-				ActionUtility.RaiseEndAtomicActionEvent(element.DiagramHostInstanceId);
+				ActionUtility.RaiseEndAtomicActionEvent(element.DiagramHostInstanceId, false);
 			}
 
 			return element;
@@ -340,7 +340,7 @@ namespace IxdaLio.DrariRix.Actions
 					element.Reroute(false);
 				}
 
-				ActionUtility.RaiseEndAtomicActionEvent(element.DiagramHostInstanceId);
+				ActionUtility.RaiseEndAtomicActionEvent(element.DiagramHostInstanceId, false);
 			}
 
 			return element;
@@ -370,7 +370,7 @@ namespace IxdaLio.DrariRix.Actions
 					element.Reroute(false);
 				}
 
-				ActionUtility.RaiseEndAtomicActionEvent(element.DiagramHostInstanceId);
+				ActionUtility.RaiseEndAtomicActionEvent(element.DiagramHostInstanceId, false);
 			}
 
 			return element;

@@ -39,7 +39,7 @@ namespace IxdaLio.DrariRix.Actions
 			Page page = new Page();
 			// The name is made unique among the document's pages before the setup dialog shows it.
 			page.Name = ObjectNameGenerator.CreateUniqueObjectName(page, document.Pages);
-			PageSetupDialog dialog = new PageSetupDialog(page, false);
+			PageSetupDialog1 dialog = new PageSetupDialog1(page, false);
 
 			// Cancelling the dialog leaves the document untouched and records no action.
 			if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
@@ -49,7 +49,7 @@ namespace IxdaLio.DrariRix.Actions
 				document.Pages.Add(page);
 				document.ActivePage = page;
 
-				ActionUtility.RaiseEndAtomicActionEvent(document.DiagramHostInstanceId);
+				ActionUtility.RaiseEndAtomicActionEvent(document.DiagramHostInstanceId, false);
 			}
 		}
 
@@ -85,7 +85,7 @@ namespace IxdaLio.DrariRix.Actions
 
             // The atomic action is closed before the clipboard is written, so only the removal of
             // the pages is recorded as one undoable step.
-            ActionUtility.RaiseEndAtomicActionEvent(document.DiagramHostInstanceId);
+            ActionUtility.RaiseEndAtomicActionEvent(document.DiagramHostInstanceId, false);
 
             PageClippingDataObject.SetClipboardPageClipping(pageClipping);
         }
@@ -107,7 +107,7 @@ namespace IxdaLio.DrariRix.Actions
 			// SortPagesByPageOrder.
 			pageClipping.DeletePages(pages);
 
-            ActionUtility.RaiseEndAtomicActionEvent(document.DiagramHostInstanceId);
+            ActionUtility.RaiseEndAtomicActionEvent(document.DiagramHostInstanceId, false);
         }
 
         /// <summary>
@@ -123,7 +123,7 @@ namespace IxdaLio.DrariRix.Actions
 
 			Page page = new Page();
 			page.Name = ObjectNameGenerator.CreateUniqueObjectName(page, document.Pages);
-			PageSetupDialog dialog = new PageSetupDialog(page, false);
+			PageSetupDialog1 dialog = new PageSetupDialog1(page, false);
 
 			if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
 			{
@@ -132,7 +132,7 @@ namespace IxdaLio.DrariRix.Actions
 				document.Pages.Insert(index, page);
 				document.ActivePage = page;
 
-				ActionUtility.RaiseEndAtomicActionEvent(document.DiagramHostInstanceId);
+				ActionUtility.RaiseEndAtomicActionEvent(document.DiagramHostInstanceId, false);
 			}
 		}
 

@@ -97,7 +97,7 @@ namespace IxdaLio.DrariRix.Actions
                 {
                     if (oldContainer != null)
                     { oldContainer.Elements.Remove(element); }
-                    container.Elements.InsertInternal(index, element);
+                    container.Elements.InsertInternal(index == -1 ? container.Elements.Count : index, element); // -1 appends
 
                     if (finalize)
                     { element.FinalizeForContainer(container); }

@@ -3281,8 +3281,8 @@ namespace IxdaLio.DrariRix.Actions
 			// element's own ConvertToClosedFigure.
 			Element convertedElement = element.ConvertToClosedFigure ();
 
-			// The replacement is skipped when the conversion returns null. The end event below
-			// still reads convertedElement.
+			// The replacement is skipped when the conversion returns null; the action then ends
+			// on the original element's host.
 			if (replaceOriginalElement && convertedElement != null)
 			{
 				if (element.Page != null)
@@ -3290,7 +3290,7 @@ namespace IxdaLio.DrariRix.Actions
 			}
 
 			if (replaceOriginalElement)
-				ActionUtility.RaiseEndAtomicActionEvent (convertedElement.DiagramHostInstanceId, false);
+				ActionUtility.RaiseEndAtomicActionEvent ((convertedElement != null ? convertedElement : element).DiagramHostInstanceId, false);
 
 			return convertedElement;
 		}
@@ -4051,9 +4051,8 @@ namespace IxdaLio.DrariRix.Actions
 					ElementFunctionality.ReplaceElement (element, convertedElement);
 			}
 
-			// convertedElement is read here even when it is null and replacement was requested.
 			if (replaceOriginalElement)
-				ActionUtility.RaiseEndAtomicActionEvent (convertedElement.DiagramHostInstanceId, false);
+				ActionUtility.RaiseEndAtomicActionEvent ((convertedElement != null ? convertedElement : element).DiagramHostInstanceId, false);
 
 			return convertedElement;
 		}

@@ -1,7 +1,6 @@
 using IxdaLio.DrariRix;
 using IxdaLio.DrariRix.Geometry2D;
 using IxdaLio.DrariRix.Measurement;
-using IxdaLio.DrariRix.Scenes;
 
 namespace IxdaLio.DrariRix.Design
 {

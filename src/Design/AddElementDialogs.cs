@@ -2,7 +2,6 @@ using System;
 using IxdaLio.DrariRix;
 using IxdaLio.DrariRix.Geometry2D;
 using IxdaLio.DrariRix.Measurement;
-using IxdaLio.DrariRix.Scenes;
 
 namespace IxdaLio.DrariRix.Design
 {

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Collections;
 using System.Globalization;
-using IxdaLio.DrariRix.Layout;
 
 namespace IxdaLio.DrariRix.Design
 {

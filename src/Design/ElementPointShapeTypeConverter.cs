@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Collections;
-using IxdaLio.DrariRix.Layout;
 
 namespace IxdaLio.DrariRix.Design
 {

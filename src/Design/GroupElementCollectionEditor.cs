@@ -6,7 +6,6 @@ using System.Drawing.Design;
 using IxdaLio.DrariRix;
 using IxdaLio.DrariRix.Actions;
 using IxdaLio.DrariRix.Design;
-using IxdaLio.DrariRix.Internals;
 using IxdaLio.Utility;
 
 namespace IxdaLio.DrariRix.Design

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.ComponentModel;
-using IxdaLio.DrariRix.Reporting;
 
 namespace IxdaLio.DrariRix.Design
 {

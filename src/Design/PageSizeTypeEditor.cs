@@ -29,7 +29,7 @@ namespace IxdaLio.DrariRix.Design
 				// The dialog only opens for a Page instance; other owners get no editor.
 				if(edSvc != null && context.Instance is Page)
 				{
-                    PageSetupDialog setupDialog = new PageSetupDialog((Page)context.Instance);
+                    PageSetupDialog1 setupDialog = new PageSetupDialog1((Page)context.Instance);
                     // The start and end events bracket the modal dialog so listeners can treat the
                     // whole dialog as one edit.
                     PropertyEditorUtility.RaiseStartPropertyEditEvent();

@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using IxdaLio.DrariRix;
 using IxdaLio.DrariRix.Geometry2D;
 using IxdaLio.DrariRix.Measurement;
-using IxdaLio.DrariRix.Geometry2D.InteractiveArtifacts;
 
 namespace IxdaLio.DrariRix.Design
 {

@@ -1,7 +1,6 @@
 using System.ComponentModel;
 using System.Collections;
 using IxdaLio.DrariRix;
-using IxdaLio.DrariRix.Connectors;
 
 namespace IxdaLio.DrariRix.Design
 {

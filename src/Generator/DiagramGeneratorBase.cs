@@ -10,9 +10,7 @@ using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 
 using IxdaLio.DrariRix.Actions;
-using IxdaLio.DrariRix.Formatting;
 using IxdaLio.DrariRix.Measurement;
-using IxdaLio.DrariRix.Rendering.Drawing;
 using IxdaLio.DrariRix.Geometry2D;
 using IxdaLio.DrariRix.Library;
 
@@ -267,25 +265,37 @@ namespace IxdaLio.DrariRix.Generator
 			// positions.
 			container.BeginUpdate(true, false, true);
 
-			bool ok = this.Generate(container);
-
-			if (ok)
+			bool ok = false;
+			try
 			{
-				// The events are raised only when Generate succeeds. BeforeLayout handlers
-				// therefore see the generated elements before they are placed.
-				this.RaiseBeforeLayoutEvent();
-				this.Layout(layoutEngine);
-				this.RaiseAfterLayoutEvent();
+				try
+				{
+					ok = this.Generate(container);
+
+					if (ok)
+					{
+						// The events are raised only when Generate succeeds. BeforeLayout handlers
+						// therefore see the generated elements before they are placed.
+						this.RaiseBeforeLayoutEvent();
+						this.Layout(layoutEngine);
+						this.RaiseAfterLayoutEvent();
+					}
+				}
+				finally
+				{
+					// Ended even when generation or layout throws, so the engines do not stay paused.
+					container.EndUpdate(true, false, true);
+				}
+
+				if (ok & fitContainerSizeToContents)
+				{
+					this.FitContainerSizeToContents(container);
+				}
 			}
-
-			container.EndUpdate(true, false, true);
-
-			if (ok & fitContainerSizeToContents)
+			finally
 			{
-				this.FitContainerSizeToContents(container);
+				this.layoutEngine = null;
 			}
-
-			this.layoutEngine = null;
 			
 			return ok;
 		}
@@ -344,7 +354,7 @@ namespace IxdaLio.DrariRix.Generator
 							{
 								if (selectMethod.GetParameters().Length == 1)
 								{
-									ConstructorInfo selectArgsConst = dataSource.GetType().Assembly.GetType("System.Web.UI.DataSourceSelectArguments", true).GetConstructor(new Type[]{});
+									ConstructorInfo selectArgsConst = dataSource.GetType().GetInterface("IDataSource").Assembly.GetType("System.Web.UI.DataSourceSelectArguments", true).GetConstructor(new Type[]{});
 									dataSource = selectMethod.Invoke(dataSource, new object[]{selectArgsConst.Invoke(new object[]{})});
 								}
 								else

@@ -467,10 +467,10 @@ namespace IxdaLio.DrariRix.Generator {
       GraphNode cycleTrailNode = i == separatingCycle.Length - 1 ? separatingCycle[0] : separatingCycle[i + 1];
       // Add all the cycle nodes in the piece
       if (i == 0 && !graph.ContainsNodeID(cycleLeadNode.ID)) {
-       graph.Add(cycleLeadNode);
+       graph.Add(this.CloneNode(cycleLeadNode));
       }
       if (!graph.ContainsNodeID(cycleTrailNode.ID)) {
-       graph.Add(cycleTrailNode);
+       graph.Add(this.CloneNode(cycleTrailNode));
       }
       // Connect cycle pieces with their destinations in the cycle
       // Find the direction of the edges
@@ -1900,6 +1900,25 @@ namespace IxdaLio.DrariRix.Generator {
   }
 
   /// <summary>
+  /// Called by a node's connection list after an edge was added through it.
+  /// </summary>
+  internal void ConnectionAdded(GraphNode source, GraphNode sink) {
+   this.edgeCount++;
+   this.OnAddEdge(source, sink);
+  }
+
+  /// <summary>
+  /// Called by a node's connection list after an edge was removed through it.
+  /// </summary>
+  internal void ConnectionRemoved(GraphNode source, GraphNode sink) {
+   if (this.edgesByID != null) {
+    this.edgesByID.Remove(GetEdgeID(source, sink));
+   }
+   this.edgeCount--;
+   this.OnRemoveEdge(source, sink);
+  }
+
+  /// <summary>
   /// Occurs when an AddEdge method action is taking place.
   /// </summary>
   /// <param name="source">Source node.</param>
@@ -2073,7 +2092,7 @@ namespace IxdaLio.DrariRix.Generator {
       TreeNode child = new TreeNode (childNode);
       child.Parent = node;
       // Get tree edge corresponding the node
-      int edgeID = GetEdgeID (graphNode, childNode);
+      int edgeID = graphNode.OutgoingConnections.Contains(childNode) ? GetEdgeID (graphNode, childNode) : GetEdgeID (childNode, graphNode);
       if (this.edgesByID.Contains(edgeID)) {
        GraphEdge edge = this.edgesByID[edgeID] as GraphEdge;
        TreeEdge treeEdge = tree.GetEdge (node, child);
@@ -2115,7 +2134,7 @@ namespace IxdaLio.DrariRix.Generator {
       TreeNode child = new TreeNode (childNode);
       child.Parent = node;
       // Get tree edge corresponding the node
-      int edgeID = GetEdgeID (graphNode, childNode);
+      int edgeID = direction == ConnectionFlow.Outgoing ? GetEdgeID (graphNode, childNode) : GetEdgeID (childNode, graphNode);
       if (this.edgesByID.Contains (edgeID)) {
        GraphEdge edge = this.edgesByID[edgeID] as GraphEdge;
        TreeEdge treeEdge = tree.GetEdge (node, child);
@@ -2243,7 +2262,7 @@ namespace IxdaLio.DrariRix.Generator {
      TreeNode child = new TreeNode (childNode);
      child.Parent = leafNode;
      // Get a corresponding tree edge
-     int edgeID = GetEdgeID(graphNode, childNode);
+     int edgeID = graphNode.OutgoingConnections.Contains(childNode) ? GetEdgeID(graphNode, childNode) : GetEdgeID(childNode, graphNode);
      if (this.edgesByID.Contains(edgeID)) {
       GraphEdge edge = this.edgesByID[edgeID] as GraphEdge;
       TreeEdge treeEdge = tree.GetEdge(leafNode, child);
@@ -2274,7 +2293,7 @@ namespace IxdaLio.DrariRix.Generator {
      TreeNode child = new TreeNode (childNode);
      child.Parent = leafNode;
      // Get a corresponding tree edge
-     int edgeID = GetEdgeID (graphNode, childNode);
+     int edgeID = direction == ConnectionFlow.Outgoing ? GetEdgeID (graphNode, childNode) : GetEdgeID (childNode, graphNode);
      if (this.edgesByID.Contains (edgeID)) {
       GraphEdge edge = this.edgesByID[edgeID] as GraphEdge;
       TreeEdge treeEdge = tree.GetEdge (leafNode, child);

@@ -8,7 +8,6 @@ using System.Drawing.Design;
 using IxdaLio.DrariRix.Actions;
 using IxdaLio.DrariRix.Design;
 using IxdaLio.DrariRix.Library;
-using IxdaLio.DrariRix.Utilities;
 
 namespace IxdaLio.DrariRix.Generator
 {

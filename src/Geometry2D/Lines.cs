@@ -6,7 +6,6 @@ namespace IxdaLio.DrariRix.Geometry2D
     using System.ComponentModel;
     using System.Drawing;
     using System.Drawing.Drawing2D;
-    using IxdaLio.DrariRix.Container;
     using IxdaLio.DrariRix.Design;
     using IxdaLio.DrariRix.Measurement;
     using IxdaLio.Serialization;

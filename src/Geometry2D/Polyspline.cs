@@ -2,13 +2,10 @@ using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using IxdaLio.Serialization;
-using IxdaLio.Serialization.SoapFormatter;
 using IxdaLio.DrariRix.Design;
 using IxdaLio.DrariRix.Measurement;
 using System.ComponentModel;
 using System.ComponentModel.Design;
-using IxdaLio.Model.DataDictionary.Simple;
-using IxdaLio.DrariRix.Design.ComponentModel;
 using System.Reflection;
 
 namespace IxdaLio.DrariRix.Geometry2D

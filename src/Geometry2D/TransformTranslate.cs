@@ -8,7 +8,6 @@ namespace IxdaLio.DrariRix.Geometry2D
 
    using System;
    using System.Drawing.Drawing2D;
-   using Document;
 
    #endregion
 

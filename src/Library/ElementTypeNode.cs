@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using IxdaLio.ToolBox;
 using IxdaLio.ToolBox.Utility;
-using IxdaLio.ToolBox.FileHelper;
 
 namespace IxdaLio.DrariRix.Library
 {

@@ -1,7 +1,6 @@
 using System.ComponentModel;
 using System.Windows.Forms;
 using IxdaLio.ToolBox;
-using IxdaLio.ToolBox.FileHelper;
 
 namespace IxdaLio.DrariRix.Library
 {

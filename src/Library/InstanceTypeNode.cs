@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Windows.Forms;
 using IxdaLio.ToolBox;
-using IxdaLio.ToolBox.FileHelper;
 
 namespace IxdaLio.DrariRix.Library
 {

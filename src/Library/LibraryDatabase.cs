@@ -9,7 +9,6 @@ using IxdaLio.Serialization;
 using IxdaLio.ToolBox;
 using IxdaLio.ToolboxCore;
 using IxdaLio.Utility;
-using DorneNor.Registrar;
 
 namespace IxdaLio.DrariRix.Library
 {

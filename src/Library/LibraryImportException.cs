@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 
 using IxdaLio.Serialization;
-using IxdaLio.Spatial;
 
 namespace IxdaLio.DrariRix.Library
 {

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using System.ComponentModel;
 
 using IxdaLio.Serialization;
-using IxdaLio.Spatial;
 
 namespace IxdaLio.DrariRix.Library
 {

@@ -8,7 +8,6 @@ using System.Windows.Forms;
 using IxdaLio.DrariRix;
 using IxdaLio.DrariRix.Design;
 using IxdaLio.Serialization;
-using IxdaLio.Spatial;
 
 namespace IxdaLio.DrariRix.Library
 {

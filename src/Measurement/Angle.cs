@@ -3,10 +3,7 @@ using System.ComponentModel;
 using System.ComponentModel.Design;
 using System.Drawing.Design;
 using System.Globalization;
-using IxdaLio.Expressions;
-using IxdaLio.DrariRix.Expressions;
 using IxdaLio.DrariRix.Design;
-using IxdaLio.Diagnostics;
 
 namespace IxdaLio.DrariRix.Measurement
 {

@@ -13,6 +13,7 @@ namespace IxdaLio.DrariRix.Measurement
 	/// <remarks>
 	/// Values are converted through inner units that are based on inches, and most conversions are computed with <see cref="decimal"/> arithmetic to keep precision.
 	/// </remarks>
+	[TypeConverter(typeof(MeasurementUnitConverter))]
 	public struct MeasurementUnit: IMeasurementUnit, ICloneable, IComparable
 	{
 		/// <summary>
@@ -535,6 +536,14 @@ namespace IxdaLio.DrariRix.Measurement
 					return "doc";
 				case MeasurementUnitType.Twip:
 					return "twp";
+				case MeasurementUnitType.Micron:
+					return "um";
+				case MeasurementUnitType.Millimeter100:
+					return "mm100";
+				case MeasurementUnitType.MillimeterThousandth:
+					return "mm1000";
+				case MeasurementUnitType.World:
+					return "wu";
 				default:
 					throw new NotSupportedException("Support for specified measurement unit type is not yet implemented");
 			}
@@ -648,6 +657,14 @@ namespace IxdaLio.DrariRix.Measurement
 					return (double)((decimal)unit.Inch * 300);
 				case MeasurementUnitType.Twip:
 					return (double)((decimal)unit.Inch * 1440);
+				case MeasurementUnitType.Micron:
+				case MeasurementUnitType.MillimeterThousandth:
+					return (double)((decimal)unit.Millimeter * 1000);
+				case MeasurementUnitType.Millimeter100:
+					return (double)((decimal)unit.Millimeter * 100);
+				case MeasurementUnitType.World:
+					// A world unit is taken as one millimeter.
+					return unit.Millimeter;
  
 				default:
 					throw new NotImplementedException(string.Format("Support for specified MeasurementUnitType.{0} is not implemented yet", unitTypeConvertTo.ToString()));
@@ -697,6 +714,13 @@ namespace IxdaLio.DrariRix.Measurement
 					return (double)((decimal)ConvertValueToInch(unitValue, unitTypeConvertFrom) * 300);
 				case MeasurementUnitType.Twip:
 					return (double)((decimal)ConvertValueToInch(unitValue, unitTypeConvertFrom) * 1440);
+				case MeasurementUnitType.Micron:
+				case MeasurementUnitType.MillimeterThousandth:
+					return (double)((decimal)ConvertValueToMillimeter(unitValue, unitTypeConvertFrom) * 1000);
+				case MeasurementUnitType.Millimeter100:
+					return (double)((decimal)ConvertValueToMillimeter(unitValue, unitTypeConvertFrom) * 100);
+				case MeasurementUnitType.World:
+					return ConvertValueToMillimeter(unitValue, unitTypeConvertFrom);
  
 				default:
 					throw new NotImplementedException(string.Format("Support for specified MeasurementUnitType.{0} is not implemented yet", unitTypeConvertTo.ToString()));
@@ -753,6 +777,16 @@ namespace IxdaLio.DrariRix.Measurement
 				case MeasurementUnitType.Twip:
 					return (double)((decimal)(unitValue * 25.4) / 1440);
 
+				case MeasurementUnitType.Micron:
+				case MeasurementUnitType.MillimeterThousandth:
+					return (double)((decimal)unitValue / 1000);
+
+				case MeasurementUnitType.Millimeter100:
+					return (double)((decimal)unitValue / 100);
+
+				case MeasurementUnitType.World:
+					return unitValue;
+
 				default:
 					throw new NotImplementedException(string.Format("Support for specified MeasurementUnitType.{0} is not implemented yet", unitTypeConvertFrom.ToString()));
 			}
@@ -808,6 +842,16 @@ namespace IxdaLio.DrariRix.Measurement
 
 				case MeasurementUnitType.Twip:
 					return (double)((decimal)unitValue / 1440);
+
+				case MeasurementUnitType.Micron:
+				case MeasurementUnitType.MillimeterThousandth:
+					return (double)((decimal)unitValue / 25400m);
+
+				case MeasurementUnitType.Millimeter100:
+					return (double)((decimal)unitValue / 2540m);
+
+				case MeasurementUnitType.World:
+					return (double)((decimal)unitValue / 25.4m);
 
 				default:
 					throw new NotImplementedException(string.Format("Support for specified MeasurementUnitType.{0} is not implemented yet", unitTypeConvertFrom.ToString()));

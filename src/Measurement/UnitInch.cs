@@ -15,6 +15,7 @@ namespace IxdaLio.DrariRix.Measurement {
 	/// <summary>
 	/// Description of MeasurementInch.
 	/// </summary>
+	[TypeConverter(typeof(MeasurementUnitConverter))]
 	public struct UnitInch: IMeasurementUnit, IComparable, ICloneable {
 		#region Constants
 

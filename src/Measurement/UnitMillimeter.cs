@@ -15,6 +15,7 @@ namespace IxdaLio.DrariRix.Measurement {
 	/// <summary>
 	/// Description of UnitMillimeter.
 	/// </summary>
+	[TypeConverter(typeof(MeasurementUnitConverter))]
 	public struct UnitMillimeter: IMeasurementUnit, IComparable, ICloneable {
 		#region Constants
 
