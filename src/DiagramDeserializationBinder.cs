@@ -1,7 +1,6 @@
 using System;
 using System.Reflection;
 using System.Runtime.Serialization;
-using IxdaLio.DrariRix.Database;
 using IxdaLio.DrariRix.Measurement;
 using IxdaLio.Serialization;
 

@@ -37,7 +37,7 @@ namespace IxdaLio.DrariRix.Actions
 				throw new ArgumentNullException("clipping");
 
 			Guid hostId = document.ActivePage != null ? document.ActivePage.DiagramHostInstanceId : Guid.Empty;
-			ActionUtility.RaiseStartAtomicActionEvent(hostId, "Paste Page" + (clipping.Count > 1 ? "s" : ""), "Paste the page" + (clipping.Count > 1 ? "s" : "") + " into the document");
+			ActionUtility.RaiseStartAtomicActionEvent(hostId, "Paste Page" + (clipping.Pages.Count > 1 ? "s" : ""), "Paste the page" + (clipping.Pages.Count > 1 ? "s" : "") + " into the document");
 			bool completed = false;
 			try
 			{

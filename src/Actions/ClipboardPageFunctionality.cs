@@ -220,7 +220,7 @@ namespace IxdaLio.DrariRix.Actions
 							{
 								// The template's referenced assemblies are copied next to this
 								// assembly before the package object is read.
-								string[] packageAssemblies = TemplatePackageDataObject.GetTemplateReferencedAssemblyLocations(dataObject);
+								System.Collections.Specialized.StringCollection packageAssemblies = TemplatePackageDataObject.GetTemplateReferencedAssemblyLocations(dataObject);
 								AssemblyMover.CopyAssembliesToLocation(packageAssemblies, AssemblyLocationHelper.GetAssemblyPath());
 
 								Template packageObject = TemplatePackageDataObject.GetTemplatePackageObject(dataObject);
@@ -362,7 +362,7 @@ namespace IxdaLio.DrariRix.Actions
 							// template package ?
 							else if (TemplatePackageDataObject.IsTemplatePackage(dataObject))
 							{
-								string[] packageAssemblies = TemplatePackageDataObject.GetTemplateReferencedAssemblyLocations(dataObject);
+								System.Collections.Specialized.StringCollection packageAssemblies = TemplatePackageDataObject.GetTemplateReferencedAssemblyLocations(dataObject);
 								AssemblyMover.CopyAssembliesToLocation(packageAssemblies, AssemblyLocationHelper.GetAssemblyPath());
 
 								Template packageObject = TemplatePackageDataObject.GetTemplatePackageObject(dataObject);

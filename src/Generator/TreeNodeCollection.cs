@@ -65,18 +65,13 @@ namespace IxdaLio.DrariRix.Generator
 			return InnerList.IndexOf(node);
 		}
 		/// <summary>
-		/// Removes a child node. The node is detached from the owner.
+		/// Removes a node from the list. The <see cref="TreeNode.Parent"/> setter calls this while
+		/// it moves the node and updates the trees itself; to detach a node, set its Parent.
 		/// </summary>
 		/// <param name="node">The node to remove</param>
 		public void Remove(TreeNode node)
 		{
-			if(!InnerList.Contains(node))
-				return;
-
 			InnerList.Remove(node);
-			// The Parent setter finds the node already gone from this list.
-			if(node.Parent == owner)
-				node.Parent = null;
 		}
 		/// <summary>
 		/// Sorts the children
@@ -112,8 +107,9 @@ namespace IxdaLio.DrariRix.Generator
 		protected override void OnClear()
 		{
 			base.OnClear();
+			// The Parent setter takes each node out of this list and out of the tree.
 			foreach(TreeNode node in new ArrayList(InnerList))
-				Remove(node);
+				node.Parent = null;
 		}
 		/// <summary>
 		/// Only TreeNode objects are accepted

@@ -1,7 +1,5 @@
 using System;
 using System.ComponentModel;
-using IxdaLio.Diagnostics;
-using IxdaLio.ComponentModel;
 using IxdaLio.Serialization;
 
 namespace IxdaLio.DrariRix.Searching

@@ -2,7 +2,6 @@ using System;
 using System.Reflection;
 using System.ComponentModel;
 using IxdaLio;
-using IxdaLio.ComponentModel;
 using IxdaLio.Serialization;
 
 namespace IxdaLio.DrariRix.Searching

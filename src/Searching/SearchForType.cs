@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using IxdaLio;
-using IxdaLio.ComponentModel;
 using IxdaLio.Serialization;
 
 namespace IxdaLio.DrariRix.Searching
