@@ -11,7 +11,8 @@ namespace IxdaLio.Serialization
 		Reference = 4,
 		Structured = 5,
 		Formatter = 6,
-		FormatterTolerant = 7
+		FormatterTolerant = 7,
+		Regex = 8
 	}
 
 	/// <summary>How a Color is stored.</summary>

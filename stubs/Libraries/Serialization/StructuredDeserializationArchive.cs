@@ -255,6 +255,13 @@ namespace IxdaLio.Serialization
 					}
 				}
 
+				case ArchiveTag.Regex:
+				{
+					string pattern = ReadString();
+					System.Text.RegularExpressions.RegexOptions options = (System.Text.RegularExpressions.RegexOptions)reader.ReadInt32();
+					return new System.Text.RegularExpressions.Regex(pattern, options);
+				}
+
 				default:
 					throw new SerializationException("Invalid object record " + (int)tag + " at position " + (stream.Position - 1));
 			}

@@ -282,9 +282,18 @@ namespace IxdaLio.Serialization
 				return;
 			}
 
-			if (!type.IsSerializable)
-				throw new SerializationException("The type " + type.FullName + " cannot be written to a structured archive: it implements no archive interface and is not serializable");
+			// A regular expression is kept as its pattern and options (not every runtime can
+			// serialize the Regex class itself).
+			System.Text.RegularExpressions.Regex regex = value as System.Text.RegularExpressions.Regex;
+			if (regex != null && type == typeof(System.Text.RegularExpressions.Regex))
+			{
+				writer.Write((byte)ArchiveTag.Regex);
+				Write(regex.ToString());
+				writer.Write((int)regex.Options);
+				return;
+			}
 
+			// Anything else goes through the .NET formatter, which refuses types that are not serializable.
 			MemoryStream blob = new MemoryStream();
 			BinaryFormatter formatter = new BinaryFormatter();
 			formatter.Serialize(blob, value);
