@@ -98,9 +98,10 @@ namespace IxdaLio.DrariRix
 		/// <summary>
 		/// Runtime serialization constructor. It expects the "blob" value written by
 		/// ISerializable.GetObjectData, which holds a complete saved document in the structured
-		/// file format.
+		/// file format. It starts like the archive constructor, with no parts loaded, so that the
+		/// structured load below fills this instance.
 		/// </summary>
-		protected Document(SerializationInfo info, StreamingContext context)
+		protected Document(SerializationInfo info, StreamingContext context) : base((StructuredDeserializationArchive)null)
 		{
 			documentInfo = new DocumentInfo();
 			styles = new StyleBag();

@@ -197,11 +197,8 @@ namespace IxdaLio.DrariRix
                     ind++;
                 }
 
-                // Inserts a separator at fixed index 8, after at most eight items that this method
-                // can add. When fewer were added, the separator lands after some of the items the
-                // base call placed.
                 if (haveMenuItems && ind > 0)
-                    menu.MenuItems.Add(8, new MenuItem("-"));
+                    menu.MenuItems.Add(ind, new MenuItem("-"));
 			}
 		}
 

@@ -67,7 +67,15 @@ namespace IxdaLio.DrariRix
 				return index;
 			RaiseCollectionChangingEvent(CollectionChangeAction.Add, layer);
 			index = InnerList.Add(layer);
-			AddOwnerToLayer(layer);
+			try
+			{
+				AddOwnerToLayer(layer);
+			}
+			catch
+			{
+				InnerList.RemoveAt(index);
+				throw;
+			}
 			RaiseCollectionChangedEvent(CollectionChangeAction.Add, layer);
 			return index;
 		}
@@ -136,7 +144,15 @@ namespace IxdaLio.DrariRix
 			Layer layer = this[index];
 			RaiseCollectionChangingEvent(CollectionChangeAction.Remove, layer);
 			InnerList.RemoveAt(index);
-			RemoveOwnerFromLayer(layer);
+			try
+			{
+				RemoveOwnerFromLayer(layer);
+			}
+			catch
+			{
+				InnerList.Insert(index, layer);
+				throw;
+			}
 			RaiseCollectionChangedEvent(CollectionChangeAction.Remove, layer);
 		}
 

@@ -217,8 +217,9 @@ namespace IxdaLio.DrariRix
 		/// </summary>
 		public void SetExternalSource(Style external, bool keepLocalValue)
 		{
-			if (external == this)
-				throw new ArgumentException("A style cannot be based on itself.", "external");
+			for (Style ancestor = external; ancestor != null; ancestor = ancestor.external)
+				if (ancestor == this)
+					throw new ArgumentException("A style cannot be based on itself or on a style based on it.", "external");
 			bool raise = this.external != external || (!keepLocalValue && HasLocalValue);
 			DelayValueChangedEvent(true, raise);
 			try

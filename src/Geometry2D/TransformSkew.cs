@@ -186,7 +186,7 @@ namespace IxdaLio.DrariRix.Geometry2D
       /// <returns>The inverse <see cref="ITransformOperation"/>.</returns>
       public ITransformOperation Invert()
       {
-         TransformSkew skew = new TransformSkew(1 / this.SkewX, 1 / this.SkewY, this.OriginPoint);
+         TransformSkew skew = new TransformSkew(-this.SkewX, -this.SkewY, this.OriginPoint);
 
          return skew;
       }
@@ -210,8 +210,8 @@ namespace IxdaLio.DrariRix.Geometry2D
          this.RaisePropertyChangingEvent("InternalSkewX");
          this.RaisePropertyChangingEvent("InternalSkewY");
 
-         this.skewX *= skew.SkewX;
-         this.skewY *= skew.SkewY;
+         this.skewX += skew.SkewX;
+         this.skewY += skew.SkewY;
 
          this.RaisePropertyChangedEvent("InternalSkewY");
          this.RaisePropertyChangedEvent("InternalSkewX");

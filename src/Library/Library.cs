@@ -133,6 +133,8 @@ namespace IxdaLio.DrariRix.Library
             {
                 library.templates.Add(templateId);
             }
+            library.HookTemplatesEvents();
+            library.HookLibraryInfoEvents();
             return library;
         }
 
@@ -307,6 +309,8 @@ namespace IxdaLio.DrariRix.Library
             {
                 library.templates.Add(templateId);
             }
+            library.HookTemplatesEvents();
+            library.HookLibraryInfoEvents();
             return library;
         }
 

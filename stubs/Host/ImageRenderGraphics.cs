@@ -219,63 +219,76 @@ namespace IxdaLio.DrariRix.Host
 
 		#region Draw
 
+		// Outlines are drawn in a pre-scaled space where one unit is about one pixel at 100% zoom (see Prepare):
+		// GDI+ sizes line caps in pen widths of at least one world unit, far too big for inch or metre units.
+
 		public void DrawArc(RectangleF rect, float startAngle, float sweepAngle)
 		{
-			using (Pen pen = Prepare()) graphics.DrawArc(pen, rect, startAngle, sweepAngle);
+			using (Pen pen = Prepare()) graphics.DrawArc(pen, S(rect), startAngle, sweepAngle);
 		}
 
 		public void DrawBezier(PointF pt1, PointF pt2, PointF pt3, PointF pt4)
 		{
-			using (Pen pen = Prepare()) graphics.DrawBezier(pen, pt1, pt2, pt3, pt4);
+			using (Pen pen = Prepare()) graphics.DrawBezier(pen, S(pt1), S(pt2), S(pt3), S(pt4));
 		}
 
 		public void DrawBeziers(PointF[] points)
 		{
-			using (Pen pen = Prepare()) graphics.DrawBeziers(pen, points);
+			using (Pen pen = Prepare()) graphics.DrawBeziers(pen, S(points));
 		}
 
 		public void DrawClosedCurve(PointF[] points, float tension)
 		{
-			using (Pen pen = Prepare()) graphics.DrawClosedCurve(pen, points, tension, fillMode);
+			using (Pen pen = Prepare()) graphics.DrawClosedCurve(pen, S(points), tension, fillMode);
 		}
 
 		public void DrawCurve(PointF[] points, float tension)
 		{
-			using (Pen pen = Prepare()) graphics.DrawCurve(pen, points, tension);
+			using (Pen pen = Prepare()) graphics.DrawCurve(pen, S(points), tension);
 		}
 
 		public void DrawEllipse(RectangleF rect)
 		{
-			using (Pen pen = Prepare()) graphics.DrawEllipse(pen, rect);
+			using (Pen pen = Prepare()) graphics.DrawEllipse(pen, S(rect));
 		}
 
 		public void DrawLine(PointF pt1, PointF pt2)
 		{
-			using (Pen pen = Prepare()) graphics.DrawLine(pen, pt1, pt2);
+			using (Pen pen = Prepare()) graphics.DrawLine(pen, S(pt1), S(pt2));
 		}
 
 		public void DrawLines(PointF[] points)
 		{
-			using (Pen pen = Prepare()) graphics.DrawLines(pen, points);
+			using (Pen pen = Prepare()) graphics.DrawLines(pen, S(points));
 		}
 
 		public void DrawPath(GraphicsPath path)
 		{
-			using (Pen pen = Prepare()) graphics.DrawPath(pen, path);
+			using (Pen pen = Prepare())
+			using (GraphicsPath scaled = (GraphicsPath)path.Clone())
+			using (Matrix m = new Matrix())
+			{
+				float k = PixelsPerUnit();
+				m.Scale(k, k);
+				scaled.Transform(m);
+				graphics.DrawPath(pen, scaled);
+			}
 		}
 
 		public void DrawPie(RectangleF rect, float startAngle, float sweepAngle)
 		{
+			rect = S(rect);
 			using (Pen pen = Prepare()) graphics.DrawPie(pen, rect.X, rect.Y, rect.Width, rect.Height, startAngle, sweepAngle);
 		}
 
 		public void DrawPolygon(PointF[] points)
 		{
-			using (Pen pen = Prepare()) graphics.DrawPolygon(pen, points);
+			using (Pen pen = Prepare()) graphics.DrawPolygon(pen, S(points));
 		}
 
 		public void DrawRectangle(RectangleF rect)
 		{
+			rect = S(rect);
 			using (Pen pen = Prepare()) graphics.DrawRectangle(pen, rect.X, rect.Y, rect.Width, rect.Height);
 		}
 
@@ -385,20 +398,24 @@ namespace IxdaLio.DrariRix.Host
 			if (layoutRect.Width <= 0 || layoutRect.Height <= 0)
 				return;
 
-			ApplyTransform();
+			// Text is laid out in a pre-scaled space where one unit is about one pixel at 100% zoom: GDI+ lays
+			// out text poorly at the tiny sizes of inch or metre world units.
+			float k = PixelsPerUnit();
+			ApplyTransform(k);
+			RectangleF scaledRect = new RectangleF(layoutRect.X * k, layoutRect.Y * k, layoutRect.Width * k, layoutRect.Height * k);
 			Color background = textProperties.BackgroundColor;
 			if (!renderShadow && !background.IsEmpty && background.A > 0)
 			{
 				using (Brush back = new SolidBrush(Fade(background)))
-					graphics.FillRectangle(back, layoutRect);
+					graphics.FillRectangle(back, scaledRect);
 			}
 
-			using (Font font = CreateFont())
+			using (Font font = CreateFont(k))
 			using (StringFormat format = textProperties.GetStringFormat())
 			using (Brush brush = new SolidBrush(TextColor()))
 			{
 				graphics.TextRenderingHint = textProperties.EnableAntialiasing ? TextRenderingHint.AntiAlias : TextRenderingHint.SingleBitPerPixelGridFit;
-				graphics.DrawString(text, font, brush, layoutRect, format);
+				graphics.DrawString(text, font, brush, scaledRect, format);
 			}
 		}
 
@@ -455,10 +472,20 @@ namespace IxdaLio.DrariRix.Host
 		/// </summary>
 		private void ApplyTransform()
 		{
+			ApplyTransform(1f);
+		}
+
+		/// <summary>
+		/// Sets the GDI+ transform for coordinates given multiplied by <paramref name="prescale"/>.
+		/// </summary>
+		private void ApplyTransform(float prescale)
+		{
 			double inchesPerUnit = MeasurementUnit.ConvertValueToInch(1, unitType);
 			float zoom = (float)(zoomLevel / 100.0);
 			using (Matrix m = transform.Clone())
 			{
+				if (prescale != 1f)
+					m.Scale(1f / prescale, 1f / prescale, MatrixOrder.Prepend);
 				if (renderShadow)
 					m.Translate(shadowOffset.Width, shadowOffset.Height, MatrixOrder.Append);
 				m.Translate(-origin.X, -origin.Y, MatrixOrder.Append);
@@ -472,14 +499,15 @@ namespace IxdaLio.DrariRix.Host
 		/// </summary>
 		private Pen Prepare()
 		{
-			ApplyTransform();
+			float k = PixelsPerUnit();
+			ApplyTransform(k);
 			OutlineProperties o = outlineProperties;
 			Color color = renderShadow ? o.ShadowColor : o.Color;
 			if (!renderShadow && filter != null && !filter.ForegroundColor.IsEmpty)
 				color = filter.ForegroundColor;
 
 			LineWeight weight = o.Weight;
-			float width = weight.IsEmpty ? 0f : (float)MeasurementUnit.ConvertValue(weight.Weight, unitType);
+			float width = weight.IsEmpty ? 0f : (float)MeasurementUnit.ConvertValue(weight.Weight, unitType) * k;
 			Pen pen = new Pen(Fade(color), width);
 			switch (o.DashStyle)
 			{
@@ -589,12 +617,21 @@ namespace IxdaLio.DrariRix.Host
 		}
 
 		/// <summary>
-		/// A font of the text properties sized in <see cref="UnitType"/> world units, so that it follows zoom and transform.
+		/// The number of pixels in one <see cref="UnitType"/> unit at 100% zoom.
 		/// </summary>
-		private Font CreateFont()
+		private float PixelsPerUnit()
+		{
+			return (float)(MeasurementUnit.ConvertValueToInch(1, unitType) * dpiX);
+		}
+
+		/// <summary>
+		/// A font of the text properties sized in world units (<see cref="UnitType"/> units times <paramref name="prescale"/>),
+		/// so that it follows zoom and transform.
+		/// </summary>
+		private Font CreateFont(float prescale)
 		{
 			Font font = textProperties.Font ?? SystemFonts.DefaultFont;
-			float size = (float)MeasurementUnit.ConvertValue(font.SizeInPoints, MeasurementUnitType.Point, unitType);
+			float size = (float)MeasurementUnit.ConvertValue(font.SizeInPoints, MeasurementUnitType.Point, unitType) * prescale;
 			return new Font(font.FontFamily, size, font.Style, GraphicsUnit.World);
 		}
 
@@ -641,6 +678,26 @@ namespace IxdaLio.DrariRix.Host
 			if (margin.IsAbsoluteValue)
 				return (float)MeasurementUnit.ConvertValue(margin.AbsoluteValue, unitType);
 			return (float)margin.RelativeValue.Value * length / 100;
+		}
+
+		private PointF S(PointF point)
+		{
+			float k = PixelsPerUnit();
+			return new PointF(point.X * k, point.Y * k);
+		}
+
+		private PointF[] S(PointF[] points)
+		{
+			PointF[] scaled = new PointF[points.Length];
+			for (int i = 0; i < points.Length; i++)
+				scaled[i] = S(points[i]);
+			return scaled;
+		}
+
+		private RectangleF S(RectangleF rect)
+		{
+			float k = PixelsPerUnit();
+			return new RectangleF(rect.X * k, rect.Y * k, rect.Width * k, rect.Height * k);
 		}
 
 		private SizeF FromPoints(SizeF size)

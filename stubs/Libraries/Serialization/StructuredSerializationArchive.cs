@@ -296,7 +296,14 @@ namespace IxdaLio.Serialization
 			// Anything else goes through the .NET formatter, which refuses types that are not serializable.
 			MemoryStream blob = new MemoryStream();
 			BinaryFormatter formatter = new BinaryFormatter();
-			formatter.Serialize(blob, value);
+			try
+			{
+				formatter.Serialize(blob, value);
+			}
+			catch (SerializationException e)
+			{
+				throw new SerializationException("A value of type " + type.FullName + " cannot be written to a structured archive: " + e.Message, e);
+			}
 			writer.Write((byte)(storeInSibling ? ArchiveTag.FormatterTolerant : ArchiveTag.Formatter));
 			writer.Write((int)blob.Length);
 			writer.Write(blob.GetBuffer(), 0, (int)blob.Length);
