@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -197,6 +199,144 @@ namespace IxdaLio.DrariRix.Tests
                 Assert.Equal(new[] { "FlowItem", "CopyOfFlowItem", "CopyOfMiscItem" }, ToNames(db, db.GetLibrary("Flow")));
                 Assert.Equal(new[] { "MiscItem" }, ToNames(db, db.GetLibrary("Misc")));
             }
+        }
+
+        [Theory]
+        [InlineData("Width", "25mm", "25 mm")]
+        [InlineData("Width", "1.5 in", "1.5 in")]
+        [InlineData("Location", "20 mm, 30 mm", "20 mm, 30 mm")]
+        [InlineData("Size", "30 millimeters, 15 mm", "30 mm, 15 mm")]
+        [InlineData("Angle", "45", "45 deg")]
+        [InlineData("Style.OutlineProperties.StartCap", "Large Arrow", "Large Arrow Filled")]
+        [InlineData("Style.OutlineProperties.Weight", "Thick", "Thick")]
+        [InlineData("Page.ShadowOffset", "0.1 in, 0.2 in", "0.1 in, 0.2 in")]
+        [InlineData("Page.ZoomLevel", "150%", "150%")]
+        public void PropertyConvertersReadTextAndWriteItBack(string path, string text, string expected)
+        {
+            var page = NewPage();
+            object owner = new ElementRectangle(new Rectangle2D(10, 10, 40, 20, MeasurementUnitType.Millimeter));
+            page.Elements.Add((Element)owner);
+            string[] names = path.Split('.');
+            PropertyDescriptor property = null;
+            for (int i = 0; i < names.Length; i++)
+            {
+                if (property != null)
+                    owner = property.GetValue(owner);
+                property = TypeDescriptor.GetProperties(owner)[names[i]];
+            }
+            var context = new GridContext(owner, property);
+            property.SetValue(owner, property.Converter.ConvertFrom(context, CultureInfo.InvariantCulture, text));
+            Assert.Equal(expected, property.Converter.ConvertTo(context, CultureInfo.InvariantCulture, property.GetValue(owner), typeof(string)));
+        }
+
+        [Theory]
+        [InlineData(typeof(Rectangle2D), "1 cm, 2 cm, 3 cm, 4 cm", "1 cm, 2 cm, 3 cm, 4 cm")]
+        [InlineData(typeof(Margins2D), "1 mm, 2 mm, 3 mm, 4 mm", "1 mm, 2 mm, 3 mm, 4 mm")]
+        [InlineData(typeof(Point2D), "5 in, 6 in", "5 in, 6 in")]
+        [InlineData(typeof(MeasurementUnit), "12.5 pt", "12.5 pt")]
+        public void TypeConvertersReadTextAndWriteItBack(Type type, string text, string expected)
+        {
+            var converter = TypeDescriptor.GetConverter(type);
+            object value = converter.ConvertFromString(null, CultureInfo.InvariantCulture, text);
+            Assert.IsType(type, value);
+            Assert.Equal(expected, converter.ConvertToString(null, CultureInfo.InvariantCulture, value));
+        }
+
+        sealed class GridContext : ITypeDescriptorContext
+        {
+            public GridContext(object instance, PropertyDescriptor property) { Instance = instance; PropertyDescriptor = property; }
+            public IContainer Container => null;
+            public object Instance { get; }
+            public PropertyDescriptor PropertyDescriptor { get; }
+            public void OnComponentChanged() { }
+            public bool OnComponentChanging() => true;
+            public object GetService(Type serviceType) => null;
+        }
+
+        // A property-grid stand-in: shows an editor's modal form as the grid would.
+        sealed class EditorHost : IServiceProvider, System.Windows.Forms.Design.IWindowsFormsEditorService
+        {
+            public Func<Form, DialogResult> Show = form => form.ShowDialog();
+            public object GetService(Type serviceType) => serviceType == typeof(System.Windows.Forms.Design.IWindowsFormsEditorService) ? this : null;
+            public void CloseDropDown() { }
+            public void DropDownControl(Control control) { }
+            public DialogResult ShowDialog(Form dialog) => Show(dialog);
+        }
+
+        // The "Add" button of the element collection editor, pressed while the editor is open.
+        sealed class ElementAdder : Design.ElementCollectionEditor
+        {
+            public ElementAdder() : base(typeof(ContainerElementCollection)) { }
+            public object Add(Type type) => CreateInstance(type);
+        }
+
+        [Fact]
+        public void PageSetupDialogFromThePageSizeEditorSetsThePageSize()
+        {
+            var page = NewPage();
+            var property = TypeDescriptor.GetProperties(page)["PageSize"];
+            var editor = (System.Drawing.Design.UITypeEditor)property.GetEditor(typeof(System.Drawing.Design.UITypeEditor));
+            Answer(form =>
+            {
+                var sizes = Field<ComboBox>(form, "comboBoxDisplaySize");
+                sizes.SelectedIndex = sizes.Items.IndexOf(new PageDisplaySize(PageDisplaySizeType.A4).ToString());
+                Field<RadioButton>(form, "radioButtonOrientationLandscape").Checked = true;
+                Field<Button>(form, "buttonOk").PerformClick();
+            });
+            editor.EditValue(new GridContext(page, property), new EditorHost(), page.PageSize);
+            Assert.Equal(PageDisplaySizeType.A4, page.PageSize.DisplaySize.DisplaySizeType);
+            Assert.Equal(PageOrientation.Landscape, page.PageSize.Orientation);
+            Assert.Equal(MeasurementUnitType.Centimeter, page.PageUnitType);
+        }
+
+        [Fact]
+        public void AddElementDialogsBuildTheElementsSetInTheirGrid()
+        {
+            var page = NewPage();
+            var group = new Group();
+            page.Elements.Add(group);
+            var adder = new ElementAdder();
+            var added = new List<object>();
+            var host = new EditorHost();
+            host.Show = form =>
+            {
+                foreach (Type type in new[] { typeof(ElementRectangle), typeof(ElementEllipse) })
+                {
+                    Answer(dialog =>
+                    {
+                        object values = Field<PropertyGrid>(dialog, "propertyGrid").SelectedObject;
+                        TypeDescriptor.GetProperties(values)["Width"].SetValue(values, new MeasurementUnit(12, MeasurementUnitType.Millimeter));
+                        Field<Button>(dialog, "buttonOk").PerformClick();
+                    });
+                    added.Add(adder.Add(type));
+                }
+                return DialogResult.Cancel;
+            };
+            var property = TypeDescriptor.GetProperties(group)["Elements"];
+            adder.EditValue(new GridContext(group, property), host, group.Elements);
+            Assert.IsType<ElementRectangle>(added[0]);
+            Assert.IsType<ElementEllipse>(added[1]);
+            Assert.Equal(12, ((Element)added[0]).Bounds.Width.Millimeter, 3);
+            Assert.Equal(12, ((Element)added[1]).Bounds.Width.Millimeter, 3);
+        }
+
+        [Fact]
+        public void TemplatePropertiesDialogShowsAndReturnsTheDocumentInfo()
+        {
+            var document = new Document();
+            document.DocumentInfo.Title = "Flow chart";
+            document.DocumentInfo.Author = "Ann";
+            var dialog = new DiagramTemplateProperties(document);
+            Answer(form =>
+            {
+                Field<TextBox>(form, "companyTextBox").Text = "Acme";
+                Field<Button>(form, "okButton").PerformClick();
+            });
+            Assert.Equal(DialogResult.OK, dialog.ShowDialog());
+            Assert.Equal("Flow chart", dialog.Title);
+            Assert.Equal("Ann", dialog.Author);
+            Assert.Equal("Acme", dialog.Company);
+            Assert.NotNull(dialog.Thumbnail);
         }
 
         static List<string> ToNames(LibraryDatabase db, Library.Library library)

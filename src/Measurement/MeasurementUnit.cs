@@ -14,6 +14,7 @@ namespace IxdaLio.DrariRix.Measurement
 	/// Values are converted through inner units that are based on inches, and most conversions are computed with <see cref="decimal"/> arithmetic to keep precision.
 	/// </remarks>
 	[TypeConverter(typeof(MeasurementUnitConverter))]
+	[Serializable]
 	public struct MeasurementUnit: IMeasurementUnit, ICloneable, IComparable
 	{
 		/// <summary>

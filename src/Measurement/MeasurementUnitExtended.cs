@@ -17,6 +17,7 @@ namespace IxdaLio.DrariRix.Measurement {
 	/// <see cref="IxdaLio.DrariRix.Design.MeasurementUnitConverter"/>
 	/// </summary>
 	[TypeConverter(typeof(MeasurementUnitExtendedConverter))]
+	[Serializable]
 	public struct MeasurementUnitExtended: ICloneable {
 		#region Empty
 

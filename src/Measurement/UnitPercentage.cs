@@ -16,6 +16,7 @@ namespace IxdaLio.DrariRix.Measurement {
 	/// Description of UnitPercentage.
 	/// </summary>
 	[TypeConverter(typeof(UnitPercentageConverter))]
+	[Serializable]
 	public struct UnitPercentage: IComparable {
 		#region Constants
 

@@ -12,7 +12,8 @@ namespace IxdaLio.Serialization
 		Structured = 5,
 		Formatter = 6,
 		FormatterTolerant = 7,
-		Regex = 8
+		Regex = 8,
+		ValueFields = 9
 	}
 
 	/// <summary>How a Color is stored.</summary>

@@ -255,6 +255,24 @@ namespace IxdaLio.Serialization
 					}
 				}
 
+				case ArchiveTag.ValueFields:
+				{
+					Type type = ReadTypeRecord();
+					int count = reader.ReadInt32();
+					object instance = type != null ? Activator.CreateInstance(type) : null;
+					for (int i = 0; i < count; i++)
+					{
+						string name = ReadHashedString();
+						object fieldValue = ReadObject();
+						if (instance == null)
+							continue;
+						FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+						if (field != null && (fieldValue == null ? !field.FieldType.IsValueType : field.FieldType.IsInstanceOfType(fieldValue)))
+							field.SetValue(instance, fieldValue);
+					}
+					return instance;
+				}
+
 				case ArchiveTag.Regex:
 				{
 					string pattern = ReadString();

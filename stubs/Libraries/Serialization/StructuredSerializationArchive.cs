@@ -6,6 +6,7 @@ namespace IxdaLio.Serialization
 	using System.Drawing;
 	using System.Drawing.Imaging;
 	using System.IO;
+	using System.Reflection;
 	using System.Runtime.Serialization;
 	using System.Runtime.Serialization.Formatters.Binary;
 	using System.Text;
@@ -293,6 +294,22 @@ namespace IxdaLio.Serialization
 				return;
 			}
 
+			// A structure that has no archive interface and is not marked serializable is stored
+			// field by field, each field by name, so it reads back even when fields are added.
+			if (type.IsValueType && !type.IsSerializable && !typeof(ISerializable).IsAssignableFrom(type))
+			{
+				writer.Write((byte)ArchiveTag.ValueFields);
+				WriteTypeRecord(type);
+				FieldInfo[] fields = GetValueFields(type);
+				writer.Write(fields.Length);
+				foreach (FieldInfo field in fields)
+				{
+					WriteHashedString(field.Name);
+					WriteObject(field.GetValue(value), SerializationMethod.Undefined, storeInSibling);
+				}
+				return;
+			}
+
 			// Anything else goes through the .NET formatter, which refuses types that are not serializable.
 			MemoryStream blob = new MemoryStream();
 			BinaryFormatter formatter = new BinaryFormatter();
@@ -358,6 +375,14 @@ namespace IxdaLio.Serialization
 			writer.Write(bases.Count);
 			foreach (string name in bases)
 				Write(name);
+		}
+
+		/// <summary>The instance fields of a structure, in a stable (name) order.</summary>
+		internal static FieldInfo[] GetValueFields(Type type)
+		{
+			FieldInfo[] fields = type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+			Array.Sort(fields, delegate(FieldInfo a, FieldInfo b) { return string.CompareOrdinal(a.Name, b.Name); });
+			return fields;
 		}
 
 		internal void Flush()
