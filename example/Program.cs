@@ -29,10 +29,10 @@ namespace IxdaLio.DrariRix.Example
             highlight.FillProperties.Color = Color.LightSkyBlue;
             document.Styles["Highlight"] = highlight;
 
-            Element root = AddElement(page, new ElementRectangle(new Rectangle2D(10, 10, 40, 20, MeasurementUnitType.Millimeter)), "Root");
+            Element root = AddElement(page, new ElementRectangle(new Rectangle2D(60, 10, 40, 20, MeasurementUnitType.Millimeter)), "Root");
             root.Style = highlight;
-            Element left = AddElement(page, new ElementEllipse(new Rectangle2D(10, 60, 30, 20, MeasurementUnitType.Millimeter)), "Left");
-            Element right = AddElement(page, new ElementRectangle(new Rectangle2D(60, 60, 30, 20, MeasurementUnitType.Millimeter)), "Right");
+            Element left = AddElement(page, new ElementEllipse(new Rectangle2D(15, 15, 30, 20, MeasurementUnitType.Millimeter)), "Left");
+            Element right = AddElement(page, new ElementRectangle(new Rectangle2D(20, 20, 30, 20, MeasurementUnitType.Millimeter)), "Right");
             Console.WriteLine("Created a document with {0} elements on page '{1}'", page.Elements.Count, page.Name);
 
             // Routing connectors from the root to its two children.
@@ -68,6 +68,7 @@ namespace IxdaLio.DrariRix.Example
         private static Element AddElement(Page page, Element element, string name)
         {
             element.Name = name;
+            element.ConnectionPoints.Add(new ConnectionPoint(ConnectionPointType.InputOutput, ElementPointPositionType.MiddleCenter));
             page.Elements.Add(element);
             return element;
         }
@@ -76,7 +77,8 @@ namespace IxdaLio.DrariRix.Example
         {
             RoutingConnector connector = new RoutingConnector();
             page.Elements.Add(connector);
-            ElementFunctionality.ConnectElements(connector, from, to);
+            if (!ElementFunctionality.ConnectElements(connector, from, to))
+                throw new InvalidOperationException("Could not connect " + from.Name + " to " + to.Name);
         }
     }
 }

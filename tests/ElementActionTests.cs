@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using IxdaLio.DrariRix.Actions;
 using IxdaLio.DrariRix.Geometry2D;
@@ -48,6 +49,10 @@ namespace IxdaLio.DrariRix.Tests
 			switch (kind)
 			{
 				case "Rectangle": return new ElementRectangle(R(10, 10, 40, 20));
+				case "RoundedRectangle":
+					var rounded = new ElementRectangle(R(10, 10, 40, 20));
+					rounded.Style.OutlineProperties.Rounding = new MeasurementUnitExtended(new MeasurementUnit(5, Mm));
+					return rounded;
 				case "Ellipse": return new ElementEllipse(R(10, 10, 40, 20));
 				case "Line": return new ElementLine(P(10, 10), P(50, 30));
 				case "Curve": return new ElementCurve(P(10, 10), P(50, 30), P(30, 0));
@@ -121,32 +126,29 @@ namespace IxdaLio.DrariRix.Tests
 		}
 
 		[Theory]
-		[InlineData("Line", "To Bezier curve", typeof(ElementBezierCurve))]
-		[InlineData("Line", "To connector", typeof(ConnectorLine))]
-		[InlineData("Curve", "To arc", typeof(ElementArc))]
-		[InlineData("BezierCurve", "To line", typeof(ElementLine))]
-		[InlineData("Arc", "To pie", typeof(ElementPie))]
-		[InlineData("Pie", "To polyspline", typeof(ElementPolyspline))]
-		[InlineData("Rectangle", "To polygon", typeof(ElementPolygon))]
-		[InlineData("Lines", "To closed figure", typeof(ElementPolygon))]
-		[InlineData("Polygon", "To open figure", typeof(ElementLines))]
-		[InlineData("Freeline", "To polyline", typeof(ElementLines))]
-		[InlineData("ClosedCardinalCurve", "To open figure", typeof(ElementCardinalCurve))]
-		[InlineData("ConnectorLine", "To cardinal curve connector", typeof(ConnectorCardinalCurve))]
-		[InlineData("ArtisticText", "To paragraph text", typeof(ElementParagraphText))]
-		public void ContextMenuConversionReplacesTheElement(string kind, string item, Type expected)
+		[InlineData("Line", "To Bezier curve", typeof(ElementBezierCurve), true)]
+		[InlineData("Line", "To connector", typeof(ConnectorLine), true)]
+		[InlineData("Curve", "To arc", typeof(ElementArc), true)]
+		[InlineData("BezierCurve", "To line", typeof(ElementLine), true)]
+		[InlineData("Arc", "To pie", typeof(ElementPie), false)]
+		[InlineData("Pie", "To polyspline", typeof(ElementPolyspline), false)]
+		[InlineData("Rectangle", "To polygon", typeof(ElementPolygon), false)]
+		[InlineData("RoundedRectangle", "To polyspline", typeof(ElementPolyspline), false)]
+		[InlineData("Lines", "To closed figure", typeof(ElementPolygon), false)]
+		[InlineData("Polygon", "To open figure", typeof(ElementLines), false)]
+		[InlineData("Freeline", "To polyline", typeof(ElementLines), true)]
+		[InlineData("ClosedCardinalCurve", "To open figure", typeof(ElementCardinalCurve), false)]
+		[InlineData("ConnectorLine", "To cardinal curve connector", typeof(ConnectorCardinalCurve), true)]
+		[InlineData("ArtisticText", "To paragraph text", typeof(ElementParagraphText), false)]
+		public void ContextMenuConversionReplacesTheElement(string kind, string item, Type expected, bool sameEnds)
 		{
 			var front = new ElementEllipse(R(100, 100, 10, 10));
 			Element element = Make(kind);
 			element.Name = "Converted";
 			Page page = NewPage(front, element);
-			Point2D start = element.StartPoint;
+			Point2D start = element.StartPoint, end = element.EndPoint;
 
-			MenuItem found = null;
-			foreach (MenuItem menuItem in Menu(element).MenuItems)
-				if (menuItem.Text == item) found = menuItem;
-			Assert.NotNull(found);
-			found.PerformClick();
+			Menu(element).MenuItems.Cast<MenuItem>().Single(menuItem => menuItem.Text == item).PerformClick();
 
 			Assert.Equal(2, page.Elements.Count);
 			Assert.Same(front, page.Elements[0]);
@@ -154,7 +156,30 @@ namespace IxdaLio.DrariRix.Tests
 			Assert.IsType(expected, converted);
 			Assert.Equal("Converted", converted.Name);
 			Assert.Null(element.Container);
-			Near(start, converted.StartPoint);
+			if (sameEnds)
+			{
+				Near(start, converted.StartPoint);
+				Near(end, converted.EndPoint);
+			}
+		}
+
+		[Fact]
+		public void MenuConversionOfASelectionConvertsEachElementInOneAction()
+		{
+			var first = new ElementLine(P(10, 10), P(50, 30));
+			var second = new ElementLine(P(10, 40), P(50, 60));
+			Page page = NewPage(first, second);
+			int started = 0;
+			StartAtomicActionEventHandler count = (s, e) => { if (e.Name == "Convert to Bezier curves") started++; };
+			var menu = new ContextMenu();
+			second.CompleteContextMenu(new ArrayList { first, second }, ContextMenuContext.Element, P(30, 50), menu);
+			Assert.DoesNotContain(menu.MenuItems.Cast<MenuItem>(), item => item.Text == "Add point");
+			ActionUtility.StartAtomicAction += count;
+			try { menu.MenuItems.Cast<MenuItem>().Single(item => item.Text == "To Bezier curve").PerformClick(); }
+			finally { ActionUtility.StartAtomicAction -= count; }
+			Assert.Equal(1, started);
+			Assert.All(page.Elements.Cast<Element>(), element => Assert.IsType<ElementBezierCurve>(element));
+			Near(P(10, 40), page.Elements[1].StartPoint);
 		}
 
 		[Fact]
@@ -203,6 +228,10 @@ namespace IxdaLio.DrariRix.Tests
 			Assert.Equal(2, page.Elements.IndexOf(a));
 			ElementFunctionality.BringElementsToFront(Set(c));
 			Assert.Equal(0, page.Elements.IndexOf(c));
+			var last = new ElementEllipse(R(0, 0, 5, 5));
+			PageFunctionality.AddElementToPage(page, last, -1);
+			Assert.Equal(3, page.Elements.IndexOf(last));
+			PageFunctionality.DeleteElements(Set(last));
 
 			Group group = ElementFunctionality.GroupElements(Set(a, b));
 			Assert.Equal(2, page.Elements.Count);
@@ -361,18 +390,18 @@ namespace IxdaLio.DrariRix.Tests
 			Page page = NewPage(a, b);
 			Guid host = page.Document.Application.InstanceId;
 			var log = new List<string>();
-			IInternalAction recorded = null;
+			var recorded = new List<IInternalAction>();
 			StartAtomicActionEventHandler startAtomic = (s, e) => { if (e.InstanceId == host) log.Add("start " + e.Name); };
 			EndAtomicActionEventHandler endAtomic = (s, e) => { if (e.InstanceId == host) log.Add("end " + e.Cancelled); };
-			StartInternalActionEventHandler startInternal = (s, e) => { if (e.InstanceId == host) log.Add("internal"); };
-			EndInternalActionEventHandler endInternal = (s, e) => { if (e.InstanceId == host) recorded = e.Action; };
+			EndInternalActionEventHandler endInternal = (s, e) => { if (e.InstanceId == host) recorded.Add(e.Action); };
 			ActionUtility.StartAtomicAction += startAtomic;
 			ActionUtility.EndAtomicAction += endAtomic;
-			ActionUtility.StartInternalAction += startInternal;
 			ActionUtility.EndInternalAction += endInternal;
 			try
 			{
 				PrimitiveElementFunctionality.ConvertToPolygon(b, true);
+				Assert.Equal(new[] { "start Convert to polygon", "end False" }, log);
+				recorded.Clear();
 				ElementFunctionality.MoveElements(Set(a), S(5, 15), false);
 				// An element that cannot become a line is left alone and records nothing.
 				Assert.Null(PrimitiveElementFunctionality.ConvertToLine((PrimitiveElement)page.Elements[1], true));
@@ -381,14 +410,14 @@ namespace IxdaLio.DrariRix.Tests
 			{
 				ActionUtility.StartAtomicAction -= startAtomic;
 				ActionUtility.EndAtomicAction -= endAtomic;
-				ActionUtility.StartInternalAction -= startInternal;
 				ActionUtility.EndInternalAction -= endInternal;
 			}
-			Assert.Equal(new[] { "start Convert to polygon", "end False", "internal" }, log);
+			Assert.Equal(2, log.Count);
+			IInternalAction move = Assert.Single(recorded);
 			Near(P(15, 25), a.Bounds.Location);
-			recorded.Undo();
+			move.Undo();
 			Near(P(10, 10), a.Bounds.Location);
-			recorded.Redo();
+			move.Redo();
 			Near(P(15, 25), a.Bounds.Location);
 		}
 	}

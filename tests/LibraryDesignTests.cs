@@ -52,7 +52,9 @@ namespace IxdaLio.DrariRix.Tests
 
         static T Field<T>(Form form, string name)
         {
-            var field = form.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance);
+            FieldInfo field = null;
+            for (Type type = form.GetType(); field == null && type != null; type = type.BaseType)
+                field = type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance);
             Assert.True(field != null, form.GetType().Name + " has no " + name);
             return (T)field.GetValue(form);
         }
@@ -284,7 +286,7 @@ namespace IxdaLio.DrariRix.Tests
                 Field<Button>(form, "buttonOk").PerformClick();
             });
             editor.EditValue(new GridContext(page, property), new EditorHost(), page.PageSize);
-            Assert.Equal(PageDisplaySizeType.A4, page.PageSize.DisplaySize.DisplaySizeType);
+            Assert.Equal(PageDisplaySizeType.A4Rotated, page.PageSize.DisplaySize.DisplaySizeType);
             Assert.Equal(PageOrientation.Landscape, page.PageSize.Orientation);
             Assert.Equal(MeasurementUnitType.Centimeter, page.PageUnitType);
         }
@@ -305,7 +307,7 @@ namespace IxdaLio.DrariRix.Tests
                     Answer(dialog =>
                     {
                         object values = Field<PropertyGrid>(dialog, "propertyGrid").SelectedObject;
-                        TypeDescriptor.GetProperties(values)["Width"].SetValue(values, new MeasurementUnit(12, MeasurementUnitType.Millimeter));
+                        TypeDescriptor.GetConverter(values).GetProperties(new GridContext(values, null), values)["Width"].SetValue(values, new MeasurementUnit(12, MeasurementUnitType.Millimeter));
                         Field<Button>(dialog, "buttonOk").PerformClick();
                     });
                     added.Add(adder.Add(type));
@@ -337,6 +339,68 @@ namespace IxdaLio.DrariRix.Tests
             Assert.Equal("Ann", dialog.Author);
             Assert.Equal("Acme", dialog.Company);
             Assert.NotNull(dialog.Thumbnail);
+        }
+
+        [Fact]
+        public void DiagramFileItemsReadTheHeaderAndSortByNameDateAndSize()
+        {
+            string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "items" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            var large = new Document();
+            large.Pages.Add(new Page());
+            for (int i = 0; i < 20; i++)
+                large.Pages[0].Elements.Add(new ElementRectangle(new Rectangle2D(i, i, 10, 10, MeasurementUnitType.Millimeter)));
+            large.DocumentInfo.ThumbnailImage.AutoGenerate = false;
+            var size = large.DocumentInfo.ThumbnailImage.ImageSize;
+            var thumbnail = new System.Drawing.Bitmap(size.Width, size.Height);
+            thumbnail.SetPixel(1, 1, System.Drawing.Color.Red);
+            large.DocumentInfo.ThumbnailImage.Image = thumbnail;
+            string alpha = System.IO.Path.Combine(folder, "alpha.diagram"), beta = System.IO.Path.Combine(folder, "Beta.diagram");
+            var properties = new System.Collections.Specialized.StringDictionary { { "Title", "Big chart" }, { "Author", "Bob" } };
+            large.SaveDocument(alpha, properties, true);
+            new Document().SaveDocument(beta, new System.Collections.Specialized.StringDictionary(), true);
+            File.SetLastWriteTime(alpha, DateTime.Now.AddDays(-1));
+
+            var list = new ToolboxCore.ThumbnailListView { ViewType = ToolboxCore.ThumbnailViewType.Thumbnail };
+            var first = new DiagramFileItem(alpha);
+            var second = new DiagramFileItem(beta);
+            list.Items.Add(second);
+            list.Items.Add(first);
+            Assert.Contains("Big chart", first.ItemTip);
+            Assert.Contains("Bob", first.ItemTip);
+            Assert.Equal(System.Drawing.Color.Red.ToArgb(), ((System.Drawing.Bitmap)first.Image).GetPixel(1, 1).ToArgb());
+            Assert.NotEqual(System.Drawing.Color.Red.ToArgb(), ((System.Drawing.Bitmap)second.Image).GetPixel(1, 1).ToArgb());
+
+            var comparer = new DiagramFileItemComparer { SortOrder = SortOrder.Ascending };
+            list.ItemComparer = comparer;
+            foreach (var sort in new[] { (ToolboxCore.FileSortType.Name, first), (ToolboxCore.FileSortType.Date, first), (ToolboxCore.FileSortType.Size, second) })
+            {
+                comparer.SortType = sort.Item1;
+                list.Sort();
+                Assert.Same(sort.Item2, list.Items[0]);
+            }
+            comparer.SortOrder = SortOrder.Descending;
+            list.Sort();
+            Assert.Same(first, list.Items[0]);
+            Directory.Delete(folder, true);
+        }
+
+        [Fact]
+        public void ReadOnlyLibraryRefusesChangesButItsLibrariesCanBeDroppedElsewhere()
+        {
+            string sourceFile;
+            using (NewDatabase(out sourceFile, "Stock")) { }
+            using (var source = new LibraryDatabase(sourceFile, false, LibraryAccess.ReadOnly))
+            using (var db = NewDatabase(out string file))
+            {
+                Assert.Equal(sourceFile, source.LibraryFilename);
+                Assert.ThrowsAny<Exception>(() => source.CreateLibrary("Extra"));
+                var drop = LibraryPackageDataObject.BuildDragDropLibraryPackage(source.GetLibrary("Stock"), source);
+                Assert.Equal(DragDropEffects.None, source.GetLibraryPackageDragEffect(drop, DragKeyStates.NoModifier, DragDropEffects.All));
+                Assert.Equal(DragDropEffects.Copy, db.GetLibraryPackageDragEffect(drop, DragKeyStates.NoModifier, DragDropEffects.All));
+                Assert.True(db.HandleLibraryPackageDrop(drop, DragDropEffects.Copy));
+                Assert.Equal("StockItem", db.GetTemplate(db.GetLibrary("Stock").Templates[0]).Name);
+            }
         }
 
         static List<string> ToNames(LibraryDatabase db, Library.Library library)

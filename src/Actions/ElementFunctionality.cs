@@ -2204,12 +2204,12 @@ namespace IxdaLio.DrariRix.Actions
 			// Loop though all attached plug points
 			foreach (PlugPoint connection in connectionPoint.Connections)
 			{
-				// Cast the connector
-				RoutingConnector connector = (RoutingConnector)connection.Owner;
+				// Any connector kind (IConnector) may be plugged in
+				Element connector = connection.Owner;
 
 				foreach (PlugPoint plug in connector.PlugPoints)
 				{
-					if (plug != connection && plug.ConnectedTo.Owner == endElement) { elements.Add(connector); }
+					if (plug != connection && plug.ConnectedTo != null && plug.ConnectedTo.Owner == endElement) { elements.Add(connector); }
 				}
 			}
 			return elements;

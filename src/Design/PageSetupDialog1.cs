@@ -443,11 +443,10 @@ namespace IxdaLio.DrariRix.Design
 
                     if (comboBoxDisplaySize.SelectedIndex >= 0)
                     {
-                        // The list holds every PageDisplaySizeType except UserDefined, in enum
-                        // order, so adding 1 to the list index maps it back to the enum only while
-                        // UserDefined is the first enum value. Reordering the enum, or moving
-                        // UserDefined, shifts every selection by one.
-                        pageSize.SetDisplaySize(new PageDisplaySize((PageDisplaySizeType)values.GetValue(comboBoxDisplaySize.SelectedIndex + 1)), true);
+                        // The list holds every PageDisplaySizeType except UserDefined (and its
+                        // other names), in enum order, so the list index plus the number of
+                        // skipped values maps it back to the enum while those come first.
+                        pageSize.SetDisplaySize(new PageDisplaySize((PageDisplaySizeType)values.GetValue(comboBoxDisplaySize.SelectedIndex + values.Length - comboBoxDisplaySize.Items.Count)), true);
                     }
                     else
                     {
@@ -515,15 +514,14 @@ namespace IxdaLio.DrariRix.Design
                         // The size is first set with the second argument true; if that throws, it
                         // is retried with false before any error is shown, so a size that fails
                         // only the first way is still taken.
-                        pageSize.SetDisplaySize(new PageDisplaySize((PageDisplaySizeType)values.GetValue(comboBoxDisplaySize.SelectedIndex + 1)), true);
+                        pageSize.SetDisplaySize(new PageDisplaySize((PageDisplaySizeType)values.GetValue(comboBoxDisplaySize.SelectedIndex + values.Length - comboBoxDisplaySize.Items.Count)), true);
                     }
                     catch
                     {
                         try
                         {
-                            // Same enum mapping as above: the list index plus 1 relies on
-                            // UserDefined being the first enum value.
-                            pageSize.SetDisplaySize(new PageDisplaySize((PageDisplaySizeType)values.GetValue(comboBoxDisplaySize.SelectedIndex + 1)), false);
+                            // Same enum mapping as above: the list index plus the skipped values.
+                            pageSize.SetDisplaySize(new PageDisplaySize((PageDisplaySizeType)values.GetValue(comboBoxDisplaySize.SelectedIndex + values.Length - comboBoxDisplaySize.Items.Count)), false);
                         }
                         catch (Exception ex)
                         {

@@ -1184,6 +1184,7 @@ namespace IxdaLio.DrariRix.Library
                 try
                 {
                     // Open the library database
+                    sourceFilename = libraryFilename;
                     InternalOpenLibraryDatabase(libraryFilename);
                 }
                 catch (IOException exception)
@@ -1685,8 +1686,7 @@ namespace IxdaLio.DrariRix.Library
         [Description("The library filename for the library file.")]
         public string LibraryFilename
         {
-            // Holds the original file path, not the temporary working copy. It is assigned only in
-            // the read-write open path.
+            // Holds the original file path, not the temporary working copy.
             get { return this.sourceFilename; }
         }
 

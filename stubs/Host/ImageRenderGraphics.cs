@@ -346,22 +346,18 @@ namespace IxdaLio.DrariRix.Host
 			if (image == null || renderShadow)
 				return;
 
-			ApplyTransform();
+			// Images are drawn in the pre-scaled space (one unit about one pixel at 100% zoom), through the
+			// whole-pixel rectangle overload: libgdiplus draws nothing through the parallelogram overload.
+			float k = PixelsPerUnit();
+			ApplyTransform(k);
 			graphics.InterpolationMode = highQualityInterpolation ? InterpolationMode.HighQualityBicubic : InterpolationMode.NearestNeighbor;
-			float alpha = opacity * this.opacity;
-			PointF[] dest = { destRect.Location, new PointF(destRect.Right, destRect.Top), new PointF(destRect.Left, destRect.Bottom) };
-			RectangleF src = new RectangleF(0, 0, image.Width, image.Height);
-			if (alpha >= 1f)
-			{
-				graphics.DrawImage(image, dest, src, GraphicsUnit.Pixel);
-				return;
-			}
+			Rectangle dest = Rectangle.Round(new RectangleF(destRect.X * k, destRect.Y * k, destRect.Width * k, destRect.Height * k));
 			using (ImageAttributes attributes = new ImageAttributes())
 			{
 				ColorMatrix matrix = new ColorMatrix();
-				matrix.Matrix33 = alpha;
+				matrix.Matrix33 = opacity * this.opacity;
 				attributes.SetColorMatrix(matrix);
-				graphics.DrawImage(image, dest, src, GraphicsUnit.Pixel, attributes);
+				graphics.DrawImage(image, dest, 0, 0, image.Width, image.Height, GraphicsUnit.Pixel, attributes);
 			}
 		}
 

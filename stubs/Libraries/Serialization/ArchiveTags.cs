@@ -13,7 +13,9 @@ namespace IxdaLio.Serialization
 		Formatter = 6,
 		FormatterTolerant = 7,
 		Regex = 8,
-		ValueFields = 9
+		ValueFields = 9,
+		InlineShared = 10,
+		InlineBackReference = 11
 	}
 
 	/// <summary>How a Color is stored.</summary>

@@ -37,8 +37,8 @@ namespace IxdaLio.Serialization
 		Structured = 2,
 		/// <summary>A DocumentStorage driven by SerializationStorage, first layout.</summary>
 		SerializationStorage_1 = 3,
-		/// <summary>Compact binary data.</summary>
-		Compact = 4
+		/// <summary>The compact name of the structured schema (library exports): the same value as Structured.</summary>
+		Compact = Structured
 	}
 
 	/// <summary>

@@ -32,6 +32,10 @@ namespace IxdaLio.Serialization
 		private readonly Dictionary<string, Dictionary<Guid, object>> loadedObjects = new Dictionary<string, Dictionary<Guid, object>>(StringComparer.OrdinalIgnoreCase);
 		// The folder each structured object was read from, for loading its other parts later.
 		private readonly ConditionalWeakTable<object, DocumentFolder> objectFolders = new ConditionalWeakTable<object, DocumentFolder>();
+		// Inline objects shared within one top-level save or load, per folder of shared objects.
+		private int operationDepth;
+		private readonly Dictionary<string, Dictionary<object, int>> inlineWritten = new Dictionary<string, Dictionary<object, int>>(StringComparer.OrdinalIgnoreCase);
+		private readonly Dictionary<string, Dictionary<int, object>> inlineRead = new Dictionary<string, Dictionary<int, object>>(StringComparer.OrdinalIgnoreCase);
 		// When set, every type written is reported here (used to list an object graph's types).
 		private HashSet<Type> typeSink;
 
@@ -89,9 +93,17 @@ namespace IxdaLio.Serialization
 		/// <summary>Writes an object (any kind WriteObject accepts) at the stream's position.</summary>
 		public void SaveObject(Stream stream, object value)
 		{
-			StructuredSerializationArchive archive = new StructuredSerializationArchive(stream, new SerializationArchiveContext(this, null, SerializationMethod.Undefined));
-			archive.WriteObject(value);
-			archive.Flush();
+			BeginOperation();
+			try
+			{
+				StructuredSerializationArchive archive = new StructuredSerializationArchive(stream, new SerializationArchiveContext(this, null, SerializationMethod.Undefined));
+				archive.WriteObject(value);
+				archive.Flush();
+			}
+			finally
+			{
+				EndOperation();
+			}
 		}
 
 		/// <summary>Reads an object written by SaveObject.</summary>
@@ -106,8 +118,16 @@ namespace IxdaLio.Serialization
 		/// </summary>
 		public object LoadObject(object existing, Stream stream)
 		{
-			StructuredDeserializationArchive archive = new StructuredDeserializationArchive(stream, new SerializationArchiveContext(this, null, SerializationMethod.Undefined));
-			return archive.ReadObject(existing);
+			BeginOperation();
+			try
+			{
+				StructuredDeserializationArchive archive = new StructuredDeserializationArchive(stream, new SerializationArchiveContext(this, null, SerializationMethod.Undefined));
+				return archive.ReadObject(existing);
+			}
+			finally
+			{
+				EndOperation();
+			}
 		}
 
 		/// <summary>Reads more parts of a structured object read from this storage.</summary>
@@ -119,6 +139,7 @@ namespace IxdaLio.Serialization
 			if (!objectFolders.TryGetValue(value, out folder))
 				folder = StructuredParent.OpenFolder(value.ObjectId.ToString());
 			DocumentFile info = folder.OpenFile(InfoFileName);
+			BeginOperation();
 			try
 			{
 				StructuredDeserializationArchive archive = new StructuredDeserializationArchive(info.Stream, new SerializationArchiveContext(this, info, SerializationMethod.Structured));
@@ -136,6 +157,7 @@ namespace IxdaLio.Serialization
 			}
 			finally
 			{
+				EndOperation();
 				info.Close();
 			}
 		}
@@ -145,6 +167,19 @@ namespace IxdaLio.Serialization
 		/// object's folder. Null when there is none.
 		/// </summary>
 		public object GetObject(Guid id, SerializationMethod method)
+		{
+			BeginOperation();
+			try
+			{
+				return GetStoredObject(id, method);
+			}
+			finally
+			{
+				EndOperation();
+			}
+		}
+
+		private object GetStoredObject(Guid id, SerializationMethod method)
 		{
 			switch (method)
 			{
@@ -167,7 +202,15 @@ namespace IxdaLio.Serialization
 		{
 			if (value == null)
 				throw new ArgumentNullException("value");
-			WriteReferenceObject(value, SerializationMethod.Reference, new SerializationArchiveContext(this, null, SerializationMethod.Undefined), true);
+			BeginOperation();
+			try
+			{
+				WriteReferenceObject(value, SerializationMethod.Reference, new SerializationArchiveContext(this, null, SerializationMethod.Undefined), true);
+			}
+			finally
+			{
+				EndOperation();
+			}
 		}
 
 		/// <summary>Writes (again) a structured object's dirty parts into its folder.</summary>
@@ -175,7 +218,15 @@ namespace IxdaLio.Serialization
 		{
 			if (value == null)
 				throw new ArgumentNullException("value");
-			WriteStructuredObject(value, true);
+			BeginOperation();
+			try
+			{
+				WriteStructuredObject(value, true);
+			}
+			finally
+			{
+				EndOperation();
+			}
 		}
 
 		/// <summary>
@@ -347,6 +398,78 @@ namespace IxdaLio.Serialization
 			finally
 			{
 				file.Close();
+			}
+		}
+
+		private void BeginOperation()
+		{
+			operationDepth++;
+		}
+
+		private void EndOperation()
+		{
+			if (--operationDepth == 0)
+			{
+				inlineWritten.Clear();
+				inlineRead.Clear();
+			}
+		}
+
+		/// <summary>
+		/// The id of an inline object within the current save operation; <paramref name="known"/>
+		/// tells whether it was already written. -1 outside an operation (no sharing).
+		/// </summary>
+		internal int GetInlineWriteId(object value, out bool known)
+		{
+			known = false;
+			if (operationDepth == 0)
+				return -1;
+			string key = ReferenceFolder.Path;
+			Dictionary<object, int> table;
+			if (!inlineWritten.TryGetValue(key, out table))
+				inlineWritten[key] = table = new Dictionary<object, int>(ReferenceEqualityComparer.Instance);
+			int id;
+			if (table.TryGetValue(value, out id))
+			{
+				known = true;
+				return id;
+			}
+			id = table.Count;
+			table.Add(value, id);
+			return id;
+		}
+
+		internal void SetInlineReadObject(int id, object value)
+		{
+			string key = ReferenceFolder.Path;
+			Dictionary<int, object> table;
+			if (!inlineRead.TryGetValue(key, out table))
+				inlineRead[key] = table = new Dictionary<int, object>();
+			table[id] = value;
+		}
+
+		internal object GetInlineReadObject(int id)
+		{
+			Dictionary<int, object> table;
+			object value;
+			if (inlineRead.TryGetValue(ReferenceFolder.Path, out table) && table.TryGetValue(id, out value))
+				return value;
+			return null;
+		}
+
+		/// <summary>Compares objects by identity.</summary>
+		private sealed class ReferenceEqualityComparer : IEqualityComparer<object>
+		{
+			public static readonly ReferenceEqualityComparer Instance = new ReferenceEqualityComparer();
+
+			public new bool Equals(object x, object y)
+			{
+				return ReferenceEquals(x, y);
+			}
+
+			public int GetHashCode(object obj)
+			{
+				return RuntimeHelpers.GetHashCode(obj);
 			}
 		}
 

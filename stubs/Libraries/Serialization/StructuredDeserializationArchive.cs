@@ -198,8 +198,18 @@ namespace IxdaLio.Serialization
 					return type != null && type.IsEnum ? Enum.ToObject(type, value) : null;
 				}
 
-				case ArchiveTag.Inline:
+				case ArchiveTag.InlineBackReference:
 				{
+					int sharedId = reader.ReadInt32();
+					RequireStorage();
+					// Null when the first occurrence was in data skipped on reading (an unknown type).
+					return context.SerializationStorage.GetInlineReadObject(sharedId);
+				}
+
+				case ArchiveTag.Inline:
+				case ArchiveTag.InlineShared:
+				{
+					int sharedId = tag == ArchiveTag.InlineShared ? reader.ReadInt32() : -1;
 					SerializationMethod method = (SerializationMethod)reader.ReadByte();
 					Type type = ReadTypeRecord();
 					int length = reader.ReadInt32();
@@ -214,6 +224,8 @@ namespace IxdaLio.Serialization
 					try
 					{
 						object instance = existing ?? CreateInstance(type);
+						if (sharedId >= 0 && context.SerializationStorage != null)
+							context.SerializationStorage.SetInlineReadObject(sharedId, instance);
 						DeserializeInline(instance);
 						return instance;
 					}

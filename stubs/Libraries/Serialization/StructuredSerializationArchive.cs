@@ -239,7 +239,27 @@ namespace IxdaLio.Serialization
 
 			if (inline != null || reference != null)
 			{
-				writer.Write((byte)ArchiveTag.Inline);
+				// Within one save operation an inline object (not a structure, not a copy) is
+				// written once; its other occurrences refer back to it.
+				int sharedId = -1;
+				if (storage != null && method != SerializationMethod.Copy && !type.IsValueType)
+				{
+					bool known;
+					sharedId = storage.GetInlineWriteId(value, out known);
+					if (known)
+					{
+						writer.Write((byte)ArchiveTag.InlineBackReference);
+						writer.Write(sharedId);
+						return;
+					}
+				}
+				if (sharedId >= 0)
+				{
+					writer.Write((byte)ArchiveTag.InlineShared);
+					writer.Write(sharedId);
+				}
+				else
+					writer.Write((byte)ArchiveTag.Inline);
 				writer.Write((byte)method);
 				WriteTypeRecord(type);
 				long lengthPosition = stream.Position;
