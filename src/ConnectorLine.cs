@@ -145,41 +145,7 @@ namespace IxdaLio.DrariRix
 		[Description("Handles the MenuItem Click event for the context menu 'To routing connector' item.")]
 		private void OnContextMenuToRoutingConnectorClicked(object sender, EventArgs e)
 		{
-			Guid instanceId = Guid.Empty;
-			bool containerUpdateStarted = false;
-			IElementContainer container = Container;
-			Page page = Page;
-
-			if (ContextMenuObjects.Count > 1)
-			{
-				instanceId = DiagramHostInstanceId;
-				ActionUtility.RaiseStartAtomicActionEvent(instanceId, "Convert to routing connectors", "Convert a set of line connectors to routing connectors");
-
-				containerUpdateStarted = ContextMenuObjects.Count > 30 || (ContextMenuObjects.Count > container.Elements.Count / 2 && ContextMenuObjects.Count > 10);
-				if (containerUpdateStarted)
-				{
-					container.BeginUpdate(true, false, true);
-					page.SelectedElements.DelayCollectionChangedEvent(true, true);
-				}
-			}
-
-			// The item is offered only when every context object is a line connector.
-			foreach (ConnectorLine element in ContextMenuObjects)
-			{
-				if (element.CanBeConverted())
-					ConnectorFunctionality.ConvertToRoutingConnector(element, true);
-			}
-
-			if (ContextMenuObjects.Count > 1)
-			{
-				if (containerUpdateStarted)
-				{
-					page.SelectedElements.DelayCollectionChangedEvent(false, true);
-					container.EndUpdate(true, false, true);
-				}
-
-				ActionUtility.RaiseEndAtomicActionEvent(instanceId, false);
-			}
+			ConvertContextMenuObjects("Convert to routing connectors", "Convert a set of line connectors to routing connectors", element => ConnectorFunctionality.ConvertToRoutingConnector(element, true));
 		}
 
 		/// <summary>
@@ -188,41 +154,7 @@ namespace IxdaLio.DrariRix
 		[Description("Handles the MenuItem Click event for the context menu 'To cardinal curve connector' item.")]
 		private void OnContextMenuToCardinalCurveConnectorClicked(object sender, EventArgs e)
 		{
-			Guid instanceId = Guid.Empty;
-			bool containerUpdateStarted = false;
-			IElementContainer container = Container;
-			Page page = Page;
-
-			if (ContextMenuObjects.Count > 1)
-			{
-				instanceId = DiagramHostInstanceId;
-				ActionUtility.RaiseStartAtomicActionEvent(instanceId, "Convert to cardinal curve connectors", "Convert a set of line connectors to cardinal curve connectors");
-
-				containerUpdateStarted = ContextMenuObjects.Count > 30 || (ContextMenuObjects.Count > container.Elements.Count / 2 && ContextMenuObjects.Count > 10);
-				if (containerUpdateStarted)
-				{
-					container.BeginUpdate(true, false, true);
-					page.SelectedElements.DelayCollectionChangedEvent(true, true);
-				}
-			}
-
-			// The item is offered only when every context object is a line connector.
-			foreach (ConnectorLine element in ContextMenuObjects)
-			{
-				if (element.CanBeConverted())
-					ConnectorFunctionality.ConvertToCardinalCurveConnector(element, true);
-			}
-
-			if (ContextMenuObjects.Count > 1)
-			{
-				if (containerUpdateStarted)
-				{
-					page.SelectedElements.DelayCollectionChangedEvent(false, true);
-					container.EndUpdate(true, false, true);
-				}
-
-				ActionUtility.RaiseEndAtomicActionEvent(instanceId, false);
-			}
+			ConvertContextMenuObjects("Convert to cardinal curve connectors", "Convert a set of line connectors to cardinal curve connectors", element => ConnectorFunctionality.ConvertToCardinalCurveConnector(element, true));
 		}
 
 		/// <summary>
@@ -230,6 +162,18 @@ namespace IxdaLio.DrariRix
 		/// </summary>
 		[Description("Handles the MenuItem Click event for the context menu 'To line' item.")]
 		private void OnContextMenuToLineClicked(object sender, EventArgs e)
+		{
+			ConvertContextMenuObjects("Convert to lines", "Convert a set of line connectors to line elements", element => ConnectorFunctionality.ConvertToLine(element, true));
+		}
+
+		/// <summary>
+		/// Converts the context menu objects that can be converted, as one undoable action when there
+		/// are several of them.
+		/// </summary>
+		/// <param name="actionName">The name of the action over several objects.</param>
+		/// <param name="actionDescription">The description of the action over several objects.</param>
+		/// <param name="convert">Converts one element.</param>
+		private void ConvertContextMenuObjects(string actionName, string actionDescription, Action<ConnectorLine> convert)
 		{
 			Guid instanceId = Guid.Empty;
 			bool containerUpdateStarted = false;
@@ -239,7 +183,7 @@ namespace IxdaLio.DrariRix
 			if (ContextMenuObjects.Count > 1)
 			{
 				instanceId = DiagramHostInstanceId;
-				ActionUtility.RaiseStartAtomicActionEvent(instanceId, "Convert to lines", "Convert a set of line connectors to line elements");
+				ActionUtility.RaiseStartAtomicActionEvent(instanceId, actionName, actionDescription);
 
 				containerUpdateStarted = ContextMenuObjects.Count > 30 || (ContextMenuObjects.Count > container.Elements.Count / 2 && ContextMenuObjects.Count > 10);
 				if (containerUpdateStarted)
@@ -249,11 +193,11 @@ namespace IxdaLio.DrariRix
 				}
 			}
 
-			// The item is offered only when every context object is a line connector.
+			// The items are offered only when every context object is a line connector.
 			foreach (ConnectorLine element in ContextMenuObjects)
 			{
 				if (element.CanBeConverted())
-					ConnectorFunctionality.ConvertToLine(element, true);
+					convert(element);
 			}
 
 			if (ContextMenuObjects.Count > 1)

@@ -205,43 +205,7 @@ namespace IxdaLio.DrariRix
 		[Description("Handles the MenuItem Click event for the context menu 'To Bezier curve' item.")]
 		private void OnContextMenuToBezierCurveClicked(object sender, EventArgs e)
 		{
-			Guid instanceId = Guid.Empty;
-			bool containerUpdateStarted = false;
-			IElementContainer container = this.Container;
-			Page page = this.Page;
-
-			if (this.ContextMenuObjects.Count > 1)
-			{
-				instanceId = this.DiagramHostInstanceId;
-				ActionUtility.RaiseStartAtomicActionEvent(instanceId, "Convert to Bezier curves", "Convert a set of arc elements to Bezier curve elements");
-
-				containerUpdateStarted = this.ContextMenuObjects.Count > 30 || (this.ContextMenuObjects.Count > container.Elements.Count / 2 && this.ContextMenuObjects.Count > 10);
-				if (containerUpdateStarted)
-				{
-					container.BeginUpdate(true, false, true);
-					page.SelectedElements.DelayCollectionChangedEvent(true, true);
-				}
-			}
-
-			// The item is offered only when every context object is an ElementArc.
-			foreach (ElementArc element in this.ContextMenuObjects)
-			{
-				if (element.CanBeConverted())
-				{
-					PrimitiveElementFunctionality.ConvertToBezierCurve(element, true);
-				}
-			}
-
-			if (this.ContextMenuObjects.Count > 1)
-			{
-				if (containerUpdateStarted)
-				{
-					page.SelectedElements.DelayCollectionChangedEvent(false, true);
-					container.EndUpdate(true, false, true);
-				}
-
-				ActionUtility.RaiseEndAtomicActionEvent(instanceId, false);
-			}
+			this.ConvertContextMenuObjects("Convert to Bezier curves", "Convert a set of arc elements to Bezier curve elements", element => PrimitiveElementFunctionality.ConvertToBezierCurve(element, true));
 		}
 
 		/// <summary>
@@ -250,43 +214,7 @@ namespace IxdaLio.DrariRix
 		[Description("Handles the MenuItem Click event for the context menu 'To cardinal curve' item.")]
 		private void OnContextMenuToCardinalCurveClicked(object sender, EventArgs e)
 		{
-			Guid instanceId = Guid.Empty;
-			bool containerUpdateStarted = false;
-			IElementContainer container = this.Container;
-			Page page = this.Page;
-
-			if (this.ContextMenuObjects.Count > 1)
-			{
-				instanceId = this.DiagramHostInstanceId;
-				ActionUtility.RaiseStartAtomicActionEvent(instanceId, "Convert to cardinal curves", "Convert a set of arc elements to cardinal curve elements");
-
-				containerUpdateStarted = this.ContextMenuObjects.Count > 30 || (this.ContextMenuObjects.Count > container.Elements.Count / 2 && this.ContextMenuObjects.Count > 10);
-				if (containerUpdateStarted)
-				{
-					container.BeginUpdate(true, false, true);
-					page.SelectedElements.DelayCollectionChangedEvent(true, true);
-				}
-			}
-
-			// The item is offered only when every context object is an ElementArc.
-			foreach (ElementArc element in this.ContextMenuObjects)
-			{
-				if (element.CanBeConverted())
-				{
-					PrimitiveElementFunctionality.ConvertToCardinalCurve(element, true);
-				}
-			}
-
-			if (this.ContextMenuObjects.Count > 1)
-			{
-				if (containerUpdateStarted)
-				{
-					page.SelectedElements.DelayCollectionChangedEvent(false, true);
-					container.EndUpdate(true, false, true);
-				}
-
-				ActionUtility.RaiseEndAtomicActionEvent(instanceId, false);
-			}
+			this.ConvertContextMenuObjects("Convert to cardinal curves", "Convert a set of arc elements to cardinal curve elements", element => PrimitiveElementFunctionality.ConvertToCardinalCurve(element, true));
 		}
 
 		/// <summary>
@@ -295,43 +223,7 @@ namespace IxdaLio.DrariRix
 		[Description("Handles the MenuItem Click event for the context menu 'To circular arc' item.")]
 		private void OnContextMenuToCircularArcClicked(object sender, EventArgs e)
 		{
-			Guid instanceId = Guid.Empty;
-			bool containerUpdateStarted = false;
-			IElementContainer container = this.Container;
-			Page page = this.Page;
-
-			if (this.ContextMenuObjects.Count > 1)
-			{
-				instanceId = this.DiagramHostInstanceId;
-				ActionUtility.RaiseStartAtomicActionEvent(instanceId, "Convert to circular arcs", "Convert a set of arc elements to circular arc elements");
-
-				containerUpdateStarted = this.ContextMenuObjects.Count > 30 || (this.ContextMenuObjects.Count > container.Elements.Count / 2 && this.ContextMenuObjects.Count > 10);
-				if (containerUpdateStarted)
-				{
-					container.BeginUpdate(true, false, true);
-					page.SelectedElements.DelayCollectionChangedEvent(true, true);
-				}
-			}
-
-			// The item is offered only when every context object is an ElementArc.
-			foreach (ElementArc element in this.ContextMenuObjects)
-			{
-				if (element.CanBeConverted())
-				{
-					PrimitiveElementFunctionality.ConvertToCircularArc(element, true);
-				}
-			}
-
-			if (this.ContextMenuObjects.Count > 1)
-			{
-				if (containerUpdateStarted)
-				{
-					page.SelectedElements.DelayCollectionChangedEvent(false, true);
-					container.EndUpdate(true, false, true);
-				}
-
-				ActionUtility.RaiseEndAtomicActionEvent(instanceId, false);
-			}
+			this.ConvertContextMenuObjects("Convert to circular arcs", "Convert a set of arc elements to circular arc elements", element => PrimitiveElementFunctionality.ConvertToCircularArc(element, true));
 		}
 
 		/// <summary>
@@ -340,43 +232,7 @@ namespace IxdaLio.DrariRix
 		[Description("Handles the MenuItem Click event for the context menu 'To curve' item.")]
 		private void OnContextMenuToCurveClicked(object sender, EventArgs e)
 		{
-			Guid instanceId = Guid.Empty;
-			bool containerUpdateStarted = false;
-			IElementContainer container = this.Container;
-			Page page = this.Page;
-
-			if (this.ContextMenuObjects.Count > 1)
-			{
-				instanceId = this.DiagramHostInstanceId;
-				ActionUtility.RaiseStartAtomicActionEvent(instanceId, "Convert to curves", "Convert a set of arc elements to curve elements");
-
-				containerUpdateStarted = this.ContextMenuObjects.Count > 30 || (this.ContextMenuObjects.Count > container.Elements.Count / 2 && this.ContextMenuObjects.Count > 10);
-				if (containerUpdateStarted)
-				{
-					container.BeginUpdate(true, false, true);
-					page.SelectedElements.DelayCollectionChangedEvent(true, true);
-				}
-			}
-
-			// The item is offered only when every context object is an ElementArc.
-			foreach (ElementArc element in this.ContextMenuObjects)
-			{
-				if (element.CanBeConverted())
-				{
-					PrimitiveElementFunctionality.ConvertToCurve(element, true);
-				}
-			}
-
-			if (this.ContextMenuObjects.Count > 1)
-			{
-				if (containerUpdateStarted)
-				{
-					page.SelectedElements.DelayCollectionChangedEvent(false, true);
-					container.EndUpdate(true, false, true);
-				}
-
-				ActionUtility.RaiseEndAtomicActionEvent(instanceId, false);
-			}
+			this.ConvertContextMenuObjects("Convert to curves", "Convert a set of arc elements to curve elements", element => PrimitiveElementFunctionality.ConvertToCurve(element, true));
 		}
 
 		/// <summary>
@@ -384,6 +240,18 @@ namespace IxdaLio.DrariRix
 		/// </summary>
 		[Description("Handles the MenuItem Click event for the context menu 'To pie' item.")]
 		private void OnContextMenuToPieClicked(object sender, EventArgs e)
+		{
+			this.ConvertContextMenuObjects("Convert to pies", "Convert a set of arc elements to pie elements", element => PrimitiveElementFunctionality.ConvertToPie(element, true));
+		}
+
+		/// <summary>
+		/// Converts the context menu objects that can be converted, as one undoable action when there
+		/// are several of them.
+		/// </summary>
+		/// <param name="actionName">The name of the action over several objects.</param>
+		/// <param name="actionDescription">The description of the action over several objects.</param>
+		/// <param name="convert">Converts one element.</param>
+		private void ConvertContextMenuObjects(string actionName, string actionDescription, Action<ElementArc> convert)
 		{
 			Guid instanceId = Guid.Empty;
 			bool containerUpdateStarted = false;
@@ -393,7 +261,7 @@ namespace IxdaLio.DrariRix
 			if (this.ContextMenuObjects.Count > 1)
 			{
 				instanceId = this.DiagramHostInstanceId;
-				ActionUtility.RaiseStartAtomicActionEvent(instanceId, "Convert to pies", "Convert a set of arc elements to pie elements");
+				ActionUtility.RaiseStartAtomicActionEvent(instanceId, actionName, actionDescription);
 
 				containerUpdateStarted = this.ContextMenuObjects.Count > 30 || (this.ContextMenuObjects.Count > container.Elements.Count / 2 && this.ContextMenuObjects.Count > 10);
 				if (containerUpdateStarted)
@@ -403,13 +271,11 @@ namespace IxdaLio.DrariRix
 				}
 			}
 
-			// The item is offered only when every context object is an ElementArc.
+			// The items are offered only when every context object is an ElementArc.
 			foreach (ElementArc element in this.ContextMenuObjects)
 			{
 				if (element.CanBeConverted())
-				{
-					PrimitiveElementFunctionality.ConvertToPie(element, true);
-				}
+					convert(element);
 			}
 
 			if (this.ContextMenuObjects.Count > 1)

@@ -13,14 +13,8 @@ namespace IxdaLio.DrariRix
 	/// </summary>
 	[ContentsHookable(false)]
 	[Editor(typeof(Design.LayerElementCollectionEditor), typeof(System.Drawing.Design.UITypeEditor))]
-	public sealed class LayerElementCollection : ExtendedCollectionBase, IList, ICollection, IEnumerable, IInlineSerialization
+	public sealed class LayerElementCollection : OwnedCollectionBase<Layer, Element>, IList, ICollection, IEnumerable, IInlineSerialization
 	{
-		#region Fields
-
-		private Layer owner; // Layer owning the collection
-
-		#endregion
-
 		#region Constructors
 
 		/// <summary>
@@ -28,11 +22,8 @@ namespace IxdaLio.DrariRix
 		/// </summary>
 		/// <param name="owner">Layer that owns the collection.</param>
 		public LayerElementCollection(Layer owner)
-			: base(false)
+			: base(owner)
 		{
-			if (owner == null)
-				throw new ArgumentNullException("owner");
-			this.owner = owner;
 		}
 
 		/// <summary>
@@ -49,84 +40,15 @@ namespace IxdaLio.DrariRix
 		#region Methods
 
 		/// <summary>
-		/// Adds an element to the layer; an element already on the layer is left in place.
-		/// </summary>
-		/// <param name="element">Element to add.</param>
-		public void Add(Element element)
-		{
-			if (!InnerList.Contains(element))
-				List.Add(element);
-		}
-
-		/// <summary>
-		/// Tests whether an element is on the layer.
-		/// </summary>
-		public bool Contains(Element element)
-		{
-			return InnerList.Contains(element);
-		}
-
-		/// <summary>
-		/// Returns the position of an element in the collection, or -1.
-		/// </summary>
-		public int IndexOf(Element element)
-		{
-			return InnerList.IndexOf(element);
-		}
-
-		/// <summary>
-		/// Removes an element from the layer; an element that is not on the layer is ignored.
-		/// </summary>
-		public void Remove(Element element)
-		{
-			if (InnerList.Contains(element))
-				List.Remove(element);
-		}
-
-		/// <summary>
-		/// Copies the elements to an array.
-		/// </summary>
-		public void CopyTo(Element[] array, int index)
-		{
-			InnerList.CopyTo(array, index);
-		}
-
-		/// <summary>
-		/// Disposes the collection.
-		/// </summary>
-		public override void Dispose()
-		{
-			try
-			{
-				if (!Disposed)
-					owner = null;
-			}
-			finally
-			{
-				base.Dispose();
-			}
-		}
-
-		/// <summary>
-		/// Only elements can be referenced by a layer.
-		/// </summary>
-		protected override void OnValidate(object value)
-		{
-			base.OnValidate(value);
-			if (!(value is Element))
-				throw new Exception("This collection only handles items of Element type");
-		}
-
-		/// <summary>
 		/// Checks the lock, the page and duplicates before an element is added.
 		/// </summary>
 		protected override void OnInsert(int index, object item)
 		{
-			if (!Deserializing && owner != null)
+			if (!Deserializing && Owner != null)
 			{
 				Element element = item as Element;
 				CheckLocked();
-				if (owner.Page != null && element.Page != null && element.Page != owner.Page)
+				if (Owner.Page != null && element.Page != null && element.Page != Owner.Page)
 					throw new Exception("Element is not on the same Page as the layer it is getting added to");
 				if (InnerList.Contains(element))
 					throw new Exception("Specified element is already on the layer. Duplicates are not allowed");
@@ -139,7 +61,7 @@ namespace IxdaLio.DrariRix
 		/// </summary>
 		protected override void OnRemove(int index, object item)
 		{
-			if (!Deserializing && owner != null)
+			if (!Deserializing && Owner != null)
 				CheckLocked();
 			base.OnRemove(index, item);
 		}
@@ -151,11 +73,11 @@ namespace IxdaLio.DrariRix
 		{
 			base.InitializeItem(item);
 			Element element = item as Element;
-			if (element != null && owner != null && !Deserializing)
+			if (element != null && Owner != null && !Deserializing)
 			{
 				ElementLayerCollection layers = element.Layers;
-				if (layers != null && !layers.Contains(owner))
-					layers.Add(owner);
+				if (layers != null && !layers.Contains(Owner))
+					layers.Add(Owner);
 			}
 		}
 
@@ -165,11 +87,11 @@ namespace IxdaLio.DrariRix
 		protected override void ResetItem(object item)
 		{
 			Element element = item as Element;
-			if (element != null && owner != null && !Deserializing && element.LayerCount > 0)
+			if (element != null && Owner != null && !Deserializing && element.LayerCount > 0)
 			{
 				ElementLayerCollection layers = element.Layers;
-				if (layers != null && layers.Contains(owner))
-					layers.Remove(owner);
+				if (layers != null && layers.Contains(Owner))
+					layers.Remove(Owner);
 			}
 			base.ResetItem(item);
 		}
@@ -181,8 +103,7 @@ namespace IxdaLio.DrariRix
 		protected override void DeserializeExtraData(StructuredDeserializationArchive archive)
 		{
 			base.DeserializeExtraData(archive);
-			archive.ReadVersion((byte)1, (byte)0, (byte)0, (byte)0);
-			owner = archive.ReadObject() as Layer;
+			ReadOwner(archive);
 		}
 
 		/// <summary>
@@ -192,8 +113,7 @@ namespace IxdaLio.DrariRix
 		protected override void SerializeExtraData(StructuredSerializationArchive archive)
 		{
 			base.SerializeExtraData(archive);
-			archive.WriteVersion((byte)1, (byte)0, (byte)0, (byte)0);
-			archive.WriteObject(owner);
+			WriteOwner(archive);
 		}
 
 		/// <summary>
@@ -201,39 +121,8 @@ namespace IxdaLio.DrariRix
 		/// </summary>
 		private void CheckLocked()
 		{
-			if (owner.Locked && owner.Root is Document)
+			if (Owner.Locked && Owner.Root is Document)
 				throw new Exception("The layer is locked: elements cannot be added to it or removed from it");
-		}
-
-		#endregion
-
-		#region Properties
-
-		/// <summary>
-		/// Gets the base object owner of this collection.
-		/// </summary>
-		protected override BaseObject BaseObjectOwner
-		{
-			get { return owner; }
-		}
-
-		/// <summary>
-		/// Gets the element at the given position (read-only).
-		/// </summary>
-		public Element this[int index]
-		{
-			get { return List[index] as Element; }
-		}
-
-		/// <summary>
-		/// Gets the layer that owns the collection.
-		/// </summary>
-		[Browsable(false)]
-		[Recordable(false)]
-		[Hookable(false)]
-		public Layer Owner
-		{
-			get { return owner; }
 		}
 
 		#endregion

@@ -7,18 +7,13 @@ namespace IxdaLio.DrariRix
 	/// <summary>
 	/// The elements selected on a page. Adding an element to the collection selects it and
 	/// removing it deselects it (<see cref="Element.Selected"/>); the elements are told of the
-	/// change through their SelectedStateChanging/SelectedStateChanged events.
+	/// change through their SelectedStateChanging/SelectedStateChanged events. Disposing the
+	/// collection leaves the elements' selected state as it is.
 	/// </summary>
 	[ContentsHookable(false)]
 	[Editor(typeof(Design.SelectedElementCollectionEditor), typeof(System.Drawing.Design.UITypeEditor))]
-	public sealed class SelectedElementCollection : ExtendedCollectionBase, IList, ICollection, IEnumerable
+	public sealed class SelectedElementCollection : OwnedCollectionBase<Page, Element>, IList, ICollection, IEnumerable
 	{
-		#region Fields
-
-		private Page owner; // Page owning the selection
-
-		#endregion
-
 		#region Constructors
 
 		/// <summary>
@@ -26,11 +21,8 @@ namespace IxdaLio.DrariRix
 		/// </summary>
 		/// <param name="owner">Page that owns the selection.</param>
 		public SelectedElementCollection(Page owner)
-			: base(false)
+			: base(owner)
 		{
-			if (owner == null)
-				throw new ArgumentNullException("owner");
-			this.owner = owner;
 		}
 
 		#endregion
@@ -42,12 +34,12 @@ namespace IxdaLio.DrariRix
 		/// before are deselected. An element already selected is left in place.
 		/// </summary>
 		/// <param name="element">Element to select.</param>
-		public void Add(Element element)
+		public override void Add(Element element)
 		{
 			if (element == null)
 				throw new ArgumentNullException("element");
 
-			if (owner != null && !owner.AllowMultipleElementSelections)
+			if (Owner != null && !Owner.AllowMultipleElementSelections)
 			{
 				for (int i = Count - 1; i >= 0; i--)
 				{
@@ -56,67 +48,7 @@ namespace IxdaLio.DrariRix
 				}
 			}
 
-			if (!InnerList.Contains(element))
-				List.Add(element);
-		}
-
-		/// <summary>
-		/// Tests whether the specified element is selected.
-		/// </summary>
-		public bool Contains(Element element)
-		{
-			return InnerList.Contains(element);
-		}
-
-		/// <summary>
-		/// Returns the position of an element in the selection, or -1.
-		/// </summary>
-		public int IndexOf(Element element)
-		{
-			return InnerList.IndexOf(element);
-		}
-
-		/// <summary>
-		/// Deselects an element; an element that is not selected is ignored.
-		/// </summary>
-		public void Remove(Element element)
-		{
-			if (InnerList.Contains(element))
-				List.Remove(element);
-		}
-
-		/// <summary>
-		/// Copies the selected elements to an array.
-		/// </summary>
-		public void CopyTo(Element[] array, int index)
-		{
-			InnerList.CopyTo(array, index);
-		}
-
-		/// <summary>
-		/// Disposes the collection; the elements keep their selected state.
-		/// </summary>
-		public override void Dispose()
-		{
-			try
-			{
-				if (!Disposed)
-					owner = null;
-			}
-			finally
-			{
-				base.Dispose();
-			}
-		}
-
-		/// <summary>
-		/// Only elements can be selected.
-		/// </summary>
-		protected override void OnValidate(object value)
-		{
-			base.OnValidate(value);
-			if (!(value is Element))
-				throw new Exception("This collection only handles items of Element type");
+			base.Add(element);
 		}
 
 		/// <summary>
@@ -175,37 +107,6 @@ namespace IxdaLio.DrariRix
 				element.RaiseSelectedStateChangedEvent();
 			}
 			base.ResetItem(item);
-		}
-
-		#endregion
-
-		#region Properties
-
-		/// <summary>
-		/// Gets the base object owner of this collection.
-		/// </summary>
-		protected override BaseObject BaseObjectOwner
-		{
-			get { return owner; }
-		}
-
-		/// <summary>
-		/// Gets the selected element at the given position (read-only).
-		/// </summary>
-		public Element this[int index]
-		{
-			get { return List[index] as Element; }
-		}
-
-		/// <summary>
-		/// Gets the page that owns the selection.
-		/// </summary>
-		[Browsable(false)]
-		[Recordable(false)]
-		[Hookable(false)]
-		public Page Owner
-		{
-			get { return owner; }
 		}
 
 		#endregion

@@ -15,18 +15,13 @@ namespace IxdaLio.DrariRix
 	/// style's base style.
 	/// </remarks>
 	[TypeConverter(typeof(IxdaLio.DrariRix.Design.StyleConverter))]
-	public class Style : BaseStyleProperty, ICompositeTypeStyleProperty
+	public class Style : CompositeStyleProperty<Style>
 	{
 		#region Private fields
 
 		private FillProperties fillProperties;
 		private OutlineProperties outlineProperties;
 		private TextProperties textProperties;
-
-		/// <summary>
-		/// The base style, or the shared style of a share.
-		/// </summary>
-		private Style external;
 
 		/// <summary>
 		/// True for a share: the external style is then the shared style.
@@ -40,8 +35,6 @@ namespace IxdaLio.DrariRix
 		public Style(string name)
 			: base(name)
 		{
-			CreateProperties();
-			InitializationCompleted = true;
 		}
 
 		public Style(string name, Style baseStyle)
@@ -57,11 +50,9 @@ namespace IxdaLio.DrariRix
 		protected Style(StructuredDeserializationArchive archive)
 			: base(archive)
 		{
-			CreateProperties();
-			InitializationCompleted = true;
 		}
 
-		private void CreateProperties()
+		protected override void CreateProperties()
 		{
 			fillProperties = new FillProperties("FillProperties", this);
 			outlineProperties = new OutlineProperties("OutlineProperties", this);
@@ -71,20 +62,6 @@ namespace IxdaLio.DrariRix
 		#endregion
 
 		#region Public methods
-
-		public override void ClearLocalValue()
-		{
-			bool raise = HasLocalValue;
-			DelayValueChangedEvent(true, raise);
-			try
-			{
-				StylePropertyHelper.ClearLocalValues(Properties);
-			}
-			finally
-			{
-				DelayValueChangedEvent(false, raise);
-			}
-		}
 
 		/// <summary>
 		/// Creates a copy of the style: same name, base or shared style and local values.
@@ -121,10 +98,8 @@ namespace IxdaLio.DrariRix
 			try
 			{
 				copyTo.shared = false;
-				copyTo.SetExternalSource(external, false);
-				StylePropertyHelper.CopyLocalValues(fillProperties.Properties, copyTo.fillProperties.Properties);
-				StylePropertyHelper.CopyLocalValues(outlineProperties.Properties, copyTo.outlineProperties.Properties);
-				StylePropertyHelper.CopyLocalValues(textProperties.Properties, copyTo.textProperties.Properties);
+				copyTo.SetExternalSource(External, false);
+				CopyLocalValues(this, copyTo);
 				copyTo.shared = shared;
 			}
 			finally
@@ -148,29 +123,13 @@ namespace IxdaLio.DrariRix
 		public Style CreateShare(string name)
 		{
 			Style source = this;
-			while (source.shared && source.external != null)
-				source = source.external;
+			while (source.shared && source.External != null)
+				source = source.External;
 
 			Style share = new Style(name);
 			share.SetExternalSource(source, false);
 			share.shared = true;
 			return share;
-		}
-
-		public override void Dispose()
-		{
-			if (!Disposed)
-			{
-				StylePropertyHelper.Dispose(Properties);
-				external = null;
-			}
-			base.Dispose();
-		}
-
-		public override void Localize(bool replaceCurrentLocalValue)
-		{
-			Unshare();
-			StylePropertyHelper.Localize(Properties, replaceCurrentLocalValue);
 		}
 
 		/// <summary>
@@ -196,45 +155,13 @@ namespace IxdaLio.DrariRix
 		/// </summary>
 		public Style Merge(Style mergeWith)
 		{
-			string name = (Name == mergeWith.Name || Name.Length > 0) ? Name : mergeWith.Name;
-			Style merged = new Style(name);
-			Style mergedExternal = (external != null) ? BaseStyle : mergeWith.BaseStyle;
+			Style merged = new Style(GetMergedName(mergeWith));
+			Style mergedExternal = (External != null) ? BaseStyle : mergeWith.BaseStyle;
 			merged.SetExternalSource(mergedExternal, false);
 			StylePropertyHelper.MergeLocalValues(merged.fillProperties.Properties, fillProperties.Properties, mergeWith.fillProperties.Properties);
 			StylePropertyHelper.MergeLocalValues(merged.outlineProperties.Properties, outlineProperties.Properties, mergeWith.outlineProperties.Properties);
 			StylePropertyHelper.MergeLocalValues(merged.textProperties.Properties, textProperties.Properties, mergeWith.textProperties.Properties);
 			return merged;
-		}
-
-		public override void SetExternalSource(IStyleProperty external, bool keepLocalValue)
-		{
-			SetExternalSource(external as Style, keepLocalValue);
-		}
-
-		/// <summary>
-		/// Sets the style this one takes its values from (the shared style of a share, otherwise
-		/// the base style); without keepLocalValue the local values are cleared.
-		/// </summary>
-		public void SetExternalSource(Style external, bool keepLocalValue)
-		{
-			for (Style ancestor = external; ancestor != null; ancestor = ancestor.external)
-				if (ancestor == this)
-					throw new ArgumentException("A style cannot be based on itself or on a style based on it.", "external");
-			bool raise = this.external != external || (!keepLocalValue && HasLocalValue);
-			DelayValueChangedEvent(true, raise);
-			try
-			{
-				this.external = external;
-				if (external == null)
-					shared = false;
-				fillProperties.SetExternalSource(external != null ? external.fillProperties : null, keepLocalValue);
-				outlineProperties.SetExternalSource(external != null ? external.outlineProperties : null, keepLocalValue);
-				textProperties.SetExternalSource(external != null ? external.textProperties : null, keepLocalValue);
-			}
-			finally
-			{
-				DelayValueChangedEvent(false, raise);
-			}
 		}
 
 		public void ResetBaseStyle()
@@ -256,36 +183,26 @@ namespace IxdaLio.DrariRix
 
 		#region Serialization
 
-		[Description("Deserializes the object using the given archive.")]
-		public override void Deserialize(StructuredDeserializationArchive archive)
+		/// <summary>
+		/// Reads the share flag, the base or shared style and the local values.
+		/// </summary>
+		protected override void DeserializeValues(StructuredDeserializationArchive archive)
 		{
-			Deserializing = true;
-			try
-			{
-				base.Deserialize(archive);
-				archive.ReadVersion(1, 0, 0, 0);
-				SetName(archive.ReadString());
-				bool isShare = archive.ReadBoolean();
-				SetExternalSource(archive.ReadObject() as Style, false);
-				shared = isShare && external != null;
-				fillProperties.ReadLocalValues(archive);
-				outlineProperties.ReadLocalValues(archive);
-				textProperties.ReadLocalValues(archive);
-			}
-			finally
-			{
-				Deserializing = false;
-			}
+			bool isShare = archive.ReadBoolean();
+			SetExternalSource(archive.ReadObject() as Style, false);
+			shared = isShare && External != null;
+			fillProperties.ReadLocalValues(archive);
+			outlineProperties.ReadLocalValues(archive);
+			textProperties.ReadLocalValues(archive);
 		}
 
-		[Description("Serializes the object using the given archive.")]
-		public override void Serialize(StructuredSerializationArchive archive)
+		/// <summary>
+		/// Writes the share flag, the base or shared style and the local values.
+		/// </summary>
+		protected override void SerializeValues(StructuredSerializationArchive archive)
 		{
-			base.Serialize(archive);
-			archive.WriteVersion(1, 0, 0, 0);
-			archive.Write(Name);
 			archive.Write(shared);
-			archive.WriteObject(external);
+			archive.WriteObject(External);
 			fillProperties.WriteLocalValues(archive);
 			outlineProperties.WriteLocalValues(archive);
 			textProperties.WriteLocalValues(archive);
@@ -293,7 +210,35 @@ namespace IxdaLio.DrariRix
 
 		#endregion
 
-		#region Internal methods
+		#region Protected and internal methods
+
+		/// <summary>
+		/// The external style (the shared style of a share, otherwise the base style) must not be
+		/// this style nor a style based on it.
+		/// </summary>
+		protected override void CheckExternalSource(Style external)
+		{
+			for (Style ancestor = external; ancestor != null; ancestor = ancestor.External)
+				if (ancestor == this)
+					throw new ArgumentException("A style cannot be based on itself or on a style based on it.", "external");
+		}
+
+		/// <summary>
+		/// A style without an external style is no share.
+		/// </summary>
+		protected override void OnExternalSourceSet()
+		{
+			if (External == null)
+				shared = false;
+		}
+
+		/// <summary>
+		/// A share becomes an ordinary style before a value of it becomes local.
+		/// </summary>
+		internal override void PrepareLocalChange()
+		{
+			Unshare();
+		}
 
 		/// <summary>
 		/// Turns a share into an ordinary style with the same look: it takes over the local values
@@ -304,7 +249,7 @@ namespace IxdaLio.DrariRix
 		{
 			if (!shared)
 				return;
-			Style sharedStyle = external;
+			Style sharedStyle = External;
 			shared = false;
 			if (sharedStyle == null)
 				return;
@@ -312,15 +257,23 @@ namespace IxdaLio.DrariRix
 			DelayValueChangedEvent(true, false);
 			try
 			{
-				StylePropertyHelper.CopyLocalValues(sharedStyle.fillProperties.Properties, fillProperties.Properties);
-				StylePropertyHelper.CopyLocalValues(sharedStyle.outlineProperties.Properties, outlineProperties.Properties);
-				StylePropertyHelper.CopyLocalValues(sharedStyle.textProperties.Properties, textProperties.Properties);
+				CopyLocalValues(sharedStyle, this);
 				SetExternalSource(sharedStyle.BaseStyle, true);
 			}
 			finally
 			{
 				DelayValueChangedEvent(false, false);
 			}
+		}
+
+		/// <summary>
+		/// Copies the local values of the fill, outline and text properties of one style to another.
+		/// </summary>
+		private static void CopyLocalValues(Style source, Style destination)
+		{
+			StylePropertyHelper.CopyLocalValues(source.fillProperties.Properties, destination.fillProperties.Properties);
+			StylePropertyHelper.CopyLocalValues(source.outlineProperties.Properties, destination.outlineProperties.Properties);
+			StylePropertyHelper.CopyLocalValues(source.textProperties.Properties, destination.textProperties.Properties);
 		}
 
 		#endregion
@@ -336,7 +289,7 @@ namespace IxdaLio.DrariRix
 		[TypeConverter(typeof(IxdaLio.DrariRix.Design.ExternalStyleConverter))]
 		public Style BaseStyle
 		{
-			get { return shared ? null : external; }
+			get { return shared ? null : External; }
 			set
 			{
 				if (value != BaseStyle)
@@ -354,7 +307,7 @@ namespace IxdaLio.DrariRix
 		[Browsable(false), Hookable(false), Recordable(false)]
 		public Style SharedStyle
 		{
-			get { return shared ? external : null; }
+			get { return shared ? External : null; }
 		}
 
 		[Category("Appearance")]
@@ -379,15 +332,9 @@ namespace IxdaLio.DrariRix
 		}
 
 		/// <summary>
-		/// Gets whether the style holds any local value.
+		/// The fill, outline and text properties.
 		/// </summary>
-		[Browsable(false), Hookable(false), Recordable(false)]
-		public bool HasLocalValue
-		{
-			get { return StylePropertyHelper.HasLocalValue(Properties); }
-		}
-
-		private IStyleProperty[] Properties
+		internal override IStyleProperty[] ContainedProperties
 		{
 			get { return new IStyleProperty[] { fillProperties, outlineProperties, textProperties }; }
 		}

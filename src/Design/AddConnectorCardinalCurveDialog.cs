@@ -1,29 +1,16 @@
 using IxdaLio.DrariRix.Geometry2D;
-using IxdaLio.DrariRix.Measurement;
 
 namespace IxdaLio.DrariRix.Design
 {
     /// <summary>
     /// Dialog that seeds a cardinal curve connector with three points inside the suggested rectangle.
+    /// The points are offered as by <see cref="AddElementCardinalCurveDialog"/>; only the element built differs.
     /// </summary>
-    internal class AddConnectorCardinalCurveDialog : AddPrimitiveElementDialog
+    internal class AddConnectorCardinalCurveDialog : AddElementCardinalCurveDialog
     {
         public AddConnectorCardinalCurveDialog (ContainerElementCollection collection)
             : base (collection)
         {
-        }
-
-        protected internal override AddPrimitiveElementDialog.ElementPrimaryProperties GetPrimaryProperties ()
-        {
-            AddPrimitiveElementDialog.ElementPrimaryProperties prims = new AddPrimitiveElementDialog.ElementPrimaryProperties();
-            Rectangle2D boundingRect = this.GenerateBoundingRectangle ();
-            CardinalCurve curve = new CardinalCurve ();
-            curve.Add (new Point2D (boundingRect.Left, boundingRect.Top));
-            // The middle point is off the diagonal, as for the closed cardinal curve dialog.
-            curve.Add (new Point2D (boundingRect.Left + (boundingRect.Width / 4.0), boundingRect.Bottom - (boundingRect.Height / 4.0)));
-            curve.Add (new Point2D (boundingRect.Right, boundingRect.Bottom));
-            prims ["CardinalCurve", typeof (CardinalCurve)] = curve;
-            return prims;
         }
 
         protected internal override Element SetPrimaryProperties (AddPrimitiveElementDialog.ElementPrimaryProperties primaryProperties)

@@ -3,13 +3,12 @@ namespace IxdaLio.DrariRix.Design
 	using System;
 	using System.ComponentModel;
 	using System.Drawing;
-	using System.Windows.Forms;
 
 	/// <summary>
 	/// Dialog of the <see cref="PropertyBagEditor"/> that creates a new extended property (name and type) for a property bag.
 	/// </summary>
 	[Description("Create Extended Property Dialog class.")]
-	public class CreateExtendedPropertyDialog : Form
+	public class CreateExtendedPropertyDialog : CreateNamedItemDialog
 	{
 		/// <summary>The value types an extended property can have.</summary>
 		private static readonly Type[] valueTypes = new Type[]
@@ -23,32 +22,19 @@ namespace IxdaLio.DrariRix.Design
 		[Description("The descriptor of the property created.")]
 		private PropertyBagEntryDescriptor instantiatedExtendedProperty;
 
-		private Label nameLabel;
-		private TextBox nameTextBox;
-		private Label typeLabel;
-		private ComboBox typeComboBox;
-		private Button okButton;
-		private Button cancelButton;
-
 		/// <summary>
 		/// Constructor.
 		/// </summary>
 		/// <param name="propertyBag">The property bag the property is created for.</param>
 		public CreateExtendedPropertyDialog(PropertyBag propertyBag)
+			: base("property", "&Type:", "Create Extended Property")
 		{
-			// Required for Windows Form Designer support
-			InitializeComponent();
-
 			this.propertyBag = propertyBag;
 			foreach (Type type in valueTypes)
-				this.typeComboBox.Items.Add(new TypeEntry(type));
-			this.typeComboBox.SelectedIndex = 0;
+				this.ChoiceComboBox.Items.Add(new TypeEntry(type));
+			this.ChoiceComboBox.SelectedIndex = 0;
 
-			int index = 1;
-			while (IsNameUsed("Property" + index))
-				index++;
-			this.nameTextBox.Text = "Property" + index;
-			this.nameTextBox.SelectAll();
+			ProposeName("Property");
 		}
 
 		/// <summary>
@@ -60,7 +46,7 @@ namespace IxdaLio.DrariRix.Design
 			get { return this.instantiatedExtendedProperty; }
 		}
 
-		private bool IsNameUsed(string name)
+		private protected override bool IsNameUsed(string name)
 		{
 			if (this.propertyBag == null)
 				return false;
@@ -82,21 +68,16 @@ namespace IxdaLio.DrariRix.Design
 			return true;
 		}
 
-		private void OnOkClick(object sender, EventArgs e)
+		private protected override string CheckName(string name)
 		{
-			string name = this.nameTextBox.Text.Trim();
 			if (!IsValidName(name))
-			{
-				MessageBox.Show(this, "The name must start with a letter and hold only letters, digits and underscores.", this.Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-				return;
-			}
-			if (IsNameUsed(name))
-			{
-				MessageBox.Show(this, "A property named '" + name + "' already exists.", this.Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-				return;
-			}
+				return "The name must start with a letter and hold only letters, digits and underscores.";
+			return null;
+		}
 
-			Type type = ((TypeEntry)this.typeComboBox.SelectedItem).Type;
+		private protected override void CreateItem(string name)
+		{
+			Type type = ((TypeEntry)this.ChoiceComboBox.SelectedItem).Type;
 			object value = null;
 			if (type == typeof(string))
 				value = string.Empty;
@@ -105,76 +86,6 @@ namespace IxdaLio.DrariRix.Design
 
 			Type containerType = this.propertyBag == null ? typeof(PropertyBag) : this.propertyBag.GetType();
 			this.instantiatedExtendedProperty = new PropertyBagEntryDescriptor(containerType, name, type, true, true, value);
-			this.DialogResult = DialogResult.OK;
-			this.Close();
-		}
-
-		private void InitializeComponent()
-		{
-			this.nameLabel = new Label();
-			this.nameTextBox = new TextBox();
-			this.typeLabel = new Label();
-			this.typeComboBox = new ComboBox();
-			this.okButton = new Button();
-			this.cancelButton = new Button();
-			this.SuspendLayout();
-			//
-			// nameLabel
-			//
-			this.nameLabel.Location = new Point(8, 12);
-			this.nameLabel.Size = new Size(72, 16);
-			this.nameLabel.Text = "&Name:";
-			//
-			// nameTextBox
-			//
-			this.nameTextBox.Location = new Point(88, 9);
-			this.nameTextBox.Size = new Size(192, 20);
-			//
-			// typeLabel
-			//
-			this.typeLabel.Location = new Point(8, 42);
-			this.typeLabel.Size = new Size(72, 16);
-			this.typeLabel.Text = "&Type:";
-			//
-			// typeComboBox
-			//
-			this.typeComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
-			this.typeComboBox.Location = new Point(88, 39);
-			this.typeComboBox.Size = new Size(192, 21);
-			//
-			// okButton
-			//
-			this.okButton.Location = new Point(124, 72);
-			this.okButton.Size = new Size(75, 23);
-			this.okButton.Text = "OK";
-			this.okButton.Click += new EventHandler(this.OnOkClick);
-			//
-			// cancelButton
-			//
-			this.cancelButton.DialogResult = DialogResult.Cancel;
-			this.cancelButton.Location = new Point(205, 72);
-			this.cancelButton.Size = new Size(75, 23);
-			this.cancelButton.Text = "Cancel";
-			//
-			// CreateExtendedPropertyDialog
-			//
-			this.AcceptButton = this.okButton;
-			this.CancelButton = this.cancelButton;
-			this.ClientSize = new Size(288, 103);
-			this.Controls.Add(this.nameLabel);
-			this.Controls.Add(this.nameTextBox);
-			this.Controls.Add(this.typeLabel);
-			this.Controls.Add(this.typeComboBox);
-			this.Controls.Add(this.okButton);
-			this.Controls.Add(this.cancelButton);
-			this.FormBorderStyle = FormBorderStyle.FixedDialog;
-			this.MaximizeBox = false;
-			this.MinimizeBox = false;
-			this.ShowInTaskbar = false;
-			this.StartPosition = FormStartPosition.CenterParent;
-			this.Text = "Create Extended Property";
-			this.ResumeLayout(false);
-			this.PerformLayout();
 		}
 
 		/// <summary>

@@ -71,36 +71,21 @@ namespace IxdaLio.DrariRix.Design
 			this.candidatesListBox.SelectedIndexChanged += new EventHandler(this.OnSelectionChanged);
 			this.candidatesListBox.DoubleClick += new EventHandler(this.OnCandidateDoubleClick);
 			//
-			// okButton
+			// okButton, cancelButton
 			//
+			DialogLayout.LayOutOkCancel(this, this.okButton, this.cancelButton, 236);
 			this.okButton.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
 			this.okButton.DialogResult = DialogResult.OK;
-			this.okButton.Location = new Point(124, 236);
-			this.okButton.Size = new Size(75, 23);
-			this.okButton.Text = "OK";
-			//
-			// cancelButton
-			//
 			this.cancelButton.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
-			this.cancelButton.DialogResult = DialogResult.Cancel;
-			this.cancelButton.Location = new Point(205, 236);
-			this.cancelButton.Size = new Size(75, 23);
-			this.cancelButton.Text = "Cancel";
 			//
 			// CrossReferencePickerForm
 			//
-			this.AcceptButton = this.okButton;
-			this.CancelButton = this.cancelButton;
 			this.ClientSize = new Size(288, 267);
 			this.Controls.Add(this.promptLabel);
 			this.Controls.Add(this.candidatesListBox);
 			this.Controls.Add(this.okButton);
 			this.Controls.Add(this.cancelButton);
 			this.FormBorderStyle = FormBorderStyle.SizableToolWindow;
-			this.MinimizeBox = false;
-			this.MaximizeBox = false;
-			this.ShowInTaskbar = false;
-			this.StartPosition = FormStartPosition.CenterParent;
 			this.ResumeLayout(false);
 		}
 
