@@ -659,6 +659,7 @@ namespace IxdaLio.DrariRix
 				this.documentInfoNeedsSerialization = archive.ReadBoolean();
 			if (this.documentInfoNeedsSerialization)
 				this.documentInfo = archive.ReadObject() as DocumentInfo;
+			StyleBagManager.Unregister(this.styles);
 			this.styles = archive.ReadObject() as StyleBag;
 			if (serializationVerion < DottedVersion.BuildVersion(1,0,0,4))
 			{
@@ -801,6 +802,7 @@ namespace IxdaLio.DrariRix
 			if (styles != null)
 			{
 				styles.Clear();
+				StyleBagManager.Unregister(styles);
 				styles = null;
 			}
 			if (defaultStyle != null)

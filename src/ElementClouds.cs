@@ -532,7 +532,9 @@ namespace IxdaLio.DrariRix
 
         private void HookInternalGeometryEvents()
         {
-            if (lines != null)
+            // Lines shared with the base ElementLines are already hooked there; hooking them again
+            // would run each change twice (two control points per added point).
+            if (lines != null && lines != base.InternalLines)
             {
                 lines.CollectionChanging += new CollectionChangeEventHandler(OnInternalGeometryCollectionChanging);
                 lines.CollectionChanged += new CollectionChangeEventHandler(OnInternalGeometryCollectionChanged);

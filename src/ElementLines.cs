@@ -188,7 +188,8 @@ namespace IxdaLio.DrariRix {
 		public override void CompleteContextMenu(IList activeObjects, ContextMenuContext context, Point2D interactiveLogicalLocation, ContextMenu menu) {
 			base.CompleteContextMenu(activeObjects, context, interactiveLogicalLocation, menu);
 
-			if (context == ContextMenuContext.Element) {
+			// ElementClouds adds these items itself, with handlers that keep the clouds type.
+			if (context == ContextMenuContext.Element && !(this is ElementClouds)) {
 				bool addSeparator = menu.MenuItems.Count > 0;
 				int nextItemIndex = 0;
 

@@ -7,7 +7,7 @@ using System.Collections;
 namespace IxdaLio.DrariRix
 {
 	/// <summary>
-	/// Provides parameters for <see cref="GraphLayoutEngineBase.OnFinalizeGraphLayout"/>.
+	/// Provides parameters for <see cref="GraphLayoutEngineBase.OnFinalizeLayout"/>.
 	/// </summary>
 	public class FinalizeGraphLayoutEventArgs : EventArgs
 	{

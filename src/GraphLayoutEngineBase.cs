@@ -402,12 +402,11 @@ namespace IxdaLio.DrariRix
 					if (releaseSubgraphs)
 						instance.Dispose();
 				}
-				// Reset only on success; if layout throws, the flag stays set and later change
-				// notifications will not mark the data dirty.
-				LayingOutGraph = false;
 			}
 			finally
 			{
+				// Reset even when the layout throws, so later changes still mark the data dirty.
+				LayingOutGraph = false;
 				if (releaseNodesCache)
 					boundsNodes = null;
 				Container.EndUpdate(true, false, true);

@@ -386,7 +386,7 @@ namespace IxdaLio.DrariRix {
 						// cloned layers, not the source's layers.
 						sourcePage.activeLayers = new ActiveLayerCollection( sourcePage );
 						foreach( Layer layer in activeLayers ) {
-							sourcePage.activeLayers.Add( sourcePage.layers[ activeLayers.IndexOf( layer ) ] );
+							sourcePage.activeLayers.Add( sourcePage.layers[ layers.IndexOf( layer ) ] );
 						}
 						sourcePage.HookActiveLayersEvents();
 					}

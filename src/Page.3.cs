@@ -520,7 +520,7 @@ namespace IxdaLio.DrariRix
                             Measurement.MeasurementUnit gridFixedCoordinate = Measurement.MeasurementUnit.Empty;
                             // In coordinate systems where Y grows upward the vertical grid is
                             // measured from the page height instead of the top.
-                            if (CoordinateSystem == Geometry2D.CoordinateSystem2D.XPlusYMinus ||
+                            if (CoordinateSystem == Geometry2D.CoordinateSystem2D.XMaxYMax ||
                                 CoordinateSystem == Geometry2D.CoordinateSystem2D.XMinYMax)
                             {
                                 gridFixedCoordinate = PageSize.DisplaySize.Size.Height;
@@ -760,7 +760,7 @@ namespace IxdaLio.DrariRix
 
                 RulerDirection rulerDirection = RulerDirection.NearToFar;
                 Measurement.MeasurementUnit rulerFixedCoordinate = Measurement.MeasurementUnit.Empty;
-                if (CoordinateSystem == Geometry2D.CoordinateSystem2D.XPlusYMinus ||
+                if (CoordinateSystem == Geometry2D.CoordinateSystem2D.XMaxYMax ||
                     CoordinateSystem == Geometry2D.CoordinateSystem2D.XMinYMax)
                 {
                     rulerDirection = RulerDirection.FarToNear;

@@ -718,7 +718,7 @@ namespace IxdaLio.DrariRix
 
 				// Create the operation queue unique to this Cartesian coordinate system.
 				TransformOperationQueue res = null;
-				// XMinYMin is not listed here, so no queue is built for it and null is cached and
+				// XMaxYMin is not listed here, so no queue is built for it and null is cached and
 				// returned.
 				switch (CoordinateSystem)
 				{
@@ -852,7 +852,7 @@ namespace IxdaLio.DrariRix
 		[Category("Rulers and grids")]
 		[Recordable(true)]
 		[Description("Coordinate system of the page. Used to specify Cartesian coordinates, which are special coordinates only available to Page objects. Determines the origin and direction of the coordinate system.")]
-		[DefaultValue(Geometry2D.CoordinateSystem2D.XMinYMin)]
+		[DefaultValue(Geometry2D.CoordinateSystem2D.XMaxYMin)]
 		[InvalidateOnChanged(true)]
 		public CoordinateSystem2D CoordinateSystem
 		{

@@ -345,10 +345,11 @@ namespace IxdaLio.DrariRix
 				// the trees dirty. Without it, the layout would invalidate its own data.
 				LayingOutTree = true;
 				OnLayoutSubtree (node);
-				LayingOutTree = false;
 			}
 			finally
 			{
+				// Reset even when the layout throws, so later changes still mark the trees dirty.
+				LayingOutTree = false;
 				bool needToInvalidate = false;
 				if (creating_bounds)
 				{

@@ -451,7 +451,7 @@ namespace IxdaLio.DrariRix
 		/// <returns>Returns true if the instance zoomLevel1 is less than or equal to zoomLevel2.</returns>
 		public static bool operator<=(ZoomLevel zoomLevel1, ZoomLevel zoomLevel2)
 		{
-			// null <= x is always true, even when x is an instance for which null < x is false.
+			// null <= x is always true, as a null sorts below any instance and equals null.
 			if (zoomLevel1 == null)
 			{
 				return true;

@@ -183,6 +183,22 @@ namespace IxdaLio.DrariRix.Tests
 		}
 
 		[Fact]
+		public void CloudsAddOneControlPointAndOneMenuItemPerPointLikeLines()
+		{
+			Element clouds = Make("Clouds"), lines = Make("Lines");
+			NewPage(clouds, lines);
+			foreach (Element element in new[] { clouds, lines })
+			{
+				element.Selected = true;
+				((IList)((PolyPrimitiveElement)element).Points).Add(P(70, 10));
+				Assert.Equal(2, element.ControlPoints.Count);
+				var menu = new ContextMenu();
+				element.CompleteContextMenu(new ArrayList { element }, ContextMenuContext.Element, P(30, 0), menu);
+				Assert.Single(menu.MenuItems.Cast<MenuItem>(), item => item.Text == "Delete point");
+			}
+		}
+
+		[Fact]
 		public void BreakAndMergeRebuildThePolyline()
 		{
 			var line = new ElementLine(P(10, 10), P(50, 30));

@@ -145,6 +145,31 @@ namespace IxdaLio.DrariRix.Tests
 			Assert.True(Mm(child.Bounds.Top) > Mm(root.Bounds.Bottom));
 		}
 
+		[Theory]
+		[InlineData("Tree")]
+		[InlineData("Hierarchical")]
+		public void EngineStillSeesNewElementsAfterAHandlerThrewDuringALayout(string style)
+		{
+			var page = NewPage();
+			var root = Box(page, 5, 5);
+			var child = Box(page, 5, 5);
+			Connect(page, root, child);
+			page.LayoutStyle = style;
+			bool fail = true;
+			System.Action once = () => { if (fail) { fail = false; throw new System.InvalidOperationException("handler"); } };
+			if (page.LayoutEngine is TreeLayoutEngineBase tree)
+				tree.Continue += (s, e) => once();
+			else
+				((GraphLayoutEngineBase)page.LayoutEngine).FinalizeLayout += (s, e) => once();
+			Assert.Throws<System.InvalidOperationException>(() => page.LayoutEngine.LayoutElements());
+
+			var late = Box(page, 150, 150);
+			Connect(page, root, late);
+			page.LayoutEngine.LayoutElements();
+			Assert.Equal(Mm(child.Bounds.Top), Mm(late.Bounds.Top), 3);
+			AssertNoOverlap(root, child, late);
+		}
+
 		[Fact]
 		public void RadialEnginePutsEachGenerationOnItsOwnRing()
 		{

@@ -168,11 +168,58 @@ namespace IxdaLio.DrariRix.Tests
             {
                 Assert.True(db.ImportLibrary(export, false));
                 Assert.Equal("FlowItem", db.GetTemplate(db.GetLibrary("Flow").Templates[0]).Name);
+                Assert.True(db.ImportLibrary(export, false));
+                Assert.Equal(new[] { "FlowItem" }, ToNames(db, db.GetLibrary("Flow")));
                 Answer(Choose("createNewRadioButton"), Choose("createNewRadioButton"));
                 Assert.True(db.ImportLibrary(export, true));
                 Assert.Equal(3, db.LibraryObjects.Count);
-                Assert.Equal("CopyOfFlowItem", db.GetTemplate(db.GetLibrary("CopyOfFlow").Templates[0]).Name);
+                Assert.Equal(new[] { "CopyOfFlowItem" }, ToNames(db, db.GetLibrary("CopyOfFlow")));
             }
+        }
+
+        // A box type of this test assembly, so that a template holding one depends on an assembly.
+        public class TestBox : ElementRectangle
+        {
+        }
+
+        [Fact]
+        public void ExportPacksTheAssembliesTheTemplatesNeedWithAndWithoutTheSelector()
+        {
+            string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "libdeps" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            string export = System.IO.Path.Combine(folder, "custom.libexport");
+            using (var db = new LibraryDatabase(System.IO.Path.Combine(folder, "source.lib"), true))
+            {
+                var library = new Library.Library();
+                library.Name = "Custom";
+                db.AddLibrary(library);
+                var box = new TestBox();
+                NewPage().Elements.Add(box);
+                var clipping = new ElementClipping();
+                clipping.CopyElement(box);
+                var template = new Template(clipping);
+                template.Name = "CustomBox";
+                db.AddTemplate(template);
+                library.Templates.Add(template.ObjectId);
+
+                bool okWithNoneChecked = true;
+                Answer(form => Field<Button>(form, "okButton").PerformClick(), form =>
+                {
+                    Field<ListView>(form, "assemblyList").Items[0].Checked = false;
+                    okWithNoneChecked = Field<Button>(form, "okButton").Enabled;
+                    Field<Button>(form, "cancelButton").PerformClick();
+                });
+                Assert.False(db.ExportLibrary(library, export, true));
+                Assert.False(okWithNoneChecked);
+                Assert.True(db.ExportLibrary(library, export, false));
+            }
+            using (var db = new LibraryDatabase(System.IO.Path.Combine(folder, "target.lib"), true))
+            {
+                Assert.True(db.ImportLibrary(export, false));
+                var clipping = (ElementClipping)db.GetTemplate("CustomBox").DocumentClipping;
+                Assert.IsType<TestBox>(clipping.Elements[0].Element);
+            }
+            Directory.Delete(folder, true);
         }
 
         [Fact]

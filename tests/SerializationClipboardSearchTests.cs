@@ -471,6 +471,8 @@ namespace IxdaLio.DrariRix.Tests
 
             var found = SearchDom.FindElements(document, Expression(expression));
             Assert.Equal(expected, string.Join(" ", found.Cast<Element>().Select(e => e.Name)));
+            var clone = (SearchExpression)Expression(expression).Clone();
+            Assert.Equal(expected, string.Join(" ", SearchDom.FindElements(document, clone).Cast<Element>().Select(e => e.Name)));
             var elements = new SearchForType(typeof(Element), true).And(Expression(expression));
             Assert.Equal(found.Count, page.MatchCount(elements));
             Assert.Equal(found.Count, document.Find(elements).Count);

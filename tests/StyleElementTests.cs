@@ -121,6 +121,18 @@ namespace IxdaLio.DrariRix.Tests
         }
 
         [Fact]
+        public void DisposedDocumentLeavesTheStyleBagRegister()
+        {
+            var document = new Document();
+            var bag = document.Styles;
+            var register = (System.Collections.ArrayList)typeof(StyleBagManager).GetField("StyleBags", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+            Assert.Same(bag, StyleBagManager.GetStyleBag(bag["Normal"]));
+            document.Dispose();
+            lock (register)
+                Assert.DoesNotContain(bag, register.ToArray());
+        }
+
+        [Fact]
         public void StyleChangeEventBubblesUpToTheStyle()
         {
             var style = new Style("Plain");

@@ -12,9 +12,7 @@ namespace IxdaLio.DrariRix.Geometry2D
 		/// <summary>X grows to the left and Y grows upwards (origin at the bottom right).</summary>
 		XMinYMax = 2,
 		/// <summary>X grows to the left and Y grows downwards (origin at the top right).</summary>
-		XMinYMin = 3,
-		/// <summary>X grows in the positive direction and Y in the negative direction.</summary>
-		XPlusYMinus = 4
+		XMinYMin = 3
 	}
 
 	/// <summary>

@@ -37,8 +37,8 @@ namespace IxdaLio.DrariRix.Library
             this.assemblyNames = assemblyNames;
 		}
 
-        [System.ComponentModel.Description("Handle the ItemCheck event for the assembly list.")]
-        void assemblyList_ItemCheck(object sender, System.Windows.Forms.ItemCheckEventArgs e)
+        [System.ComponentModel.Description("Handle the ItemChecked event for the assembly list.")]
+        void assemblyList_ItemChecked(object sender, System.Windows.Forms.ItemCheckedEventArgs e)
         {
             okButton.Enabled = assemblyList.CheckedItems.Count > 0;
         }
@@ -146,6 +146,7 @@ namespace IxdaLio.DrariRix.Library
             this.assemblyList.Size = new System.Drawing.Size(376, 256);
             this.assemblyList.TabIndex = 1;
             this.assemblyList.View = System.Windows.Forms.View.Details;
+            this.assemblyList.ItemChecked += new System.Windows.Forms.ItemCheckedEventHandler(this.assemblyList_ItemChecked);
             //itemColumnHeader
             this.itemColumnHeader.Text = "Items";
             this.itemColumnHeader.Width = 356;

@@ -105,6 +105,13 @@ namespace IxdaLio.DrariRix.Library
 
                 dependentAssemblyNames = assemblySelector.SelectedAssemblyNames;
             }
+            else
+            {
+                // Without the selector the paths are turned into AssemblyName objects here, as the
+                // selector does, because the packing loop below takes AssemblyName entries.
+                for (int index = 0; index < dependentAssemblyNames.Count; index++)
+                    dependentAssemblyNames[index] = new AssemblyName { CodeBase = (string)dependentAssemblyNames[index] };
+            }
 
             FileStream stream = null;
             DocumentStream docStream = null;

@@ -278,9 +278,15 @@ namespace IxdaLio.DrariRix.Library
 										library.Templates.Add(template.ObjectId);
 										break;
 								}
+								// Each answer has listed what it keeps; Skip lists nothing.
+								continue;
 							}
 							else
+							{
+								// Without UI the imported template replaces the existing one.
 								database.RemoveTemplateById(template.ObjectId);
+								database.AddTemplate(template);
+							}
 						}
 						else if (database.TemplateObjects.Contains(template.Name))
 						{
@@ -325,9 +331,14 @@ namespace IxdaLio.DrariRix.Library
 										break;
 									}
 								}
+								continue;
 							}
 							else
-								database.RemoveTemplateById(template.ObjectId);
+							{
+								// The clashing template has another id, so it is found by name.
+								database.RemoveTemplateById(database.GetTemplate(template.Name).ObjectId);
+								database.AddTemplate(template);
+							}
 						}
 						else
 							database.AddTemplate(template);

@@ -105,7 +105,7 @@ namespace IxdaLio.DrariRix.Library
 			else
 			{
 				assemblyName = TypeMappingHelper.MapAssemblyFromDundasToBravotor(archive.ReadHashedString());
-				typeName = TypeMappingHelper.MapAssemblyFromDundasToBravotor(archive.ReadHashedString());
+				typeName = TypeMappingHelper.MapTypeFromDundasToBravotor(archive.ReadHashedString());
 				instanceName = archive.ReadHashedString();
 			}
 		}

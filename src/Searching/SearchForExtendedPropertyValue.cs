@@ -31,6 +31,15 @@ namespace IxdaLio.DrariRix.Searching
 		}
 
 		/// <summary>
+		/// Clone
+		/// </summary>
+		/// <returns>cloned object</returns>
+		public override object Clone()
+		{
+			return new SearchForExtendedPropertyValue( Name, Type, Value );
+		}
+
+		/// <summary>
 		/// Match
 		/// </summary>
 		public override bool Match(BaseObject obj)
