@@ -1062,7 +1062,7 @@ namespace IxdaLio.DrariRix
 				// table, so a late Elapsed for it is ignored.
 				if ( !Timers.ContainsValue( timer ) )
 					return;
-				if ( timer.Enabled )
+				if ( timer.Enabled || !timer.AutoReset )
 				{
 					// The table maps name to timer, so the name is found by a reverse scan. If the
 					// timer is somehow absent, String.Empty is passed on.

@@ -1360,9 +1360,9 @@ namespace IxdaLio.DrariRix
         }
 
         /// <summary>
-        /// Removes dynamic guides from the surrounding area of the element.
+        /// Removes the element from every dynamic guide that is defined for it.
         /// </summary>
-        /// <param name="element">The element to remove from surrounding guides.</param>
+        /// <param name="element">The element to remove from its dynamic guides.</param>
         protected internal void RemoveDynamicGuides(Element element)
         {
             if (element == null)
@@ -1370,29 +1370,21 @@ namespace IxdaLio.DrariRix
                 throw new ArgumentNullException("element");
             }
 
-            // Guides live in world coordinates, so element bounds are converted from container
-            // space before the same locations used when the guides were built are computed.
-            Rectangle2D bounds = CoordinateConverter.ContainerToWorld(element, element.Bounds).Bounds;
+            // The guides are found by the element they hold, so those that AddDynamicGuides put at
+            // its connection points are all left, whatever their locations. A guide that holds no
+            // element any more is removed, as in RemoveDynamicGuide.
+            foreach (GuideCollection guides in new GuideCollection[] { HorizontalDynamicGuides, VerticalDynamicGuides })
+            {
+                for (int i = guides.Count - 1; i >= 0; i--)
+                {
+                    DynamicGuide dynamicGuide = guides[i] as DynamicGuide;
 
-            // Remove element from centered dynamic horizontal guide.
-            Point2D center = bounds.Center;
-            // The horizontal guide collection is looked up by the center X value and the vertical
-            // one by the center Y value.
-            RemoveDynamicGuide(HorizontalDynamicGuides, element, center.X);
-
-            // Remove element from centered dynamic vertical guide.
-            RemoveDynamicGuide(VerticalDynamicGuides, element, center.Y);
-
-            // Remove element from dynamic horizontal guides.
-            Size2D defaultSize = element.GetDefaultElementSizeToInitializeCoordinates();
-            // The side guide sits one spacing gap plus half a default element size beyond the
-            // edge. With right 100, spacing 10 and default width 40, the guide is at 130.
-            RemoveDynamicGuide(HorizontalDynamicGuides, element, bounds.Right + Spacing.BetweenElements.Width + defaultSize.Width / 2.0);
-            RemoveDynamicGuide(HorizontalDynamicGuides, element, bounds.Left - Spacing.BetweenElements.Width - defaultSize.Width / 2.0);
-            
-            // Remove element from dynamic vertical guides.
-            RemoveDynamicGuide(VerticalDynamicGuides, element, bounds.Bottom + Spacing.BetweenElements.Height + defaultSize.Height / 2.0);
-            RemoveDynamicGuide(VerticalDynamicGuides, element, bounds.Top - Spacing.BetweenElements.Height - defaultSize.Height / 2.0);
+                    if (dynamicGuide != null && dynamicGuide.DefinedForElement(element) && !dynamicGuide.RemoveElement(element))
+                    {
+                        guides.Remove(dynamicGuide);
+                    }
+                }
+            }
         }
 
         /// <summary>

@@ -278,5 +278,36 @@ namespace IxdaLio.DrariRix.Tests
 			Assert.Equal(7, strength.GetMaxStrength(SnappingOptions.Grid | SnappingOptions.Guide));
 			Assert.Equal(3, strength.GetMinStrength(SnappingOptions.Grid | SnappingOptions.Guide));
 		}
+
+		static string GuidesOf(GuideCollection guides, Element element)
+		{
+			string at = "";
+			foreach (Guide guide in guides)
+				if (((DynamicGuide)guide).DefinedForElement(element))
+					at += guide.Location.Millimeter.ToString(Inv) + " ";
+			return at.Trim();
+		}
+
+		[Fact]
+		public void DynamicGuidesFollowAMovedElementAndLeaveWithIt()
+		{
+			Document document = new Document();
+			Page page = new Page();
+			document.Pages.Add(page);
+			ElementRectangle box = new ElementRectangle(Mm(100, 40, 30, 20));
+			box.Behavior.DynamicGuides = true;
+			box.ConnectionPoints.Add(new ConnectionPoint(ConnectionPointType.InputOutput, ElementPointPositionType.TopLeft));
+			box.ConnectionPoints.Add(new ConnectionPoint(ConnectionPointType.InputOutput, ElementPointPositionType.MiddleCenter));
+			page.Elements.Add(box);
+			Assert.Equal("100 115", GuidesOf(page.HorizontalDynamicGuides, box));
+			Assert.Equal("40 50", GuidesOf(page.VerticalDynamicGuides, box));
+
+			box.Move(new MeasurementUnit(10, MeasurementUnitType.Millimeter), new MeasurementUnit(5, MeasurementUnitType.Millimeter));
+			Assert.Equal("110 125", GuidesOf(page.HorizontalDynamicGuides, box));
+			Assert.Equal("45 55", GuidesOf(page.VerticalDynamicGuides, box));
+
+			page.Elements.Remove(box);
+			Assert.Equal(0, page.HorizontalDynamicGuides.Count + page.VerticalDynamicGuides.Count);
+		}
 	}
 }

@@ -477,5 +477,35 @@ namespace IxdaLio.DrariRix.Tests
             Assert.Equal(found.Count, page.MatchCount(elements));
             Assert.Equal(found.Count, document.Find(elements).Count);
         }
+
+        [Fact]
+        public void IndexedDocumentFindsObjectsByXPathAndByType()
+        {
+            var document = new Document();
+            var page = new Page();
+            document.Pages.Add(page);
+            var shapes = new Element[] { new ElementRectangle(R(0, 0, 10, 10)), new ElementEllipse(R(20, 0, 10, 10)), new ElementRectangle(R(40, 0, 10, 10)), new GoneBox(R(60, 0, 10, 10)) };
+            var names = new[] { "Box1", "Round", "Box2", "Square" };
+            for (int i = 0; i < shapes.Length; i++)
+            {
+                page.Elements.Add(shapes[i]);
+                shapes[i].Name = names[i];
+            }
+            var group = ElementFunctionality.GroupElements(new SimpleElementCollection(new[] { shapes[2], shapes[3] }));
+            Func<System.Collections.ArrayList, string> Names = found => string.Join(" ", found.Cast<BaseObject>().Select(o => o.Name).OrderBy(n => n));
+
+            var index = new IndexedDocument();
+            index.Load(document);
+            Assert.Same(shapes[0], Assert.Single(index.Find("//ElementRectangle[@Name='Box1']")));
+            Assert.Same(shapes[1], index.FindSingleObject("/Document/Page/ElementEllipse"));
+            Assert.Equal("Box2 Square", Names(index.Find("/Document/Page/Group/*")));
+            Assert.Equal("Box1 Box2", Names(index.Find("//*", typeof(ElementRectangle), false)));
+            Assert.Equal("Box1 Box2 Square", Names(index.Find("//*", typeof(ElementRectangle), true)));
+            Assert.Equal(2, index.Count("//*", new[] { typeof(ElementEllipse), typeof(Group) }, false));
+            Assert.Throws<System.Xml.XPath.XPathException>(() => index.Find("//["));
+
+            index.Load(new Document());
+            Assert.False(index.HasObject("//ElementEllipse"));
+        }
     }
 }

@@ -34,7 +34,6 @@ namespace IxdaLio.DrariRix.Searching
 		public int Count(string searchExpression, Type typeOfObjectsToBeReturned, bool includeObjectOfDerivedTypes)
 		{
 			ArrayList objectsFound = this.Find(searchExpression, typeOfObjectsToBeReturned, includeObjectOfDerivedTypes);
-			// The typed Find overloads return null, so this reports 0.
 			return objectsFound == null ? 0 : objectsFound.Count;
 		}
 
@@ -84,11 +83,10 @@ namespace IxdaLio.DrariRix.Searching
 		/// <param name="includeObjectsOfDerivedType">
 		///		<b>true</b> if objects of derived types should be include, <b>false</b> if only objects on the exact specified type should be returned.
 		/// </param>
-		/// <returns>Always <b>null</b>; searching by type is not supported.</returns>
+		/// <returns><see cref="ArrayList"/> of the <see cref="BaseObject"/> found with that type else an empty <see cref="ArrayList"/>.</returns>
 		public ArrayList Find(string searchExpression, Type typeOfObjectsToBeReturned, bool includeObjectsOfDerivedType)
 		{
-            // This always returns null, so callers must handle null rather than an empty list.
-            return null;
+			return Find(searchExpression, new Type[] { typeOfObjectsToBeReturned }, includeObjectsOfDerivedType);
 		}
 
 		/// <summary>Searches the document model using the specified search expression.</summary>
@@ -97,10 +95,24 @@ namespace IxdaLio.DrariRix.Searching
 		/// <param name="includeObjectOfDerivedTypes">
 		///		<b>true</b> if objects of derived types should be include, <b>false</b> if only objects on the exact specified type should be returned.
 		/// </param>
-		/// <returns>Always <b>null</b>; searching by type is not supported.</returns>
+		/// <returns><see cref="ArrayList"/> of the <see cref="BaseObject"/> found with one of the types else an empty <see cref="ArrayList"/>.</returns>
 		public ArrayList Find(string searchExpression, Type[] types, bool includeObjectOfDerivedTypes)
 		{
-            return null;
+			ArrayList objectFound = new ArrayList();
+
+			foreach (BaseObject baseObject in Find(searchExpression))
+			{
+				foreach (Type type in types)
+				{
+					if (baseObject.GetType() == type || (includeObjectOfDerivedTypes && type.IsAssignableFrom(baseObject.GetType())))
+					{
+						objectFound.Add(baseObject);
+						break;
+					}
+				}
+			}
+
+			return objectFound;
 		}
 
 		/// <summary>Performes a search on the document model using the specified search expression.</summary>
@@ -138,10 +150,39 @@ namespace IxdaLio.DrariRix.Searching
 			{
 				throw new ArgumentNullException("document");
 			}
-			// Only the node map is cleared; the document field is not set, so the searches still
-			// work on the previous XmlDocument, or on none.
 			mapXmlNodeToBaseObject.Clear();
+			xmlDocument = new XmlDocument();
+			AddNode(xmlDocument, document);
 			return true;
+		}
+
+		/// <summary>Adds the node of an object and of all its children to the index.</summary>
+		/// <param name="parentNode">Node the object's node is appended to.</param>
+		/// <param name="baseObject">Object to add.</param>
+		private void AddNode(XmlNode parentNode, BaseObject baseObject)
+		{
+			// A collection gets no node of its own: its items are nested in its owner's node, so
+			// that a path reads /Document/Page/ElementEllipse.
+			XmlNode xmlNode = parentNode;
+			if (!(baseObject is BaseObjectCollection))
+			{
+				XmlElement xmlElement = xmlDocument.CreateElement(XmlConvert.EncodeLocalName(baseObject.GetType().Name));
+				xmlElement.SetAttribute("Name", baseObject.Name);
+				parentNode.AppendChild(xmlElement);
+				mapXmlNodeToBaseObject[xmlElement] = baseObject;
+				xmlNode = xmlElement;
+			}
+
+			int typeCount = baseObject.GetSupportedChildTypeCount();
+			for (int typeI = 0; typeI < typeCount; typeI++)
+			{
+				Type childType = baseObject.GetSupportedChildType(typeI);
+				int childCount = baseObject.GetChildCount(childType);
+				for (int childI = 0; childI < childCount; childI++)
+				{
+					AddNode(xmlNode, baseObject.GetChild(childI, childType));
+				}
+			}
 		}
 		#endregion
 	}
