@@ -99,12 +99,17 @@ namespace IxdaLio.DrariRix.Searching
 		public ArrayList Find(string searchExpression, Type[] types, bool includeObjectOfDerivedTypes)
 		{
 			ArrayList objectFound = new ArrayList();
+			SearchForType[] typeSearches = new SearchForType[types.Length];
+			for (int i = 0; i < types.Length; i++)
+			{
+				typeSearches[i] = new SearchForType(types[i], includeObjectOfDerivedTypes);
+			}
 
 			foreach (BaseObject baseObject in Find(searchExpression))
 			{
-				foreach (Type type in types)
+				foreach (SearchForType typeSearch in typeSearches)
 				{
-					if (baseObject.GetType() == type || (includeObjectOfDerivedTypes && type.IsAssignableFrom(baseObject.GetType())))
+					if (typeSearch.Match(baseObject))
 					{
 						objectFound.Add(baseObject);
 						break;
