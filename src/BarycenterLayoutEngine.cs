@@ -122,7 +122,7 @@ namespace IxdaLio.DrariRix
 						// Keyed by graph index so the chosen lowest-degree nodes are added in
 						// descending graph order, matching the fallback branch below.
 						SortedList sortedIndicies = new SortedList();
-						for (int index = 0; index < nodesNeeded; index++)
+						for (int index = 0; index < nodesNeeded && index < sortedNodes.Count; index++)
 						{
 							GraphNode node = (GraphNode)sortedNodes.GetByIndex(index);
 							sortedIndicies.Add(graph.IndexOf(node), node);
