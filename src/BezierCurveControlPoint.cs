@@ -81,7 +81,7 @@ namespace IxdaLio.DrariRix
 			newPoint.ShapeType = ShapeType;
 			
 			// SetVisibility is used so the owner receives the usual change notifications.
-			newPoint.SetVisibility(Visible);
+			newPoint.SetVisibility(visible);
 			newPoint.Locked = Locked;
 			newPoint.rarelyModifiedPropertiesNeedSerialization = rarelyModifiedPropertiesNeedSerialization;
 			
