@@ -48,22 +48,25 @@ namespace IxdaLio.DrariRix
 
 		protected override void ApplyOffset(IGeometryPrimitive geometry, Size2D offset)
 		{
-			// The absolute dragged location is inverted into geometry space, not just the offset
-			// vector.
-			Point2D p = Location;
-			p.Offset(offset);
+			// The offset is turned into the curve's untransformed space and added to the given
+			// geometry's own point, so applying -offset afterwards undoes it.
+			Size2D li = offset;
 
 			if (Owner != null)
 			{
-				p = Owner.GetInvertedPoint(p);
+				li = Owner.GetInvertedVector(li);
 			}
 
 			if (BezierCurveControlPointIndex == 1)
 			{
+				Point2D p = (geometry as BezierCurves).ControlPoints[BezierCurvesElementIndex].ControlPoint1;
+				p.Offset(li);
 				(geometry as BezierCurves).ControlPoints[BezierCurvesElementIndex].ControlPoint1 = p;
 			}
 			else
 			{
+				Point2D p = (geometry as BezierCurves).ControlPoints[BezierCurvesElementIndex].ControlPoint2;
+				p.Offset(li);
 				(geometry as BezierCurves).ControlPoints[BezierCurvesElementIndex].ControlPoint2 = p;
 			}
 		}
