@@ -544,6 +544,7 @@ namespace IxdaLio.DrariRix.Clipboard
             if (!CanCopyElement(element))
                 throw new InvalidOperationException("Cannot copy element clipping using element");
             this.elements = new ElementClippingDataCollection();
+            this.glueData = null;
             this.elements.Add(element.GetClippingData());
             if (element.Page != null)
             {
@@ -606,6 +607,7 @@ namespace IxdaLio.DrariRix.Clipboard
             // it.
             Page originalPage = element.Page;
             this.elements = new ElementClippingDataCollection();
+            this.glueData = null;
             SimpleElementCollection selectedElements = new SimpleElementCollection();
             this.elements.Add(element.GetClippingData());
             selectedElements.Add(element);
