@@ -214,6 +214,10 @@ namespace IxdaLio.DrariRix.Clipboard
         public override object Clone()
         {
             PageClipping clipping = new PageClipping();
+            if ((this.pages == null))
+            {
+                return clipping;
+            }
             // Deep copy: each page's data is cloned, so changes to the clone do not touch this
             // clipping.
             clipping.pages = new PageClippingDataCollection();
