@@ -436,7 +436,7 @@ namespace IxdaLio.DrariRix
                     UnhookConnectionsEvents();
                     // The old collection is handed to the element or its root for later disposal
                     // instead of being disposed here, so undo does not keep it.
-                    if (this.connections != null)
+                    if (this.connections != null && Owner != null)
                         DisposableObjects.AddDisposableObject(Owner.ProxyOwner == null ? Owner.Root : Owner, this.connections, false); // Called Dispose so don't allow UndoStack to store it
 
                     this.connections = value;
