@@ -832,6 +832,8 @@ namespace IxdaLio.DrariRix
                 (newItem as Element).AddToContainerComplete(Owner);
             }
 
+            dictionary.Remove(oldItem.Name);
+            dictionary[newItem.Name] = newItem;
             base.OnSetComplete(index, oldItem, newItem);
         }
 
