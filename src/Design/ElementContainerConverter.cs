@@ -57,10 +57,10 @@ namespace IxdaLio.DrariRix.Design
                     // Display names use dots between levels; the stored object path puts
                     // ".Elements." between them, for example "G1.Box" becomes "G1.Elements.Box".
                     // ConvertTo does the reverse.
-                    s = s.Replace(".", ".Elements.");
-                    // The trailing "$" anchors the name at the end of the object path, so a name
-                    // that is only the start of a longer one does not match.
-                    Element e = page.FindSingleObject(new RegexSearchForName(s  + "$", true)) as Element;
+                    s = System.Text.RegularExpressions.Regex.Escape(page.Elements.FullyQualifiedName + "." + s.Replace(".", ".Elements."));
+                    // The pattern starts with the path of the page's elements and "^" and "$" anchor
+                    // it at both ends, so a name that is only part of a longer one does not match.
+                    Element e = page.FindSingleObject(new RegexSearchForName("^" + s  + "$", true)) as Element;
                     if (e != null) return e;
                 }
             }
