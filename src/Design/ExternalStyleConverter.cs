@@ -239,6 +239,8 @@ namespace IxdaLio.DrariRix.Design
      }
      while (instance == null); // keep going until a parent with a value is found
     }
+    else
+     break;
    }
    return styleBag;
   }
