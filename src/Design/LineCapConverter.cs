@@ -169,11 +169,11 @@ namespace IxdaLio.DrariRix.Design
         }
         else if (destinationType == typeof(InstanceDescriptor))
         {
-          // The constructor signature must match a LineCap constructor taking size, style and
+          // The constructor signature must match a LineCap constructor taking style, size and
           // bool, or GetConstructor returns null for generated code.
           return new InstanceDescriptor(typeof(LineCap).GetConstructor(
-            new Type[] { typeof(LineCapSize), typeof(LineCapStyle), typeof(bool) }),
-            new object[] { cap.Size, cap.Style, cap.Filled });
+            new Type[] { typeof(LineCapStyle), typeof(LineCapSize), typeof(bool) }),
+            new object[] { cap.Style, cap.Size, cap.Filled });
         }
       }
       return base.ConvertTo(context, culture, value, destinationType);
