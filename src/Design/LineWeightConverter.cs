@@ -72,6 +72,9 @@ namespace IxdaLio.DrariRix.Design
         try
         {
           // try to parse string as one the predefined line weight types
+          // plain numbers are measurements, not underlying values of the predefined types
+          if (str.Length > 0 && (char.IsDigit(str[0]) || str[0] == '-' || str[0] == '+'))
+            throw new ArgumentException("Invalid string format: Specified string does not match predefined line weight type.");
           LineWeightType weightType = (LineWeightType)Enum.Parse(typeof(LineWeightType), str, true);
           if (!Enum.IsDefined(typeof(LineWeightType), weightType))
             throw new ArgumentException("Invalid string format: Specified string does not match predefined line weight type.");
