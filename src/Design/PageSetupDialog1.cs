@@ -503,7 +503,7 @@ namespace IxdaLio.DrariRix.Design
         {
             // This handler is attached to both SelectedIndexChanged and Leave, so it also runs
             // when focus leaves the box after the user has typed a size.
-            if (!loading)
+            if (!loading && pageSize != null)
             {
                 if (comboBoxDisplaySize.SelectedIndex >= 0)
                 {
@@ -713,7 +713,7 @@ namespace IxdaLio.DrariRix.Design
 
 		private void orientationradioButton_CheckedChanged(object sender, EventArgs e)
 		{
-            if (!loading)
+            if (!loading && pageSize != null)
             {
                 // This handler runs for both radio buttons, once for the one being unchecked and
                 // once for the one being checked. Both runs read the Landscape button, so they
