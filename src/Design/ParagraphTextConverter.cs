@@ -58,8 +58,8 @@ namespace IxdaLio.DrariRix.Design
                     // The constructor signature here must exist on ParagraphText, otherwise
                     // GetConstructor returns null and code generation fails.
                     return new InstanceDescriptor(typeof(ParagraphText).GetConstructor(
-                        new Type[]{typeof(string), typeof(Font), typeof(StringFormat), typeof(Rectangle2D)}),
-						new object[]{paragraph.Text, paragraph.Font, paragraph.Format, paragraph.BoundingRectangle});
+                        new Type[]{typeof(string), typeof(Font), typeof(Scale), typeof(StringFormat), typeof(Rectangle2D)}),
+						new object[]{paragraph.Text, paragraph.Font, paragraph.FontScale, paragraph.Format, paragraph.BoundingRectangle});
                 }
             }
             return base.ConvertTo(context, culture, value, destinationType);
@@ -75,7 +75,7 @@ namespace IxdaLio.DrariRix.Design
         /// <returns>Instance of IxdaLio.DrariRix.Geometry2D.ParagraphText</returns>
         public override object CreateInstance(ITypeDescriptorContext context, IDictionary propertyValues)
         {
-			// Unlike the serialized form, this path passes FontScale, so an edit in the grid keeps
+			// Like the serialized form, this path passes FontScale, so an edit in the grid keeps
 			// the scale.
 			return new ParagraphText( (string)propertyValues["Text"],
 				                      (Font)propertyValues["Font"],
