@@ -33,7 +33,8 @@ namespace IxdaLio.DrariRix
                     // The thumbnail is stored as Base64 text in the document properties.
                     using (MemoryStream imageStream = new MemoryStream(Convert.FromBase64String(dictionary["Thumbnail"])))
                     {
-                        this.fileImages[3] = new Bitmap(imageStream);
+                        using (Bitmap loadedImage = new Bitmap(imageStream))
+                            this.fileImages[3] = new Bitmap(loadedImage);
                     }
                 }
                 else
