@@ -93,8 +93,10 @@ namespace IxdaLio.DrariRix
 			if(stillInUse == false && owner is BaseObject)
 			{
 				// Is this throw away or not.
-				if((owner as BaseObject).Application == null ||
-					(owner as BaseObject).Application.CanRecordActions == false)
+				if(((owner as BaseObject).Application == null ||
+					(owner as BaseObject).Application.CanRecordActions == false) &&
+					((owner is Element) == false ||
+					(owner as Element).PreservePageDataOnContainerChange == false))
 				{
 					foreach(object disposableObject in disposableObjects)
 					{
@@ -220,6 +222,8 @@ namespace IxdaLio.DrariRix
 				// Lock the collection
 				lock(activeObjects)
 				{
+					ArrayList disposedOwners = new ArrayList();
+
 					// Go through the active objects checking for descendants of
 					// the root.
 					foreach(object owner in activeObjects.Keys)
@@ -247,11 +251,15 @@ namespace IxdaLio.DrariRix
 								}
 
 								collection.Clear();
+								disposedOwners.Add(owner);
 							}
 						}
 					}
 
-					activeObjects.Clear();
+					foreach(object disposedOwner in disposedOwners)
+					{
+						activeObjects.Remove(disposedOwner);
+					}
 				}
 			}
 		}
