@@ -374,11 +374,12 @@ namespace IxdaLio.DrariRix
             if (LayerCount > 0)
             {
                 // A master layer overrides the element's own layers entirely: its CanGlue is
-                // returned without checking the individual layers. With no master layer, every
+                // checked without checking the individual layers. With no master layer, every
                 // layer must allow gluing.
                 if (MasterLayer != null)
                 {
-                    return MasterLayer.CanGlue;
+                    if (!MasterLayer.CanGlue)
+                        return false;
                 }
                 else
                     foreach (Layer layer in Layers)
