@@ -202,7 +202,7 @@ namespace IxdaLio.DrariRix
 			// Pairs with the PropertyChanging("Container") raised in AddToContainer. It stays
 			// silent under the same condition as the hierarchy event there, so a setter-driven
 			// change raises neither here.
-			if (!this.containerBeingChangedViaPropertyMutator)
+			if (!container.Object.Deserializing && !this.containerBeingChangedViaPropertyMutator)
 				this.RaisePropertyChangedEvent ("Container");
 		}
 
