@@ -1032,6 +1032,7 @@ namespace IxdaLio.DrariRix
 								delayStarted = true;
 							}
 							ControlPoints.RemoveAt(i);
+							continue;
 						}
 						else
 						{
