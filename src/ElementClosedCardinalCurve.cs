@@ -397,8 +397,8 @@ namespace IxdaLio.DrariRix {
 				switch (e.Action) {
 					case CollectionChangeAction.Add: {
 							// A new point is appended at the end, so its handle gets index Count -
-							// 1. With two points or fewer no handle is added here.
-							if (InternalCurve.Count > 2) {
+							// 1.
+							if (InternalCurve.Count > 0) {
 								ControlPoints.Add(new ClosedCardinalCurveControlPoint(InternalCurve,
 									InternalCurve.Count - 1));
 							}
