@@ -669,9 +669,13 @@ namespace IxdaLio.DrariRix
 				}
 			}
 
-			// The flag was forced to true only to read an old archive. It is cleared again so the
-			// next save writes the compact form, unless an appearance setter sets it later.
-			if (documentVersion < DottedVersion.BuildVersion(1, 0, 0, 2))
+			// The flag was forced to true only to read an old archive. It is cleared again only when
+			// every value read equals the constructor default, so the next save writes the compact
+			// form, unless an appearance setter sets it later.
+			if (documentVersion < DottedVersion.BuildVersion(1, 0, 0, 2) &&
+				this.outlineColor == Color.Black && this.fillColor == Color.LightBlue &&
+				this.shapeType == ElementPointShapeType.Diamond &&
+				this.shapeSize == ElementPointShapeSize.Medium && this.locked == false)
 			{
 				this.rarelyModifiedPropertiesNeedSerialization = false;
 			}
