@@ -112,7 +112,8 @@ namespace IxdaLio.DrariRix
 						// segment, because the unhook method reads SelectedSegment to find what to
 						// detach from.
 						UnhookSelectedSegmentGeometryEvents();
-						if (selectedSegment != null && selectedSegment is IDisposable)
+						if (selectedSegment != null && selectedSegment is IDisposable
+							&& (oldPolyspline == null || !oldPolyspline.Elements.Contains(selectedSegment)))
 							((IDisposable) selectedSegment).Dispose();
 						// The selection moves to the segment at the same position in the new
 						// polyspline. If the new path has fewer segments, the selection is
