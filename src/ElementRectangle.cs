@@ -632,7 +632,7 @@ namespace IxdaLio.DrariRix
                         try
                         {
                             CopyInternalData(rect, newPolyspline);
-                            newPolyspline.InternalPolyspline = rect.BuildRoundedRectangle(rect.Style.OutlineProperties.Rounding);
+                            newPolyspline.InternalPolyspline = rect.BuildRoundedRectangle(rect.Style.OutlineProperties.Rounding).Clone() as Polyspline;
                             // The built outline is normally closed; if it is not, line-style
                             // display defaults are applied instead of area-style ones.
                             if (newPolyspline.InternalPolyspline.Closed)
