@@ -274,6 +274,7 @@ namespace IxdaLio.DrariRix {
 						}
 					}
 
+					if ( elementsToLayout.Count > 0 ) {
 					int rowWidth = CalculateRowWidth();
 					// Order matters: grid sizes depend on the row width, and the initial point
 					// depends on the grid sizes.
@@ -340,6 +341,7 @@ namespace IxdaLio.DrariRix {
 						currentY += ( MeasurementUnit )gridHeights[ i / rowWidth ];
 						i        += rowWidth;
 					} while ( i < elementsToLayout.Count  );
+					}
 
 					// The groups were only needed while placing, so they are dissolved. Their
 					// members keep the offsets they got from the group's move.
