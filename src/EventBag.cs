@@ -29,7 +29,7 @@ namespace IxdaLio.DrariRix
 			// The indexer returns null for a missing name, so the first handler creates the entry
 			// and later handlers are chained onto it with Delegate.Combine.
 			Delegate exist = this[name];
-			if (exist == null)
+			if (exist == null && !this.Contains( name ))
 			{
 				this.Add( name, eventHandler );
 			}
