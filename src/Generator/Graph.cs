@@ -1216,7 +1216,7 @@ namespace IxdaLio.DrariRix.Generator {
       foreach (PlugPoint plugPoint in connectionPoint.Connections) {
        if (plugPoint.Type != PlugPointType.End) {
         Element ownerElement = plugPoint.Owner;
-        if (ownerElement == null || edges.Contains(ownerElement) || differentEdges.Contains(ownerElement) || element.PlugPoints.Count != 2) {
+        if (ownerElement == null || edges.Contains(ownerElement) || differentEdges.Contains(ownerElement) || ownerElement.PlugPoints.Count != 2) {
          continue;
         }
         PlugPoint directions1 = plugPoint;
@@ -2019,6 +2019,8 @@ namespace IxdaLio.DrariRix.Generator {
    this.Cache.Remove ("IsConnected");
    this.Cache.Remove ("IsBiconnected");
    this.Cache.Remove ("IsBipartite");
+   this.Cache.Remove ("IsAcyclic");
+   this.Cache.Remove ("IsPlanar");
   }
 
   /// <summary>
@@ -3207,7 +3209,7 @@ namespace IxdaLio.DrariRix.Generator {
       }
       // If all ancestors have valid levels
       if (allAncestorsHaveLevels) {
-       int successorMinLevelIndex = 0;
+       int successorMinLevelIndex = layers.Count;
        foreach (GraphNode node in orphanNode.OutgoingConnections) {
         // The node has definitely its level
         if (levelTable.Contains(node)) {
