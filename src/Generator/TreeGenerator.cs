@@ -345,6 +345,9 @@ namespace IxdaLio.DrariRix.Generator
 					return false; // TreeNode IDs must be unique across the given Tree
 
 				object parentId = GetDataSourceMemberValue(entry, localMemberParentID);
+				// A null parent is keyed as DBNull.Value, which is never a record, so the record is a root.
+				if(parentId == null)
+					parentId = DBNull.Value;
 				// Parent IDs are recorded before every record has been seen, so a parent may
 				// appear after its children in the data.
 				entries[id] = entry;
