@@ -755,6 +755,10 @@ clone.HookSharedPointsEvents();
             {
                 return null;
             }
+            if (IsEmpty)
+            {
+                return new BezierCurves();
+            }
             // The flat point array is rebuilt into curves. Indices 0 to 3 give the first curve as
             // start, ControlPoint1, ControlPoint2 and end. Each later triple k, k + 1, k + 2 gives
             // ControlPoint1, ControlPoint2 and end of the next curve. For 3 curves the array holds
@@ -996,7 +1000,7 @@ clone.HookSharedPointsEvents();
             for (int controlPointsIndex = ControlPoints.Count - 1; controlPointsIndex >= 0; controlPointsIndex--)
             {
                 BezierCurvesControlPoints controlPoints = (BezierCurvesControlPoints)ControlPoints[controlPointsIndex].Clone();
-                curve.ControlPoints.Add(controlPoints);
+                curve.ControlPoints.Add(new BezierCurvesControlPoints(controlPoints.ControlPoint2, controlPoints.ControlPoint1));
             }
 
             //Add reverse SharedPoints
@@ -1102,6 +1106,10 @@ clone.HookSharedPointsEvents();
             CopyTo(points, 0);
             // transform the points.
             transforms.TransformPoints(points);
+            if (IsEmpty)
+            {
+                return new BezierCurves();
+            }
             
             // This is rebuilt the same way as in Invert, and relies on the start-then-triples
             // layout written by CopyTo.
@@ -1252,11 +1260,11 @@ clone.HookSharedPointsEvents();
             {
                 if (SharedPoints.Count == 0)
                 {
-                    SharedPoints[0].Location = value;
+                    SharedPoints.Add(new BezierCurvesSharedPoint(value, BezierCurvesSharedPointType.Cubic));
 
                     // Adjust the control points of the new curve.
-                    ControlPoints[0] = new BezierCurvesControlPoints(value, value);
-                    SharedPoints[1].Location = value;
+                    ControlPoints.Add(new BezierCurvesControlPoints(value, value));
+                    SharedPoints.Add(new BezierCurvesSharedPoint(value, BezierCurvesSharedPointType.Cubic));
                 }
                 else
                 {
@@ -1309,11 +1317,11 @@ clone.HookSharedPointsEvents();
             {
                 if (SharedPoints.Count == 0)
                 {
-                    SharedPoints[0].Location = value;
+                    SharedPoints.Add(new BezierCurvesSharedPoint(value, BezierCurvesSharedPointType.Cubic));
 
                     // Adjust the control points of the new curve.
-                    ControlPoints[0] = new BezierCurvesControlPoints(value, value);
-                    SharedPoints[1].Location = value;
+                    ControlPoints.Add(new BezierCurvesControlPoints(value, value));
+                    SharedPoints.Add(new BezierCurvesSharedPoint(value, BezierCurvesSharedPointType.Cubic));
                 }
                 else
                 {
