@@ -373,10 +373,11 @@ namespace IxdaLio.DrariRix.Geometry2D
 				{
 					// With no owner element there is no Document, and recording is left as it is.
 					Document document = this.BaseObjectOwner != null ? this.BaseObjectOwner.Root as Document : null;
+					bool wasRecording = (document != null) && document.RecordingActions;
 					if (document != null)
 					{
 						// Recording is paused so the derived handle move is not recorded as an
-						// action of its own. The finally block sets RecordingActions back to true,
+						// action of its own. The finally block sets RecordingActions back to
 						// whatever it was before.
 						document.RecordingActions = false;
 					}
@@ -420,7 +421,7 @@ namespace IxdaLio.DrariRix.Geometry2D
 					{
 						if (document != null)
 						{
-							document.RecordingActions = true;
+							document.RecordingActions = wasRecording;
 						}
 					}
 				}
