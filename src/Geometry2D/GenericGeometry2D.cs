@@ -344,6 +344,7 @@ namespace IxdaLio.DrariRix.Geometry2D
                         Scale scaleFactor = new Scale(MaxPathLengthForHitTesting, largest);
                         point = scaleFactor.OriginalToScaled(point);
                         outlineWeight = scaleFactor.OriginalToScaled(outlineWeight);
+                        penWidth *= (float)scaleFactor.Value;
 
                         using (Matrix scaleTransform = new Matrix())
                         {
