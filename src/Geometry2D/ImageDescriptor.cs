@@ -544,6 +544,7 @@ namespace IxdaLio.DrariRix.Geometry2D
 
             RaisePropertyChangingEvent("Image");
             this.Image.RotateFlip(rotateFlipType);
+            this.source = null;
             RaisePropertyChangedEvent("Image");
         }
 
@@ -693,6 +694,7 @@ namespace IxdaLio.DrariRix.Geometry2D
 
                     // Events nest: changing Source then Image, changed Image then Source. Setting
                     // an image clears the bytes, so Source is null afterwards.
+                    RemoveFromLoadedImages();
                     RaisePropertyChangingEvent("Source");
                     RaisePropertyChangingEvent("Image");
                     this.source = null;
@@ -779,6 +781,7 @@ namespace IxdaLio.DrariRix.Geometry2D
                         throw new ArgumentNullException("value");
                     }
 
+                    RemoveFromLoadedImages();
                     this.RaisePropertyChangingEvent("Source");
                     this.RaisePropertyChangingEvent("Image");
                     this.image = null;
