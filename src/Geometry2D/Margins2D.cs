@@ -216,7 +216,7 @@ namespace IxdaLio.DrariRix.Geometry2D
         {
             // Each side is converted to inches, multiplied by 100 and cast to int. The cast
             // truncates toward zero, so 1.499 in becomes 149 hundredths and -0.005 in becomes 0.
-            return new Margins((int)(left.Inch * 100), (int)(top.Inch * 100), (int)(right.Inch * 100), (int)(bottom.Inch * 100));
+            return new Margins((int)(left.Inch * 100), (int)(right.Inch * 100), (int)(top.Inch * 100), (int)(bottom.Inch * 100));
         }
 
         /// <summary>
