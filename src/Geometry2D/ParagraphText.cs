@@ -141,7 +141,7 @@ namespace IxdaLio.DrariRix.Geometry2D
 					float single = (float)this.FontScale.Value;
 					boundingRectangle.Scale(single, single, this.BoundingRectangle.Center);
 					Size2D empty = boundingRectangle.Size;
-					empty.ToSizeF(MeasurementUnitType.Point);
+					SizeF layoutSize = empty.ToSizeF(MeasurementUnitType.Point);
 					using (Bitmap bitmap = new Bitmap(10, 10))
 					{
 						using (Graphics graphic = System.Drawing.Graphics.FromImage(bitmap))
@@ -149,7 +149,11 @@ namespace IxdaLio.DrariRix.Geometry2D
 							graphic.PageUnit = GraphicsUnit.Point;
 							try
 							{
-								empty = boundingRectangle.Size;
+								SizeF measuredSize = graphic.MeasureString(this.Text, this.Font, layoutSize, this.Format);
+								Rectangle2D measuredRect = boundingRectangle;
+								measuredRect.Width = new MeasurementUnit(measuredSize.Width, MeasurementUnitType.Point);
+								measuredRect.Height = new MeasurementUnit(measuredSize.Height, MeasurementUnitType.Point);
+								empty = measuredRect.Size;
 							}
 							catch (ArgumentException)
 							{
@@ -281,9 +285,9 @@ namespace IxdaLio.DrariRix.Geometry2D
 			{
 				throw new ArgumentNullException("path");
 			}
-			// The hit-test path is the cached tight rectangle, not the glyph outlines. The field
-			// is read directly, so it holds whatever the last MinBoundingRectangle read computed.
-			path.AddRectangle(this.minBoundingRect.ToRectangleF(unitType));
+			// The hit-test path is the cached tight rectangle, not the glyph outlines. It is read
+			// through MinBoundingRectangle, so it is recomputed when out of date.
+			path.AddRectangle(this.MinBoundingRectangle.ToRectangleF(unitType));
 			path.SetMarkers();
 		}
 
