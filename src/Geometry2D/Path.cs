@@ -273,9 +273,9 @@ namespace IxdaLio.DrariRix.Geometry2D
 
                 this.closed = source.closed;
 
-                RaisePropertyChangedEvent("GraphicsPath");
+                this.unitType = source.unitType;
 
-                SetUnitType(source.unitType);
+                RaisePropertyChangedEvent("GraphicsPath");
 
             }
         }
