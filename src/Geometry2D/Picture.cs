@@ -182,7 +182,12 @@ namespace IxdaLio.DrariRix.Geometry2D
 		{
 			// The clone starts with no event subscribers; only image, rectangle and opacity are
 			// carried over.
-			Picture clone = new Picture(Image != null ? (ImageDescriptor)Image.Clone() : null, boundingRect, opacity);
+			Picture clone = new Picture();
+
+			clone.image = Image != null ? (ImageDescriptor)Image.Clone() : null;
+			clone.HookImage();
+			clone.boundingRect = boundingRect;
+			clone.opacity = opacity;
 
 			return clone;
 		}
@@ -636,7 +641,10 @@ namespace IxdaLio.DrariRix.Geometry2D
 			else
 			{
 				// Opacity is passed through so the bitmap blends with whatever lies underneath.
-				graphics.DrawImage(this.Image.Image, boundingRect.ToRectangleF(graphics.UnitType), true, Opacity);
+				if (this.Image != null)
+				{
+					graphics.DrawImage(this.Image.Image, boundingRect.ToRectangleF(graphics.UnitType), true, Opacity);
+				}
 			}
 		}
 
