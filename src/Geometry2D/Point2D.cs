@@ -320,7 +320,7 @@ public struct Point2D
         // applies to coordinates given without a unit. Any other converter parses without it.
         if (converter is Point2DConverter)
         {
-            ((Point2DConverter)converter).DefaultUnitType = defaultUnitType;
+            converter = new Point2DConverter { DefaultUnitType = defaultUnitType };
         }
 
         return (Point2D)converter.ConvertFromString(valueToParse);
@@ -353,7 +353,7 @@ public struct Point2D
         TypeConverter converter = TypeDescriptor.GetConverter(typeof(Point2D));
         if (converter is Point2DConverter)
         {
-            ((Point2DConverter)converter).DefaultUnitType = defaultUnitType;
+            converter = new Point2DConverter { DefaultUnitType = defaultUnitType };
         }
 
         return (Point2D)converter.ConvertFromString(null, culture, valueToParse);
