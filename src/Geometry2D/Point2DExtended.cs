@@ -138,14 +138,14 @@ namespace IxdaLio.DrariRix.Geometry2D
         }
 
         /// <summary>
-        /// The default unit is set on the converter that TypeDescriptor hands back, so when that
-        /// converter is shared it also affects later parses that pass no unit.
+        /// The default unit is set on a converter created for this call only, so it does not
+        /// affect later or concurrent parses that pass no unit.
         /// </summary>
         public static Point2DExtended Parse(string valueToParse, MeasurementUnitType defaultUnitType)
         {
             TypeConverter converter = TypeDescriptor.GetConverter(typeof(Point2DExtended));
             if (converter is Point2DExtendedConverter)
-                ((Point2DExtendedConverter)converter).DefaultUnitTypeForAbsoluteValue = defaultUnitType;
+                converter = new Point2DExtendedConverter { DefaultUnitTypeForAbsoluteValue = defaultUnitType };
             return (Point2DExtended)converter.ConvertFromString(valueToParse);
         }
 
@@ -158,7 +158,7 @@ namespace IxdaLio.DrariRix.Geometry2D
         {
             TypeConverter converter = TypeDescriptor.GetConverter(typeof(Point2DExtended));
             if (converter is Point2DExtendedConverter)
-                ((Point2DExtendedConverter)converter).DefaultUnitTypeForAbsoluteValue = defaultUnitType;
+                converter = new Point2DExtendedConverter { DefaultUnitTypeForAbsoluteValue = defaultUnitType };
             return (Point2DExtended)converter.ConvertFromString(null, culture, valueToParse);
         }
 
