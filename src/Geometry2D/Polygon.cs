@@ -106,7 +106,7 @@ namespace IxdaLio.DrariRix.Geometry2D
             {
                 if (indexLastSide < indexFirstSide)
                 {
-                    for (int i = 0; i <= this.Count - indexFirstSide; i++)
+                    for (int i = this.Count - indexFirstSide - 1; i > 0; i--)
                     {
                         List.RemoveAt(indexFirstSide + 1);
                     }
@@ -273,12 +273,12 @@ namespace IxdaLio.DrariRix.Geometry2D
                 MeasurementUnit z = (this[j].X - this[i].X) * (this[k].Y - this[j].Y);
                 z -= (this[j].Y - this[i].Y) * (this[k].X - this[j].X);
 
-                // A zero cross product (collinear points) counts as a negative turn.
+                // A zero cross product (collinear points) counts as neither turn.
                 if (z.Value > 0)
                 {
                     count++;
                 }
-                else
+                else if (z.Value < 0)
                 {
                     count--;
                 }
@@ -297,12 +297,17 @@ namespace IxdaLio.DrariRix.Geometry2D
         }
 
         /// <summary>
-        /// Equals compares points, but the hash comes from the base object, so equal polygons can
-        /// hash differently.
+        /// Equals compares points, and the hash is built from the same points in order, so equal
+        /// polygons hash alike.
         /// </summary>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            int hash = this.Count;
+            for (int i = 0; i < this.Count; i++)
+            {
+                hash = unchecked(hash * 31 + this[i].GetHashCode());
+            }
+            return hash;
         }
 
         public Line GetSide(int index)
