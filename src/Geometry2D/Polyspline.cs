@@ -403,7 +403,7 @@ namespace IxdaLio.DrariRix.Geometry2D
 
 				if (primitive.EndPoint != StartPoint)
 				{
-					elements.Add(new Line(primitive.EndPoint, StartPoint));
+					elements.Insert(0, new Line(primitive.EndPoint, StartPoint));
 					// The primitive's end point becomes the new first point, because the chain now
 					// starts where the primitive ends.
 					points.Insert(0, primitive.EndPoint);
@@ -1250,6 +1250,8 @@ namespace IxdaLio.DrariRix.Geometry2D
 			}
 			// The field is copied directly after building, so the reversed chain is only marked
 			// closed and no closing element is added.
+			if (closed)
+				polyspline.points.RemoveAt(polyspline.points.Count - 1);
 			polyspline.closed = closed;
 			return polyspline;
 		}
@@ -1393,7 +1395,10 @@ namespace IxdaLio.DrariRix.Geometry2D
 
 				if (method != null)
 				{
-					Lines subLines = (Lines)method.Invoke(element, null);
+					Lines subLines = new Lines();
+					object result = method.Invoke(element, new object[] {subLines});
+					if (result is Lines)
+						subLines = (Lines)result;
 					// The loop starts at 1 because index 0 repeats the previous element's end
 					// point, which is already in the list.
 					for (int j = 1; j < subLines.Count; j++)
@@ -1444,7 +1449,10 @@ namespace IxdaLio.DrariRix.Geometry2D
 
 				if (method != null)
 				{
-					Lines subLines = (Lines)method.Invoke(element, null);
+					Lines subLines = new Lines();
+					object result = method.Invoke(element, new object[] {subLines});
+					if (result is Lines)
+						subLines = (Lines)result;
 					for (int j = 1; j < subLines.Count; j++)
 					{
 						// Only the final sub-point of the closing element is skipped; its
