@@ -1008,10 +1008,11 @@ namespace IxdaLio.DrariRix.Geometry2D
 				else
 				{
 					// The value replaces the old item at the same position, so the old item's
-					// handlers stay attached and the new item is not hooked here.
+					// handlers are detached and the new item is hooked here.
 					ITransformOperation operation = (this as IList)[index] as ITransformOperation;
 					if (operation != value)
 					{
+						UnhookTransformOperation(operation);
 						RaiseCollectionChangingEvent(CollectionChangeAction.Refresh, operation);
 						ITransformOperation[] operations = new ITransformOperation[Count];
 						CopyTo(operations, 0);
@@ -1035,6 +1036,7 @@ namespace IxdaLio.DrariRix.Geometry2D
 
 						RebuildCompositeMatrix();
 						RaiseCollectionChangedEvent(CollectionChangeAction.Refresh, value as ITransformOperation);
+						HookTransformOperation(value as ITransformOperation);
 					}
 				}
 			}
