@@ -116,9 +116,9 @@ namespace IxdaLio.DrariRix.Geometry2D
          sin = (float)Math.Sin(rad);
 
          // Quarter turns get exact values because Math.Cos(π/2) gives about 6e-17, not 0, which
-         // would leave a tiny residue in the matrix. The int cast truncates toward zero, so 90.7
-         // also lands on case 90. Opposite-sign pairs such as -90 and 270 give the same rotation.
-         switch ((int)Angle.Degree)
+         // would leave a tiny residue in the matrix. Only whole degree values are matched, so 90.7
+         // keeps its computed values. Opposite-sign pairs such as -90 and 270 give the same rotation.
+         switch (Math.Round(Angle.Degree) == Angle.Degree ? (int)Angle.Degree : 0)
          {
             case -270:
             case 90:
