@@ -90,6 +90,7 @@ namespace IxdaLio.DrariRix
 		{
 			// DrawTool shifts the proxy by the offset, renders it, then shifts it back, so the
 			// proxy is left where it was after every draw.
+			if (ProxyElementForInteractiveMove == null) return;
 			bool applyOffset = !offset.IsEmpty;
 			if (applyOffset)
 			{
@@ -173,6 +174,7 @@ namespace IxdaLio.DrariRix
 			if (Owner != null)
 			{
 				proxyElementForInteractiveMove = CreateProxyForInteractiveMove();
+				if (proxyElementForInteractiveMove == null) return;
 				Style style = new Style("ProxyElementForMove", Owner.Style);
 				style.OutlineProperties.DashStyle = LineDashStyle.Dash;
 				Color color = Element.FrameNormalColor;
