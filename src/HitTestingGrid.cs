@@ -217,6 +217,8 @@ namespace IxdaLio.DrariRix {
 					horzCellCount = Math.Min(50, (int)Math.Floor(this.bounds.Width.Inch / 4) + 1);
 					cellWidth = this.bounds.Width / horzCellCount;
 				}
+				else
+					horzCellCount = Math.Max(1, (int)Math.Floor(this.bounds.Width.Inch / cellWidth.Inch));
 
 				int vertCellCount = 0;
 				MeasurementUnit cellHeight = this.DefaultCellSize.Height;
@@ -224,9 +226,11 @@ namespace IxdaLio.DrariRix {
 					vertCellCount = Math.Min(50, (int)Math.Floor(this.bounds.Height.Inch / 4) + 1);
 					cellHeight = this.bounds.Height / vertCellCount;
 				}
+				else
+					vertCellCount = Math.Max(1, (int)Math.Floor(this.bounds.Height.Inch / cellHeight.Inch));
 
-				// The counts are only set when the default cell size is empty. With an explicit
-				// cell size they stay 0, so no cells are built.
+				// With an explicit cell size, the counts fit whole cells of that size into the
+				// bounds; the last cell also takes the remainder.
 				for (int horzIndex = 0; horzIndex < horzCellCount; horzIndex++) {
 					MeasurementUnit left = this.bounds.Left + cellWidth * horzIndex;
 					// The last cell snaps to the exact right edge, so division rounding never
