@@ -146,6 +146,10 @@ namespace IxdaLio.DrariRix.Library
 					bytesToRead = (int)length;
 				}
 				int bytesRead = file.Stream.Read( buffer, 0, bytesToRead);
+				if (bytesRead == 0)
+				{
+					throw new EndOfStreamException( string.Format( "The export data for {0} is shorter than its stored length.", storageFileName));
+				}
 				fs.Write( buffer, 0, bytesRead);
 				length -= bytesRead;
 			}
