@@ -202,7 +202,15 @@ namespace IxdaLio.DrariRix.Library
 		{
 			// The local path is the one that gets loaded and reported, so later runs resolve the
 			// copy rather than the original.
-			assemblyLocation = EnsureAssemblyIsLocal( assemblyLocation );
+			try
+			{
+				assemblyLocation = EnsureAssemblyIsLocal( assemblyLocation );
+			}
+			catch ( System.Exception ex )
+			{
+				output.OutputResult( ResultOutputType.Error, string.Format( "{0} exception caught : {1}", assemblyLocation, ex.Message ) );
+				return;
+			}
 
 			try
 			{
@@ -270,7 +278,15 @@ namespace IxdaLio.DrariRix.Library
 		[Description( "Unregisters the type assembly at the given location." )]
 		public void Unregister( string assemblyLocation )
 		{
-			assemblyLocation = EnsureAssemblyIsLocal( assemblyLocation );
+			try
+			{
+				assemblyLocation = EnsureAssemblyIsLocal( assemblyLocation );
+			}
+			catch ( System.Exception ex )
+			{
+				output.OutputResult( ResultOutputType.Error, string.Format( "{0} exception caught : {1}", assemblyLocation, ex.Message ) );
+				return;
+			}
 
 			try
 			{
