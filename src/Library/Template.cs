@@ -465,6 +465,7 @@ namespace IxdaLio.DrariRix.Library
 							throw;
 						// The clipping is rebuilt from the element type and assigned through the
 						// DocumentClipping setter, which also marks the info part dirty.
+						this.deserializedParts = this.deserializedParts | 2;
 						BuildCustomElementForTemplate( this );
 					}
 					finally
