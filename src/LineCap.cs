@@ -322,8 +322,8 @@ namespace IxdaLio.DrariRix
             // inch pen gives 1500000.0139.
             double key = zoomLevel.Value * 1E4 + penWidth.Inch;
             // The outer table is locked only while it is read and written. The inner per-cap table
-            // is read and written without a lock, so two threads can each build a cap for the same
-            // key, and the last write wins.
+            // is read without a lock and written under its own lock, so two threads can each build
+            // a cap for the same key, and the last write wins.
             lock (GeneratedCustomLineCaps)
             {
                 if (GeneratedCustomLineCaps.Contains(this))
@@ -474,7 +474,10 @@ namespace IxdaLio.DrariRix
 
             // The cap is stored after it is fully configured, so a cache hit returns the same
             // setup as a freshly built cap.
-            table[key] = startCap;
+            lock (table)
+            {
+                table[key] = startCap;
+            }
             return startCap;
         }
 
