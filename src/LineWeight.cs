@@ -166,10 +166,9 @@ namespace IxdaLio.DrariRix
         /// <returns>Returns the dimension from <paramref name="valueToParse"/>.</returns>
         public static LineWeight Parse(string valueToParse, MeasurementUnitType defaultUnitType)
         {
-            TypeConverter converter = TypeDescriptor.GetConverter(typeof(LineWeight));
-            // DefaultUnitType is set on the converter instance that TypeDescriptor returns.
-            // Whether it carries over to later Parse calls depends on whether TypeDescriptor
-            // reuses that instance.
+            TypeConverter converter = new LineWeightConverter();
+            // DefaultUnitType is set on a converter instance created for this call only,
+            // so it does not carry over to later Parse calls.
             if (converter is LineWeightConverter)
                 ((LineWeightConverter)converter).DefaultUnitType = defaultUnitType;
             return (LineWeight)converter.ConvertFromString(valueToParse);
@@ -199,7 +198,7 @@ namespace IxdaLio.DrariRix
         /// <returns>Returns the dimension from <paramref name="valueToParse"/>.</returns>
         public static LineWeight Parse(string valueToParse, MeasurementUnitType defaultUnitType, CultureInfo culture)
         {
-            TypeConverter converter = TypeDescriptor.GetConverter(typeof(LineWeight));
+            TypeConverter converter = new LineWeightConverter();
             if (converter is LineWeightConverter)
                 ((LineWeightConverter)converter).DefaultUnitType = defaultUnitType;
             return (LineWeight)converter.ConvertFromString(null, culture, valueToParse);
