@@ -279,13 +279,13 @@ namespace IxdaLio.DrariRix.Measurement
 			{
 				// Integer division truncates toward zero. For -390: (int)-390 / 360 = -1, so 360 -
 				// 390 + 360 = 330.
-				dAngleInDegree = 360 + dAngleInDegree - (360 * ((int)Math.Round(dAngleInDegree) / 360));
+				dAngleInDegree = 360 + dAngleInDegree - (360 * ((int)dAngleInDegree / 360));
 				cmb_angle_value = true;
 			}
 			else if (dAngleInDegree >= 360)
 			{
 				// For 400: 400 / 360 = 1, so 400 - 360 = 40.
-				dAngleInDegree -= (360 * ((int)Math.Round(dAngleInDegree) / 360));
+				dAngleInDegree -= (360 * ((int)dAngleInDegree / 360));
 				cmb_angle_value = true;
 			}
 
@@ -600,8 +600,8 @@ namespace IxdaLio.DrariRix.Measurement
 		/// <returns>A hash code for the current <see cref="T:IxdaLio.DrariRix.Measurement.Angle"></see>.</returns>
 		public override int GetHashCode()
 		{
-			// The hash is taken from the exact double values, with no tolerance applied.
-			return this.Degree.GetHashCode() ^ this.Radian.GetHashCode();
+			// Equality is tolerance-based and not transitive, so all angles share one hash code.
+			return 0;
 		}
 
 		/// <summary>
