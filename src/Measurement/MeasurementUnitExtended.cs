@@ -190,7 +190,9 @@ namespace IxdaLio.DrariRix.Measurement {
 			// MeasurementUnitExtendedConverter; any other converter parses with its own defaults.
 			TypeConverter converter = TypeDescriptor.GetConverter(typeof(MeasurementUnitExtended));
 			if(converter is MeasurementUnitExtendedConverter) {
-				((MeasurementUnitExtendedConverter)converter).DefaultUnitTypeForAbsoluteValue = defaultUnitType;
+				MeasurementUnitExtendedConverter ownConverter = new MeasurementUnitExtendedConverter();
+				ownConverter.DefaultUnitTypeForAbsoluteValue = defaultUnitType;
+				converter = ownConverter;
 			}
 
 			return (MeasurementUnitExtended)converter.ConvertFromString(valueToParse);
@@ -205,7 +207,9 @@ namespace IxdaLio.DrariRix.Measurement {
 			// Same as the overload without a culture, but the text is read with the given culture.
 			TypeConverter converter = TypeDescriptor.GetConverter(typeof(MeasurementUnitExtended));
 			if(converter is MeasurementUnitExtendedConverter) {
-				((MeasurementUnitExtendedConverter)converter).DefaultUnitTypeForAbsoluteValue = defaultUnitType;
+				MeasurementUnitExtendedConverter ownConverter = new MeasurementUnitExtendedConverter();
+				ownConverter.DefaultUnitTypeForAbsoluteValue = defaultUnitType;
+				converter = ownConverter;
 			}
 
 			return (MeasurementUnitExtended)converter.ConvertFromString(null, culture, valueToParse);
@@ -254,7 +258,7 @@ namespace IxdaLio.DrariRix.Measurement {
 			// Value here is the object field, so equality depends on the stored type's Equals.
 			// That type may be a MeasurementUnit, another IMeasurementUnit or a UnitPercentage,
 			// and the percentage Equals has no tolerance.
-			return this.Value.Equals(sourceUnit.Value);
+			return object.Equals(this.Value, sourceUnit.Value);
 		}
 
 		/// <summary>
@@ -266,7 +270,7 @@ namespace IxdaLio.DrariRix.Measurement {
 		/// <returns>A hash code for the current <see cref="MeasurementUnitExtended"></see>.</returns>
 		public override int GetHashCode() {
 			// The hash comes from the stored object, so it stays consistent with Equals.
-			return this.Value.GetHashCode();
+			return this.Value == null ? 0 : this.Value.GetHashCode();
 		}
 
 		/// <summary>
