@@ -582,7 +582,7 @@ namespace IxdaLio.DrariRix
 						// RemoveRange throws, otherwise the collection would stay muted.
 						try
 						{
-							SelectedElements.RemoveRange(2, SelectedElements.Count - 1);
+							SelectedElements.RemoveRange(1, SelectedElements.Count - 1);
 						}
 						finally
 						{
