@@ -114,10 +114,9 @@ namespace IxdaLio.DrariRix
     {
       if (obj == null || !(obj is PageDisplaySize))
         return false;
-      // Compares the raw field rather than Size, so a preset whose size has already been read and
-      // one whose size has not yet been read compare unequal until both are read.
+      // Compares through Size, so a preset compares equal whether or not its size has been read.
       return (type == ((PageDisplaySize)obj).type
-          && size == ((PageDisplaySize)obj).size);
+          && this.Size == ((PageDisplaySize)obj).Size);
     }
 
     /// <summary>
@@ -126,8 +125,8 @@ namespace IxdaLio.DrariRix
     /// <returns>A unique code for the object.</returns>
     public override int GetHashCode()
     {
-      // Uses the same two fields as Equals, so equal objects give equal hash codes.
-      return (this.type.GetHashCode() ^ this.size.GetHashCode());
+      // Uses the same two values as Equals, so equal objects give equal hash codes.
+      return (this.type.GetHashCode() ^ this.Size.GetHashCode());
     }
 
     /// <summary>
@@ -187,9 +186,8 @@ namespace IxdaLio.DrariRix
     public static PageDisplaySize Parse(string valueToParse,
         MeasurementUnitType defaultUnitType)
     {
-      // The default unit is set on the converter instance that TypeDescriptor returns, and it
-      // stays set on that instance after the call returns.
-      TypeConverter control = TypeDescriptor.GetConverter(typeof(PageDisplaySize));
+      // The default unit is set on a converter instance created for this call only.
+      TypeConverter control = new PageDisplaySizeConverter();
       if (control is PageDisplaySizeConverter)
         (control as PageDisplaySizeConverter).DefaultUnitType = defaultUnitType;
       return (PageDisplaySize)control.ConvertFromString(valueToParse);
@@ -217,7 +215,7 @@ namespace IxdaLio.DrariRix
     public static PageDisplaySize Parse(string valueToParse,
         MeasurementUnitType defaultUnitType, CultureInfo culture)
     {
-      TypeConverter control = TypeDescriptor.GetConverter(typeof(PageDisplaySize));
+      TypeConverter control = new PageDisplaySizeConverter();
       if (control is PageDisplaySizeConverter)
         (control as PageDisplaySizeConverter).DefaultUnitType = defaultUnitType;
       return (PageDisplaySize)control.ConvertFromString(null, culture, valueToParse);
