@@ -190,7 +190,7 @@ namespace IxdaLio.DrariRix
 			// unowned. The collection's InitializeItem assigns the owner when the clone is added.
 			PlugPoint p = new PlugPoint(Type, PositionType, Offset);
 
-			p.FillColor = FillColor;
+			p.FillColor = FillColorNormal;
 			p.OutlineColor = OutlineColor;
 			p.ShapeSize = ShapeSize;
 			p.ShapeType = ShapeType;
