@@ -293,7 +293,9 @@ namespace IxdaLio.DrariRix
 					owner = value;
 
 					// Each point's Owner setter moves the point into the new owner's PlugPoints.
-					foreach (PlugPoint pi in this)
+					PlugPoint[] points = new PlugPoint[Count];
+					CopyTo(points, 0);
+					foreach (PlugPoint pi in points)
 					{
 						pi.Owner = owner;
 					}
