@@ -643,7 +643,7 @@ namespace IxdaLio.DrariRix
 			DictionaryEntry entry = (DictionaryEntry)value;
 
 			if (Dictionary.Contains(entry.Key))
-				return Dictionary[((DictionaryEntry)value).Key].Equals(((DictionaryEntry)value).Value);
+				return object.Equals(Dictionary[((DictionaryEntry)value).Key], ((DictionaryEntry)value).Value);
 
 			return false;
 		}
@@ -654,7 +654,7 @@ namespace IxdaLio.DrariRix
 
 			DictionaryEntry entry = (DictionaryEntry)value;
 
-			if (!Dictionary.Contains(entry.Key))
+			if (!((IList)this).Contains(value))
 				return -1;
 
 			int index = 0;
@@ -663,7 +663,7 @@ namespace IxdaLio.DrariRix
 			foreach (DictionaryEntry item in Dictionary)
 			{
 				if (item.Key.Equals(((DictionaryEntry)value).Key))
-					if (item.Value.Equals(((DictionaryEntry)value).Value))
+					if (object.Equals(item.Value, ((DictionaryEntry)value).Value))
 						return index;
 
 				index++;
