@@ -141,10 +141,12 @@ namespace IxdaLio.DrariRix {
       // writes, and throws FormatException on anything else.
       this.defaultVisibility = Convert.ToBoolean(currParam);
 
+      reader.MoveToContent();
+      bool hasItems = !reader.IsEmptyElement;
       reader.ReadStartElement("visibility");
       // Each pass consumes one whole item, and MoveToContent skips whitespace so the loop stops on
       // the closing "visibility" tag.
-      while (reader.NodeType != XmlNodeType.EndElement) {
+      while (hasItems && reader.NodeType != XmlNodeType.EndElement) {
         reader.ReadStartElement("item");
 
         string property = reader.ReadElementString("key");
@@ -155,6 +157,9 @@ namespace IxdaLio.DrariRix {
 
         // Hashtable.Add throws if the same key appears twice.
         this.visibility.Add(property, Convert.ToBoolean(value));
+      }
+      if (hasItems) {
+        reader.ReadEndElement();
       }
       reader.ReadEndElement();
     }
