@@ -63,7 +63,8 @@ namespace IxdaLio.DrariRix
         {
             // The clone shares the same owner. Adding the copied handles calls InitializeItem,
             // which sets that owner on each of them.
-            ResizeHandleCollection clone = new ResizeHandleCollection(owner);
+            ResizeHandleCollection clone = new ResizeHandleCollection();
+            clone.owner = owner;
 
             foreach (ResizeHandle resizeHandle in this)
             {
@@ -249,9 +250,11 @@ namespace IxdaLio.DrariRix
                 {
                     owner = value;
                     // Setting each handle's Owner moves it into the new owner's ResizeHandles and
-                    // out of the old one's, so this collection can be changed while it is being
-                    // enumerated.
-                    foreach (ResizeHandle p in this)
+                    // out of the old one's, so this collection can change while the handles are
+                    // visited; a copy of the list is enumerated instead.
+                    ResizeHandle[] handles = new ResizeHandle[List.Count];
+                    CopyTo(handles, 0);
+                    foreach (ResizeHandle p in handles)
                     {
                         p.Owner = owner;
                     }
