@@ -70,7 +70,7 @@ namespace IxdaLio.DrariRix
 		/// <returns>A copy of this collection.</returns>
 		public Object Clone()
 		{
-			RotationPointCollection newCollection = new RotationPointCollection(owner);
+			RotationPointCollection newCollection = owner != null ? new RotationPointCollection(owner) : new RotationPointCollection();
 
 			foreach (Object rotationPoint in this)
 			{
