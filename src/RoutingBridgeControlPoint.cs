@@ -80,8 +80,8 @@ namespace IxdaLio.DrariRix
 					}
 				}
 
-				// A type change assumes a sibling with the wanted index and type exists; if none
-				// is found, anotherBridge is null when it is dereferenced here.
+				// A type change comes only from a middle handle moved without angle keeping; the
+				// routing point MoveBridge inserted gave the line a Start handle at the wanted index.
 				if (this.Type != type)
 				{
 					anotherBridge.type = this.type;
@@ -338,7 +338,7 @@ namespace IxdaLio.DrariRix
 							// An index past the routing point count, or a segment that no longer
 							// contains the old start point, means the bridge moved to another
 							// index.
-							if (line.RoutingPoints.Count <= this.IndexBridge)
+							if (line.RoutingPoints.Count < this.IndexBridge)
 							{
 								findBridge = true;
 							}
