@@ -436,10 +436,9 @@ namespace IxdaLio.DrariRix {
                         value);
                 }
                 List[index] = value;
-                // A write to the last slot always reports Add to CollectionChanged, even when the
-                // same reference is assigned again. Other slots report Refresh only when the
-                // reference differs.
-                if (index == Count - 1) {
+                // A write at index Count reports Add to CollectionChanged, as the changing event
+                // does. Other slots report Refresh only when the reference differs.
+                if (index == Count) {
                     RaiseCollectionChangedEvent(
                         CollectionChangeAction.Add,
                         value);
