@@ -485,10 +485,9 @@ namespace IxdaLio.DrariRix {
                         previous);
                 }
                 List[index] = value;
-                // A write to the last slot always reports Add to CollectionChanged, even when the
-                // same reference is assigned. Other slots report Refresh only when the reference
-                // differs.
-                if (index == Count - 1) {
+                // CollectionChanged mirrors CollectionChanging: any slot reports Refresh only when
+                // the reference differs.
+                if (index == Count) {
                     RaiseCollectionChangedEvent(
                         CollectionChangeAction.Add,
                         value);
