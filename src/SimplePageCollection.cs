@@ -411,10 +411,9 @@ namespace IxdaLio.DrariRix {
                         value);
                 }
                 List[index] = value;
-                // A write to the last slot always reports Add to CollectionChanged, even when the
-                // same reference is assigned. Other slots report Refresh only when the reference
-                // differs.
-                if (index == Count - 1) {
+                // CollectionChanged follows the same rule as CollectionChanging: Refresh is
+                // reported only when the reference differs.
+                if (index == Count) {
                     RaiseCollectionChangedEvent(
                         CollectionChangeAction.Add,
                         value);
