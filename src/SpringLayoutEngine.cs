@@ -582,15 +582,17 @@ namespace IxdaLio.DrariRix
 					if(overall.X > goverall.X) 
 					{
 						effectiveness.Width = ((recommendedDistance.Width <= 0) ? 1.0F : recommendedDistance.Width) * (goverall.X / overall.X);
-						// This divides by Stiffness + Repulsion. Both can legally be zero, which
-						// makes this division by zero.
+						// This divides by Stiffness + Repulsion. Both can legally be zero, and then
+						// the division is skipped.
+						if(this.Stiffness+this.Repulsion > 0)
 						effectiveness.Width *= 2.0F/(this.Stiffness+this.Repulsion);							
 					}
 
 					if(overall.Y > goverall.Y) 
 					{
 						effectiveness.Height = ((recommendedDistance.Height <= 0) ? 1.0F : recommendedDistance.Height) * (goverall.Y / overall.Y);
-						effectiveness.Height *= 2.0F/(this.Stiffness+this.Repulsion);
+						if(this.Stiffness+this.Repulsion > 0)
+							effectiveness.Height *= 2.0F/(this.Stiffness+this.Repulsion);
 					}
 				}
 				
