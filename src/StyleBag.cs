@@ -395,8 +395,8 @@ namespace IxdaLio.DrariRix
 				result++;
 			}
 
-			// Should not reach this point
-			throw new Exception("Should not reach this point, entry must have been found");
+			// The name is present but holds a different style
+			return -1;
 		}
 
 		/// <summary>
