@@ -131,7 +131,8 @@ namespace IxdaLio.DrariRix
 				this.local = local;
 				this.external = external;
 				this.isLocal = true;
-				this.HookExternalSourceEvents();
+				if (!this.isLocal)
+					this.HookExternalSourceEvents();
 				this.InitializationCompleted = true;
 			}
 
@@ -143,7 +144,8 @@ namespace IxdaLio.DrariRix
 				this.local = local;
 				this.external = external;
 				this.isLocal = true;
-				this.HookExternalSourceEvents();
+				if (!this.isLocal)
+					this.HookExternalSourceEvents();
 				this.InitializationCompleted = true;
 			}
 
