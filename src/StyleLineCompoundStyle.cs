@@ -218,10 +218,7 @@ namespace IxdaLio.DrariRix
 			{
 				if (!Disposed)
 				{
-					if (!IsLocal)
-					{
-						UnhookExternalSourceEvents();
-					}
+					UnhookExternalSourceEvents();
 					external = null;
 					dependants = null;
 				}
