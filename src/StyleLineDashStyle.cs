@@ -277,7 +277,7 @@ namespace IxdaLio.DrariRix
 				{
 					return new StyleLineDashStyle(newName, parent, newLocalValue);
 				}
-				return new StyleLineDashStyle(newName, newLocalValue);
+				return (newExternal != null) ? new StyleLineDashStyle(newName, newLocalValue, newExternal) : new StyleLineDashStyle(newName, newLocalValue);
 			}
 			else
 			{
@@ -289,7 +289,7 @@ namespace IxdaLio.DrariRix
 				{
 					return new StyleLineDashStyle(newName, parent);
 				}
-				return new StyleLineDashStyle(newName);
+				return (newExternal != null) ? new StyleLineDashStyle(newName, newExternal) : new StyleLineDashStyle(newName);
 			}
 		}
 
