@@ -104,7 +104,10 @@ namespace IxdaLio.DrariRix
             this.local=local;
             this.external=external;
             isLocal=true;
-            HookExternalSourceEvents();
+            if(!isLocal)
+            {
+                HookExternalSourceEvents();
+            }
             InitializationCompleted=true;
         }
 
