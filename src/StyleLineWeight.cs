@@ -90,7 +90,6 @@ namespace IxdaLio.DrariRix
             this.local=local;
             this.external=external;
             isLocal=true;
-            HookExternalSourceEvents();
             InitializationCompleted=true;
         }
         public StyleLineWeight(string name, BaseStyleProperty parent, LineWeight local, StyleLineWeight external) : base(name,parent)
@@ -101,7 +100,6 @@ namespace IxdaLio.DrariRix
             this.local=local;
             this.external=external;
             isLocal=true;
-            HookExternalSourceEvents();
             InitializationCompleted=true;
         }
 
@@ -373,7 +371,7 @@ namespace IxdaLio.DrariRix
                     }
                     else
                     {
-                        return new StyleLineWeight(name, newLocal);
+                        return (external != null) ? new StyleLineWeight(name, newLocal, external) : new StyleLineWeight(name, newLocal);
                     }
                 }
             }
@@ -391,7 +389,7 @@ namespace IxdaLio.DrariRix
                     }
                     else
                     {
-                        return new StyleLineWeight(name);
+                        return (external != null) ? new StyleLineWeight(name, external) : new StyleLineWeight(name);
                     }
                 }
             }
