@@ -169,6 +169,8 @@ namespace IxdaLio.DrariRix
                 return new StyleMargins2DExtended(name, parent, resultExternal);
             else if (parent != null)
                 return new StyleMargins2DExtended(name, parent);
+            else if (resultExternal != null)
+                return new StyleMargins2DExtended(name, resultExternal);
             else
                 return new StyleMargins2DExtended(name);
         }
