@@ -188,10 +188,10 @@ namespace IxdaLio.DrariRix
             if (raiseValueChanged) copyTo.RaiseValueChangingEvent(copyTo);
 
             // The target leaves its old source before the link is swapped and joins the new one
-            // after, but only while it inherits. Local targets are not registered.
+            // after only while it inherits. Local targets are not registered with the new source.
             if (copyTo.external != this.external)
             {
-                if (!copyTo.IsLocal) copyTo.UnhookExternalSourceEvents();
+                copyTo.UnhookExternalSourceEvents();
                 copyTo.external = this.external;
                 if (!copyTo.IsLocal) copyTo.HookExternalSourceEvents();
             }
@@ -225,7 +225,7 @@ namespace IxdaLio.DrariRix
             {
                 if (!this.Disposed)
                 {
-                    if (!this.IsLocal) this.UnhookExternalSourceEvents();
+                    this.UnhookExternalSourceEvents();
                     this.external = null;
                     this.dependants = null;
                 }
@@ -372,7 +372,7 @@ namespace IxdaLio.DrariRix
             {
                 if (this.external != external)
                 {
-                    if (!this.IsLocal) this.UnhookExternalSourceEvents();
+                    this.UnhookExternalSourceEvents();
                     this.external = external;
                     if (!this.IsLocal) this.HookExternalSourceEvents();
                 }
