@@ -221,7 +221,7 @@ namespace IxdaLio.DrariRix
             {
                 if (!this.Disposed)
                 {
-                    if (!this.IsLocal) this.UnhookExternalSourceEvents();
+                    this.UnhookExternalSourceEvents();
                     this.external = null;
                     this.dependants = null;
                 }
