@@ -434,6 +434,11 @@ namespace IxdaLio.DrariRix{
 				return new StyleWrapMode(name, parent);
 			}
 
+			if(merged != null)
+			{
+				return new StyleWrapMode(name, merged);
+			}
+
 			return new StyleWrapMode(name);
 		}
 
