@@ -880,9 +880,9 @@ namespace IxdaLio.DrariRix
 				laidOutNodes[childNode] = true;
 			}
 
-			// rect stays empty when every child was skipped as invisible, so the parent is aligned
-			// here instead.
-			if (rect.IsEmpty)
+			// rect stays empty when every child was skipped as invisible; otherwise the parent is
+			// aligned here against its placed children.
+			if (!rect.IsEmpty)
 			{
 				AlignParent(parent, layoutDirection, distance, false);
 			}
