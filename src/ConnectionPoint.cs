@@ -196,7 +196,7 @@ namespace IxdaLio.DrariRix
             // ConnectionsCount cannot fail here.
             connectionPoint.ConnectionsLimit = this.ConnectionsLimit;
             // Uses SetVisibility because Visible has no setter.
-            connectionPoint.SetVisibility(this.Visible);
+            connectionPoint.SetVisibility(this.visible);
             connectionPoint.Locked = this.Locked;
             connectionPoint.rarelyModifiedPropertiesNeedSerialization = this.rarelyModifiedPropertiesNeedSerialization;
 

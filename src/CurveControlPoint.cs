@@ -62,7 +62,7 @@ namespace IxdaLio.DrariRix
 			cloned.ShapeType = this.ShapeType;
 			// The internal visibility flag is copied through SetVisibility, which also raises the
 			// Visible change events.
-			cloned.SetVisibility(this.Visible);
+			cloned.SetVisibility(this.visible);
 			cloned.Locked = this.Locked;
 			cloned.rarelyModifiedPropertiesNeedSerialization = this.rarelyModifiedPropertiesNeedSerialization; 
 			return cloned;
