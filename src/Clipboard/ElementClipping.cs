@@ -299,9 +299,10 @@ namespace IxdaLio.DrariRix.Clipboard
         public override object Clone()
         {
             // This is a deep copy. Each data item is cloned, and the glue table is rebuilt so that
-            // it points at the cloned elements and not the originals. If this.elements is null,
-            // the foreach throws.
+            // it points at the cloned elements and not the originals.
             ElementClipping elementClipping = new ElementClipping();
+            if (this.elements == null)
+                return elementClipping;
             elementClipping.elements = new ElementClippingDataCollection();
             foreach (ElementClippingData elementClippingData in this.elements)
             {
