@@ -169,7 +169,7 @@ namespace IxdaLio.DrariRix.Geometry2D
             // effect.
             TypeConverter converter = TypeDescriptor.GetConverter(typeof(Margins2D));
             if (converter is Margins2DConverter)
-                ((Margins2DConverter)converter).DefaultUnitType = defaultUnitType;
+                converter = new Margins2DConverter { DefaultUnitType = defaultUnitType };
 
             return
                 (Margins2D)converter.ConvertFromString(valueToParse);
@@ -202,7 +202,7 @@ namespace IxdaLio.DrariRix.Geometry2D
             // itself has no unit parameter.
             TypeConverter converter = TypeDescriptor.GetConverter(typeof(Margins2D));
             if (converter is Margins2DConverter)
-                ((Margins2DConverter)converter).DefaultUnitType = defaultUnitType;
+                converter = new Margins2DConverter { DefaultUnitType = defaultUnitType };
 
             return (Margins2D)converter.ConvertFromString(null, culture, valueToParse);
         }

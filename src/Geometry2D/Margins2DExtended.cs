@@ -474,7 +474,7 @@ namespace IxdaLio.DrariRix.Geometry2D
             // are not affected by this property.
             TypeConverter converter = TypeDescriptor.GetConverter(typeof(Margins2DExtended));
             if (converter is Margins2DExtendedConverter)
-                ((Margins2DExtendedConverter)converter).DefaultUnitTypeForAbsoluteValue = defaultUnitType;
+                converter = new Margins2DExtendedConverter { DefaultUnitTypeForAbsoluteValue = defaultUnitType };
 
             return
                 (Margins2DExtended)converter.ConvertFromString(valueToParse);
@@ -502,7 +502,7 @@ namespace IxdaLio.DrariRix.Geometry2D
         {
             TypeConverter converter = TypeDescriptor.GetConverter(typeof(Margins2DExtended));
             if (converter is Margins2DExtendedConverter)
-                ((Margins2DExtendedConverter)converter).DefaultUnitTypeForAbsoluteValue = defaultUnitType;
+                converter = new Margins2DExtendedConverter { DefaultUnitTypeForAbsoluteValue = defaultUnitType };
 
             return (Margins2DExtended)converter.ConvertFromString(null, culture, valueToParse);
         }

@@ -1850,14 +1850,13 @@ namespace IxdaLio.DrariRix.Geometry2D
         /// </remarks>
         public static Rectangle2D Parse(String valueToParse, MeasurementUnitType defaultUnitType)
         {
-            // DefaultUnitType is set on the converter instance that TypeDescriptor returns. If
-            // that instance is shared, the setting can carry over into later parses that use the
-            // same converter.
+            // DefaultUnitType is set on a converter created for this call only, so the setting
+            // does not carry over into later parses.
             TypeConverter converter = TypeDescriptor.GetConverter(typeof(Rectangle2D));
             Rectangle2DConverter rectConverter = converter as Rectangle2DConverter;
             if (rectConverter != null)
             {
-                rectConverter.DefaultUnitType = defaultUnitType;
+                converter = new Rectangle2DConverter { DefaultUnitType = defaultUnitType };
             }
             return (Rectangle2D)converter.ConvertFromString(valueToParse);
         }
@@ -1909,7 +1908,7 @@ namespace IxdaLio.DrariRix.Geometry2D
             Rectangle2DConverter rectConverter = converter as Rectangle2DConverter;
             if (rectConverter != null)
             {
-                rectConverter.DefaultUnitType = defaultUnitType;
+                converter = new Rectangle2DConverter { DefaultUnitType = defaultUnitType };
             }
             return (Rectangle2D)converter.ConvertFromString(null, culture, valueToParse);
         }

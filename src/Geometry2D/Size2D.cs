@@ -268,7 +268,7 @@ public struct Size2D
         TypeConverter converter = TypeDescriptor.GetConverter(typeof(Size2D));
         if (converter is Size2DConverter)
         {
-            ((Size2DConverter)converter).DefaultUnitType = defaultUnitType;
+            converter = new Size2DConverter { DefaultUnitType = defaultUnitType };
         }
 
         return (Size2D)converter.ConvertFromString(null, culture, valueToParse);

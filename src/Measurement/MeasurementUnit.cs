@@ -464,10 +464,10 @@ namespace IxdaLio.DrariRix.Measurement
 		{
 			// DefaultUnitType is assigned only when the registered converter is a
 			// MeasurementUnitConverter; with any other converter the default type argument has no
-			// effect. The assignment is made on the converter instance returned here.
+			// effect. The assignment is made on a converter created for this call only.
 			TypeConverter mc = TypeDescriptor.GetConverter(typeof(MeasurementUnit));
 			if (mc is MeasurementUnitConverter)
-				((MeasurementUnitConverter) mc).DefaultUnitType = defaultUnitType;
+				mc = new MeasurementUnitConverter { DefaultUnitType = defaultUnitType };
 
 			return (MeasurementUnit)mc.ConvertFromString(valueToParse);
 		}
@@ -497,7 +497,7 @@ namespace IxdaLio.DrariRix.Measurement
 			// ConvertFromString for text without a unit suffix to get it.
 			TypeConverter mc = TypeDescriptor.GetConverter(typeof(MeasurementUnit));
 			if (mc is MeasurementUnitConverter)
-				((MeasurementUnitConverter) mc).DefaultUnitType = defaultUnitType;
+				mc = new MeasurementUnitConverter { DefaultUnitType = defaultUnitType };
 
 			return (MeasurementUnit)mc.ConvertFromString(null, culture, valueToParse);
 		}
