@@ -153,7 +153,7 @@ namespace IxdaLio.DrariRix
         {
             // The clone keeps the type, position and offset, and copies the display and lock
             // settings. Owner is not copied, so the clone is not yet attached.
-            return new ConnectorCardinalCurvePlugPoint(Type, PositionType, Offset) { FillColor = this.FillColor, OutlineColor = this.OutlineColor,
+            return new ConnectorCardinalCurvePlugPoint(Type, PositionType, Offset) { FillColor = this.FillColorNormal, OutlineColor = this.OutlineColor,
                 ShapeSize = this.ShapeSize, ShapeType = this.ShapeType, Locked = this.Locked, rarelyModifiedPropertiesNeedSerialization = this.rarelyModifiedPropertiesNeedSerialization};
         }
 

@@ -48,7 +48,7 @@ namespace IxdaLio.DrariRix
     {
       return new RoutingLinePlugPoint( Type, PositionType, Offset )
              {
-               FillColor = this.FillColor,
+               FillColor = this.FillColorNormal,
                OutlineColor = this.OutlineColor,
                ShapeSize = this.ShapeSize,
                ShapeType = this.ShapeType,
