@@ -82,7 +82,7 @@ namespace IxdaLio.DrariRix
         {
             // The clone shares the same owner and the same plug point instances; only the list
             // itself is new.
-            ConnectionCollection collection = new ConnectionCollection(connectionPoint);
+            ConnectionCollection collection = connectionPoint != null ? new ConnectionCollection(connectionPoint) : new ConnectionCollection();
 
             // Uses InnerList so the insert checks are skipped; otherwise the duplicate and limit
             // rules could reject plug points that are already validly connected.

@@ -82,7 +82,7 @@ namespace IxdaLio.DrariRix
         /// <returns>Cloned object.</returns>
         public object Clone()
         {
-            ConnectionPointCollection clone = new ConnectionPointCollection(this.owner);
+            ConnectionPointCollection clone = this.owner != null ? new ConnectionPointCollection(this.owner) : new ConnectionPointCollection();
             // Unlocked while copying so the adds pass OnInsert, then the original lock state is
             // restored.
             clone.Locked = false;
@@ -481,8 +481,11 @@ namespace IxdaLio.DrariRix
                     // Propagates to each point, whose Owner setter then moves it between the
                     // elements' collections.
                     this.owner = value;
-                    // Assign new owner to all contained items
-                    foreach (ConnectionPoint connectionPoint in this)
+                    // Assign new owner to all contained items, enumerating a copy because each
+                    // Owner setter changes this collection
+                    ConnectionPoint[] points = new ConnectionPoint[Count];
+                    CopyTo(points, 0);
+                    foreach (ConnectionPoint connectionPoint in points)
                     {
                         connectionPoint.Owner = this.owner;
                     }

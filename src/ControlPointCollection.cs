@@ -265,8 +265,11 @@ namespace IxdaLio.DrariRix
 				{
 					owner = value;
 
-					// update all the items
-					foreach ( ControlPoint item in this )
+					// update all the items; a copy is enumerated because each Owner setter
+					// changes this collection
+					ControlPoint[] items = new ControlPoint[Count];
+					CopyTo( items, 0 );
+					foreach ( ControlPoint item in items )
 					{
 						item.Owner = owner;
 					}

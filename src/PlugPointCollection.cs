@@ -70,7 +70,7 @@ namespace IxdaLio.DrariRix
 		public object Clone()
 		{
 			// The copy keeps the same owner but holds cloned, unglued points.
-			PlugPointCollection col = new PlugPointCollection(owner);
+			PlugPointCollection col = owner != null ? new PlugPointCollection(owner) : new PlugPointCollection();
 			foreach (object o in this)
 			{
 				PlugPoint p = (PlugPoint) ((PlugPoint) o).Clone();

@@ -274,8 +274,10 @@ namespace IxdaLio.DrariRix
 					owner = value;
 
 					// Pushes the new owner to each point. Each point's Owner setter then moves it
-					// into the new owner's list.
-					foreach (RotationPoint rotationPoint in this)
+					// into the new owner's list, so a copy of the list is enumerated.
+					RotationPoint[] points = new RotationPoint[Count];
+					CopyTo(points, 0);
+					foreach (RotationPoint rotationPoint in points)
 					{
 						rotationPoint.Owner = owner;
 					}
