@@ -361,7 +361,7 @@ namespace IxdaLio.DrariRix
 
 			if (this.Dictionary.Contains(((DictionaryEntry)value).Key))
 			{
-				return this.Dictionary[((DictionaryEntry)value).Key].Equals(((DictionaryEntry)value).Value);
+				return object.Equals(this.Dictionary[((DictionaryEntry)value).Key], ((DictionaryEntry)value).Value);
 			}
 			else
 			{
@@ -387,7 +387,7 @@ namespace IxdaLio.DrariRix
 			{
 				if (entry.Key.Equals(((DictionaryEntry)value).Key))
 				{
-					if (entry.Value.Equals(((DictionaryEntry)value).Value))
+					if (object.Equals(entry.Value, ((DictionaryEntry)value).Value))
 					{
 						return result;
 					}
