@@ -177,8 +177,6 @@ namespace IxdaLio.DrariRix
 			localValue = local;
 			externalValue = external;
 			isLocalValue = true;
-
-			HookExternalSourceEvents();
 		}
 
 		protected BaseStyleReferenceType(string name, BaseStyleProperty parent, object local, BaseStyleReferenceType external)
@@ -192,8 +190,6 @@ namespace IxdaLio.DrariRix
 			localValue = local;
 			externalValue = external;
 			isLocalValue = true;
-
-			HookExternalSourceEvents();
 		}
 		#endregion
 

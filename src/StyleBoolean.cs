@@ -135,7 +135,6 @@ namespace IxdaLio.DrariRix
 			this.local = local;
 			this.external = external;
 			this.isLocal = true;
-			HookExternalSourceEvents();
 			this.InitializationCompleted = true;
 		}
 
@@ -154,7 +153,6 @@ namespace IxdaLio.DrariRix
 			this.local = local;
 			this.external = external;
 			this.isLocal = true;
-			HookExternalSourceEvents();
 			this.InitializationCompleted = true;
 		}
 
@@ -351,7 +349,7 @@ namespace IxdaLio.DrariRix
 				}
 				else
 				{
-					return new StyleBoolean(name, local);
+					return (external != null) ? new StyleBoolean(name, local, external) : new StyleBoolean(name, local);
 				}
 			}
 			else
@@ -366,7 +364,7 @@ namespace IxdaLio.DrariRix
 				}
 				else
 				{
-					return new StyleBoolean(name);
+					return (external != null) ? new StyleBoolean(name, external) : new StyleBoolean(name);
 				}
 			}
 		}

@@ -135,7 +135,6 @@ namespace IxdaLio.DrariRix
 			this.local = local;
 			this.external = external;
 			this.isLocal = true;
-			HookExternalSourceEvents();
 			this.InitializationCompleted = true;
 		}
 
@@ -154,7 +153,6 @@ namespace IxdaLio.DrariRix
 			this.local = local;
 			this.external = external;
 			this.isLocal = true;
-			HookExternalSourceEvents();
 			this.InitializationCompleted = true;
 		}
 
@@ -351,7 +349,7 @@ namespace IxdaLio.DrariRix
 				}
 				else
 				{
-					return new StyleColor(name, local);
+					return (external != null) ? new StyleColor(name, local, external) : new StyleColor(name, local);
 				}
 			}
 			else
@@ -366,7 +364,7 @@ namespace IxdaLio.DrariRix
 				}
 				else
 				{
-					return new StyleColor(name);
+					return (external != null) ? new StyleColor(name, external) : new StyleColor(name);
 				}
 			}
 		}

@@ -456,7 +456,7 @@ namespace IxdaLio.DrariRix
 					else if (parent != null)
 						return new IxdaLio.DrariRix.StyleFillColor(name, parent, localValue);
 					else 
-						return new IxdaLio.DrariRix.StyleFillColor(name, localValue);
+						return (external != null) ? new IxdaLio.DrariRix.StyleFillColor(name, localValue, external) : new IxdaLio.DrariRix.StyleFillColor(name, localValue);
 				}
 				else
 				{
@@ -465,7 +465,7 @@ namespace IxdaLio.DrariRix
 					else if (parent != null)
 						return new IxdaLio.DrariRix.StyleFillColor(name, parent);
 					else
-						return new IxdaLio.DrariRix.StyleFillColor(name);
+						return (external != null) ? new IxdaLio.DrariRix.StyleFillColor(name, external) : new IxdaLio.DrariRix.StyleFillColor(name);
 				}					
 			}
 

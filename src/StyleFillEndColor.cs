@@ -130,7 +130,6 @@ namespace IxdaLio.DrariRix
 				this.local = local;
 				this.external = external;
 				this.isLocal = true;
-				this.HookExternalSourceEvents();
 				this.InitializationCompleted = true;
 			}
 
@@ -142,7 +141,6 @@ namespace IxdaLio.DrariRix
 				this.local = local;
 				this.external = external;
 				this.isLocal = true;
-				this.HookExternalSourceEvents();
 				this.InitializationCompleted = true;
 			}
 
@@ -436,7 +434,7 @@ namespace IxdaLio.DrariRix
 					else if (parent != null)
 						return new IxdaLio.DrariRix.StyleFillEndColor(name, parent, localValue);
 					else 
-						return new IxdaLio.DrariRix.StyleFillEndColor(name, localValue);
+						return (external != null) ? new IxdaLio.DrariRix.StyleFillEndColor(name, localValue, external) : new IxdaLio.DrariRix.StyleFillEndColor(name, localValue);
 				}
 				else
 				{
@@ -445,7 +443,7 @@ namespace IxdaLio.DrariRix
 					else if (parent != null)
 						return new IxdaLio.DrariRix.StyleFillEndColor(name, parent);
 					else
-						return new IxdaLio.DrariRix.StyleFillEndColor(name);
+						return (external != null) ? new IxdaLio.DrariRix.StyleFillEndColor(name, external) : new IxdaLio.DrariRix.StyleFillEndColor(name);
 				}					
 			}
 

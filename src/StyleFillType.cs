@@ -130,7 +130,6 @@ namespace IxdaLio.DrariRix
 				this.local = local;
 				this.external = external;
 				this.isLocal = true;
-				this.HookExternalSourceEvents();
 				this.InitializationCompleted = true;
 			}
 
@@ -142,7 +141,6 @@ namespace IxdaLio.DrariRix
 				this.local = local;
 				this.external = external;
 				this.isLocal = true;
-				this.HookExternalSourceEvents();
 				this.InitializationCompleted = true;
 			}
 
@@ -432,7 +430,7 @@ namespace IxdaLio.DrariRix
 					else if (parent != null)
 						return new IxdaLio.DrariRix.StyleFillType(name, parent, localValue);
 					else 
-						return new IxdaLio.DrariRix.StyleFillType(name, localValue);
+						return (external != null) ? new IxdaLio.DrariRix.StyleFillType(name, localValue, external) : new IxdaLio.DrariRix.StyleFillType(name, localValue);
 				}
 				else
 				{
@@ -441,7 +439,7 @@ namespace IxdaLio.DrariRix
 					else if (parent != null)
 						return new IxdaLio.DrariRix.StyleFillType(name, parent);
 					else
-						return new IxdaLio.DrariRix.StyleFillType(name);
+						return (external != null) ? new IxdaLio.DrariRix.StyleFillType(name, external) : new IxdaLio.DrariRix.StyleFillType(name);
 				}					
 			}
 

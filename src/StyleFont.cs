@@ -192,13 +192,13 @@ namespace IxdaLio.DrariRix
 					return new StyleFont(newName, parent, newLocal, newExternal);
 				else if (parent != null)
 					return new StyleFont(newName, parent, newLocal);
-				else return new StyleFont(newName, newLocal);
+				else return (newExternal != null) ? new StyleFont(newName, newLocal, newExternal) : new StyleFont(newName, newLocal);
 			} else { 
 				if ((parent != null) && (newExternal != null))
 					return new StyleFont(newName, parent, newExternal);
 				else if (parent != null)
 					return new StyleFont(newName, parent);
-				else return new StyleFont(newName);
+				else return (newExternal != null) ? new StyleFont(newName, newExternal) : new StyleFont(newName);
 			}
 		}
 

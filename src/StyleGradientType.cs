@@ -73,9 +73,6 @@ namespace IxdaLio.DrariRix
 			this.local = local;
 			this.external = external;
 			isLocal = true;
-			// Hooked even though local: changes stay silent while local, and the registration is
-			// already in place if the property later returns to reference mode.
-			HookExternalSourceEvents();
 			InitializationCompleted = true;
 		}
 
@@ -85,7 +82,6 @@ namespace IxdaLio.DrariRix
 			this.local = local;
 			this.external = external;
 			isLocal = true;
-			HookExternalSourceEvents();
 			InitializationCompleted = true;
 		}
 
@@ -302,13 +298,13 @@ namespace IxdaLio.DrariRix
 					return new StyleGradientType(newName, parent, newLocal, newExternal);
 				else if (parent != null)
 					return new StyleGradientType(newName, parent, newLocal);
-				else return new StyleGradientType(newName, newLocal);
+				else return (newExternal != null) ? new StyleGradientType(newName, newLocal, newExternal) : new StyleGradientType(newName, newLocal);
 			} else { 				
 				if ((parent != null) && (newExternal != null))
 					return new StyleGradientType(newName, parent, newExternal);
 				else if (parent != null)
 					return new StyleGradientType(newName, parent);
-				else return new StyleGradientType(newName);
+				else return (newExternal != null) ? new StyleGradientType(newName, newExternal) : new StyleGradientType(newName);
 			}
 		}
 

@@ -76,9 +76,6 @@ namespace IxdaLio.DrariRix
 			this.local = local;
 			this.external = external;
 			isLocal = true;
-			// Hooked even though local: changes stay silent while local, and the registration is
-			// already in place if the property later returns to reference mode.
-			HookExternalSourceEvents();
 			InitializationCompleted = true;
 		}
 
@@ -88,7 +85,6 @@ namespace IxdaLio.DrariRix
 			this.local = local;
 			this.external = external;
 			isLocal = true;
-			HookExternalSourceEvents();
 			InitializationCompleted = true;
 		}
 
@@ -297,13 +293,13 @@ namespace IxdaLio.DrariRix
 					return new StyleHatchType(newName, parent, newLocal, newExternal);
 				else if (parent != null)
 					return new StyleHatchType(newName, parent, newLocal);
-				else return new StyleHatchType(newName, newLocal);
+				else return (newExternal != null) ? new StyleHatchType(newName, newLocal, newExternal) : new StyleHatchType(newName, newLocal);
 			} else { 				
 				if ((parent != null) && (newExternal != null))
 					return new StyleHatchType(newName, parent, newExternal);
 				else if (parent != null)
 					return new StyleHatchType(newName, parent);
-				else return new StyleHatchType(newName);
+				else return (newExternal != null) ? new StyleHatchType(newName, newExternal) : new StyleHatchType(newName);
 			}
 		}
 

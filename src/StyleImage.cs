@@ -158,13 +158,13 @@ namespace IxdaLio.DrariRix
 					return new StyleImage(newName, parent, newLocal, newExternal);
 				else if (parent != null)
 					return new StyleImage(newName, parent, newLocal);
-				else return new StyleImage(newName, newLocal);
+				else return (newExternal != null) ? new StyleImage(newName, newLocal, newExternal) : new StyleImage(newName, newLocal);
 			} else { 
 				if ((parent != null) && (newExternal != null))
 					return new StyleImage(newName, parent, newExternal);
 				else if (parent != null)
 					return new StyleImage(newName, parent);
-				else return new StyleImage(newName);
+				else return (newExternal != null) ? new StyleImage(newName, newExternal) : new StyleImage(newName);
 			}
 		}
 

@@ -97,9 +97,6 @@ namespace IxdaLio.DrariRix
 			this.local = local;
 			this.external = external;
 			this.isLocal = true;
-			// Registers with the source even though the value is local. Local's setter only
-			// unhooks when not already local, so this entry can stay after a later Local set.
-			HookExternalSourceEvents();
 			InitializationCompleted = true;
 		}
 
@@ -112,7 +109,6 @@ namespace IxdaLio.DrariRix
 			this.local = local;
 			this.external = external;
 			this.isLocal = true;
-			HookExternalSourceEvents();
 			InitializationCompleted = true;
 		}
 
@@ -300,7 +296,7 @@ namespace IxdaLio.DrariRix
 				{
 					return new StyleLineCap(newName, parent, newLocalValue);
 				}
-				return new StyleLineCap(newName, newLocalValue);
+				return (newExternal != null) ? new StyleLineCap(newName, newLocalValue, newExternal) : new StyleLineCap(newName, newLocalValue);
 			}
 			else
 			{
@@ -312,7 +308,7 @@ namespace IxdaLio.DrariRix
 				{
 					return new StyleLineCap(newName, parent);
 				}
-				return new StyleLineCap(newName);
+				return (newExternal != null) ? new StyleLineCap(newName, newExternal) : new StyleLineCap(newName);
 			}
 		}
 

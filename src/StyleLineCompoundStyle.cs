@@ -78,8 +78,8 @@ namespace IxdaLio.DrariRix
 		}
 
 		/// <summary>
-		/// The local value wins while the source stays hooked, so clearing it later falls back to
-		/// the source.
+		/// The local value wins while the source is kept, so clearing it later falls back to the
+		/// source.
 		/// </summary>
 		public StyleLineCompoundStyle(string name, LineCompoundStyle local, StyleLineCompoundStyle external) : base(name)
 		{
@@ -90,7 +90,6 @@ namespace IxdaLio.DrariRix
 			this.local = local;
 			this.external = external;
 			this.isLocal = true;
-			HookExternalSourceEvents();
 			InitializationCompleted = true;
 		}
 
@@ -103,7 +102,6 @@ namespace IxdaLio.DrariRix
 			this.local = local;
 			this.external = external;
 			this.isLocal = true;
-			HookExternalSourceEvents();
 			InitializationCompleted = true;
 		}
 
@@ -278,7 +276,7 @@ namespace IxdaLio.DrariRix
 				{
 					return new StyleLineCompoundStyle(newName, parent, newLocalValue);
 				}
-				return new StyleLineCompoundStyle(newName, newLocalValue);
+				return (newExternal != null) ? new StyleLineCompoundStyle(newName, newLocalValue, newExternal) : new StyleLineCompoundStyle(newName, newLocalValue);
 			}
 			else
 			{
@@ -290,7 +288,7 @@ namespace IxdaLio.DrariRix
 				{
 					return new StyleLineCompoundStyle(newName, parent);
 				}
-				return new StyleLineCompoundStyle(newName);
+				return (newExternal != null) ? new StyleLineCompoundStyle(newName, newExternal) : new StyleLineCompoundStyle(newName);
 			}
 		}
 

@@ -86,13 +86,11 @@ namespace IxdaLio.DrariRix
 			this.local = local;
 			this.external = external;
 			this.isLocal = true;
-			HookExternalSourceEvents();
 			InitializationCompleted = true;
 		}
 
 		/// <summary>
-		/// Keeps a local value and still hooks to the source, so ClearLocalValue can fall back to
-		/// it.
+		/// Keeps a local value and the source, so ClearLocalValue can fall back to it.
 		/// </summary>
 		public StyleLineDashStyle(string name, BaseStyleProperty parent, LineDashStyle local, StyleLineDashStyle external) : base(name, parent)
 		{
@@ -103,7 +101,6 @@ namespace IxdaLio.DrariRix
 			this.local = local;
 			this.external = external;
 			this.isLocal = true;
-			HookExternalSourceEvents();
 			InitializationCompleted = true;
 		}
 

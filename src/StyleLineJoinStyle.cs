@@ -380,7 +380,7 @@ namespace IxdaLio.DrariRix
                     }
                     else
                     {
-                        return new StyleLineJoinStyle(name, newLocal);
+                        return (external != null) ? new StyleLineJoinStyle(name, newLocal, external) : new StyleLineJoinStyle(name, newLocal);
                     }
                 }
             }
@@ -398,7 +398,7 @@ namespace IxdaLio.DrariRix
                     }
                     else
                     {
-                        return new StyleLineJoinStyle(name);
+                        return (external != null) ? new StyleLineJoinStyle(name, external) : new StyleLineJoinStyle(name);
                     }
                 }
             }

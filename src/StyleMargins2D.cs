@@ -86,7 +86,6 @@ namespace IxdaLio.DrariRix
             this.local=local;
             this.external=external;
             isLocal=true;
-            HookExternalSourceEvents();
             InitializationCompleted=true;
         }
         public StyleMargins2D(string name, BaseStyleProperty parent, Geometry2D.Margins2D local, StyleMargins2D external) : base(name,parent)
@@ -97,7 +96,6 @@ namespace IxdaLio.DrariRix
             this.local=local;
             this.external=external;
             isLocal=true;
-            HookExternalSourceEvents();
             InitializationCompleted=true;
         }
 
@@ -369,7 +367,7 @@ namespace IxdaLio.DrariRix
                     }
                     else
                     {
-                        return new StyleMargins2D(name, newLocal);
+                        return (external != null) ? new StyleMargins2D(name, newLocal, external) : new StyleMargins2D(name, newLocal);
                     }
                 }
             }
@@ -387,7 +385,7 @@ namespace IxdaLio.DrariRix
                     }
                     else
                     {
-                        return new StyleMargins2D(name);
+                        return (external != null) ? new StyleMargins2D(name, external) : new StyleMargins2D(name);
                     }
                 }
             }

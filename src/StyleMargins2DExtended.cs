@@ -162,7 +162,7 @@ namespace IxdaLio.DrariRix
                 else if (parent != null)
                     return new StyleMargins2DExtended(name, parent, local);
                 else
-                    return new StyleMargins2DExtended(name, local);
+                    return (resultExternal != null) ? new StyleMargins2DExtended(name, local, resultExternal) : new StyleMargins2DExtended(name, local);
             }
 
             if (parent != null && resultExternal != null)

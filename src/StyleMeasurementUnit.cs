@@ -287,7 +287,7 @@ namespace IxdaLio.DrariRix
                 else if (parent != null)
                     return new StyleMeasurementUnit(name, parent, local);
                 else
-                    return new StyleMeasurementUnit(name, local);
+                    return (resultExternal != null) ? new StyleMeasurementUnit(name, local, resultExternal) : new StyleMeasurementUnit(name, local);
             }
 
             if (parent != null && resultExternal != null)
@@ -295,7 +295,7 @@ namespace IxdaLio.DrariRix
             else if (parent != null)
                 return new StyleMeasurementUnit(name, parent);
             else
-                return new StyleMeasurementUnit(name);
+                return (resultExternal != null) ? new StyleMeasurementUnit(name, resultExternal) : new StyleMeasurementUnit(name);
         }
 
         /// <summary>

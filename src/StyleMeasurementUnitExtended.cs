@@ -184,10 +184,10 @@ namespace IxdaLio.DrariRix
             if (raiseValueChanged) copyTo.RaiseValueChangingEvent(copyTo);
 
             // The target leaves its old source before the link is swapped and joins the new one
-            // after, but only while it inherits.
+            // after only while it inherits.
             if (copyTo.external != this.external)
             {
-                if (!copyTo.IsLocal) copyTo.UnhookExternalSourceEvents();
+                copyTo.UnhookExternalSourceEvents();
                 copyTo.external = this.external;
                 if (!copyTo.IsLocal) copyTo.HookExternalSourceEvents();
             }
@@ -281,7 +281,7 @@ namespace IxdaLio.DrariRix
                 else if (parent != null)
                     return new StyleMeasurementUnitExtended(name, parent, local);
                 else
-                    return new StyleMeasurementUnitExtended(name, local);
+                    return (resultExternal != null) ? new StyleMeasurementUnitExtended(name, local, resultExternal) : new StyleMeasurementUnitExtended(name, local);
             }
 
             if (parent != null && resultExternal != null)
@@ -289,7 +289,7 @@ namespace IxdaLio.DrariRix
             else if (parent != null)
                 return new StyleMeasurementUnitExtended(name, parent);
             else
-                return new StyleMeasurementUnitExtended(name);
+                return (resultExternal != null) ? new StyleMeasurementUnitExtended(name, resultExternal) : new StyleMeasurementUnitExtended(name);
         }
 
         /// <summary>
@@ -365,7 +365,7 @@ namespace IxdaLio.DrariRix
             {
                 if (this.external != external)
                 {
-                    if (!this.IsLocal) this.UnhookExternalSourceEvents();
+                    this.UnhookExternalSourceEvents();
                     this.external = external;
                     if (!this.IsLocal) this.HookExternalSourceEvents();
                 }

@@ -94,8 +94,6 @@ namespace IxdaLio.DrariRix
 			this.external = external;
 			isLocal = true;
 
-			HookExternalSourceEvents();
-
 			InitializationCompleted = true;
 		}
 
@@ -109,8 +107,6 @@ namespace IxdaLio.DrariRix
 			this.local = local;
 			this.external = external;
 			isLocal = true;
-
-			HookExternalSourceEvents();
 
 			InitializationCompleted = true;
 		}
@@ -254,7 +250,7 @@ namespace IxdaLio.DrariRix
 				}
 				else
 				{
-					return new StyleOutlineColor(name, local);
+					return (external != null) ? new StyleOutlineColor(name, local, external) : new StyleOutlineColor(name, local);
 				}
 			}
 			else
@@ -269,7 +265,7 @@ namespace IxdaLio.DrariRix
 				}
 				else
 				{
-					return new StyleOutlineColor(name);
+					return (external != null) ? new StyleOutlineColor(name, external) : new StyleOutlineColor(name);
 				}
 			}
 		}

@@ -87,8 +87,6 @@ namespace IxdaLio.DrariRix
 			this.external = external;
 			isLocal = true;
 
-			HookExternalSourceEvents();
-
 			InitializationCompleted = true;
 		}
 
@@ -102,8 +100,6 @@ namespace IxdaLio.DrariRix
 			this.local = local;
 			this.external = external;
 			isLocal = true;
-
-			HookExternalSourceEvents();
 
 			InitializationCompleted = true;
 		}
@@ -246,7 +242,7 @@ namespace IxdaLio.DrariRix
 				}
 				else
 				{
-					return new StyleStringAlignment(name, local);
+					return (external != null) ? new StyleStringAlignment(name, local, external) : new StyleStringAlignment(name, local);
 				}
 			}
 			else
@@ -261,7 +257,7 @@ namespace IxdaLio.DrariRix
 				}
 				else
 				{
-					return new StyleStringAlignment(name);
+					return (external != null) ? new StyleStringAlignment(name, external) : new StyleStringAlignment(name);
 				}
 			}
 		}

@@ -122,10 +122,6 @@ namespace IxdaLio.DrariRix
 			this.local = local;
 			this.external = external;
 			this.isLocal = true;
-			// The property is registered as a dependant even though it starts local. The handlers
-			// ignore bubbled events while IsLocal is true, so they reach it only after
-			// ClearLocalValue.
-			this.HookExternalSourceEvents();
 			this.InitializationCompleted = true;
 		}
 
@@ -146,7 +142,6 @@ namespace IxdaLio.DrariRix
 			this.local = local;
 			this.external = external;
 			this.isLocal = true;
-			this.HookExternalSourceEvents();
 			this.InitializationCompleted = true;
 		}
 
@@ -414,7 +409,7 @@ namespace IxdaLio.DrariRix
 				// Construct a property with local value
 				if(parent != null && newExternal != null)
 				{
-					// The result is local, but it is still registered with the source so that
+					// The result is local, but it still keeps the source so that
 					// ClearLocalValue can fall back to it.
 					return new StyleStringTrimming(newName, parent, newLocal, newExternal);
 				}
@@ -425,7 +420,7 @@ namespace IxdaLio.DrariRix
 				}
 				else
 				{
-					return new StyleStringTrimming(newName, newLocal);
+					return (newExternal != null) ? new StyleStringTrimming(newName, newLocal, newExternal) : new StyleStringTrimming(newName, newLocal);
 				}
 			}
 
@@ -443,7 +438,7 @@ namespace IxdaLio.DrariRix
 			}
 			else
 			{
-				return new StyleStringTrimming(newName);
+				return (newExternal != null) ? new StyleStringTrimming(newName, newExternal) : new StyleStringTrimming(newName);
 			}
 		}
 

@@ -122,9 +122,6 @@ namespace IxdaLio.DrariRix
 			this.local = local;
 			this.external = external;
 			this.isLocal = true;
-			// The property is registered even though it starts local. The handlers drop bubbled
-			// events while IsLocal is true.
-			this.HookExternalSourceEvents();
 			this.InitializationCompleted = true;
 		}
 
@@ -145,7 +142,6 @@ namespace IxdaLio.DrariRix
 			this.local = local;
 			this.external = external;
 			this.isLocal = true;
-			this.HookExternalSourceEvents();
 			this.InitializationCompleted = true;
 		}
 
@@ -452,7 +448,7 @@ namespace IxdaLio.DrariRix
                 // Construct a property with local value
                 if (parent != null && newExternal != null)
 				{
-					// The result stays registered with the source so that clearing its local value
+					// The result keeps the source so that clearing its local value
 					// later falls back to it.
 					return new StyleTextColor(newName, parent, newLocal, newExternal);
 				}
@@ -463,7 +459,7 @@ namespace IxdaLio.DrariRix
 				}
 				else
 				{
-					return new StyleTextColor(newName, newLocal);
+					return (newExternal != null) ? new StyleTextColor(newName, newLocal, newExternal) : new StyleTextColor(newName, newLocal);
 				}
 			}
 
@@ -479,7 +475,7 @@ namespace IxdaLio.DrariRix
 			}
 			else
 			{
-				return new StyleTextColor(newName);
+				return (newExternal != null) ? new StyleTextColor(newName, newExternal) : new StyleTextColor(newName);
 			}
 		}
 

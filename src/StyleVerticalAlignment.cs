@@ -120,9 +120,6 @@ namespace IxdaLio.DrariRix
 			this.local = local;
 			this.external = external;
 			this.isLocal = true;
-			// The property is registered while already local. Bubbled events are ignored by the
-			// handlers until it stops being local.
-			this.HookExternalSourceEvents();
 			this.InitializationCompleted = true;
 		}
 
@@ -143,7 +140,6 @@ namespace IxdaLio.DrariRix
 			this.local = local;
 			this.external = external;
 			this.isLocal = true;
-			this.HookExternalSourceEvents();
 			this.InitializationCompleted = true;
 		}
 
@@ -402,7 +398,7 @@ namespace IxdaLio.DrariRix
 				// Construct a property with local value
 				if(parent != null && newExternal != null)
 				{
-					// The result stays registered with the source so that ClearLocalValue can fall
+					// The result keeps the source so that ClearLocalValue can fall
 					// back to it.
 					return new StyleVerticalAlignment(newName, parent, newLocal, newExternal);
 				}
@@ -413,7 +409,7 @@ namespace IxdaLio.DrariRix
 				}
 				else
 				{
-					return new StyleVerticalAlignment(newName, newLocal);
+					return (newExternal != null) ? new StyleVerticalAlignment(newName, newLocal, newExternal) : new StyleVerticalAlignment(newName, newLocal);
 				}
 			}
 
@@ -429,7 +425,7 @@ namespace IxdaLio.DrariRix
 			}
 			else
 			{
-				return new StyleVerticalAlignment(newName);
+				return (newExternal != null) ? new StyleVerticalAlignment(newName, newExternal) : new StyleVerticalAlignment(newName);
 			}
 		}
 

@@ -140,14 +140,13 @@ namespace IxdaLio.DrariRix{
 				throw new System.ArgumentNullException("external");
 			}
 
-			// The external source is still registered here although the local value wins, so the
+			// The external source is still kept here although the local value wins, so the
 			// constructor that takes both can drop back to the external value after
 			// ClearLocalValue.
 			this.local = local;
 			this.external = external;
 			this.isLocal = true;
 
-			this.HookExternalSourceEvents();
 			this.InitializationCompleted = true;
 		}
 
@@ -169,7 +168,6 @@ namespace IxdaLio.DrariRix{
 			this.external = external;
 			this.isLocal = true;
 
-			this.HookExternalSourceEvents();
 			this.InitializationCompleted = true;
 		}
 
@@ -420,7 +418,7 @@ namespace IxdaLio.DrariRix{
 					return new StyleWrapMode(name, parent, localMerge);
 				}
 
-				return new StyleWrapMode(name, localMerge);
+				return (merged != null) ? new StyleWrapMode(name, localMerge, merged) : new StyleWrapMode(name, localMerge);
 			}
 
 			//There is no local value, the merged style property will be created with merged wrap mode as external to the values of the original wrap modes.
