@@ -436,5 +436,19 @@ namespace IxdaLio.DrariRix.Tests
 			move.Redo();
 			Near(P(15, 25), a.Bounds.Location);
 		}
+
+		[Fact]
+		public void RemovingTheLastCurveOfATwoCurveBezierCurvesElementDropsItsHandles()
+		{
+			var curves = new BezierCurves(new BezierCurve(P(10, 10), P(50, 30), P(20, 0), P(40, 40)));
+			curves.AddToTail(P(90, 10), P(60, 20), P(80, 0), BezierCurvesSharedPointType.Cubic);
+			var element = new ElementBezierCurves(curves);
+			NewPage(element);
+
+			curves.RemoveFromTail();
+
+			Assert.Equal(2, element.ControlPoints.OfType<BezierCurvesElementControlPoint>().Count());
+			Assert.Empty(element.ControlPoints.OfType<BezierCurvesSharedControlPoint>());
+		}
 	}
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Globalization;
+using System.Linq;
 using System.Windows.Forms;
 using IxdaLio.DrariRix.Geometry2D;
 using IxdaLio.DrariRix.Host;
@@ -48,6 +49,13 @@ namespace IxdaLio.DrariRix.Tests
 			Angle back = Angle.Parse("3.14159265358979 rad", Inv);
 			Near(180, back.Degree);
 			Assert.Equal(330.0, new Angle(-30, AngleUnitType.Degree).Value);
+		}
+
+		[Fact]
+		public void AnglesJustShortOfAWholeTurnFoldIntoOneTurn()
+		{
+			Near(359.6, new Angle(719.6, AngleUnitType.Degree).Degree);
+			Near(0.3, new Angle(-359.7, AngleUnitType.Degree).Degree);
 		}
 
 		[Theory]
@@ -196,6 +204,42 @@ namespace IxdaLio.DrariRix.Tests
 			Assert.Equal(rect, path.Bounds);
 			Assert.True(path.Contains(Pt(25, 20)));
 			Assert.False(path.Contains(Pt(11, 11)));
+		}
+
+		[Fact]
+		public void ReversedBezierCurvesTraceTheSameShapeBackwards()
+		{
+			BezierCurve curve = new BezierCurve(Pt(0, 0), Pt(30, 0), Pt(10, 20), Pt(20, -20));
+			BezierCurves curves = new BezierCurves(curve);
+			BezierCurves reversed = (BezierCurves)curves.ReverseStartAndEndPoints();
+			Assert.Equal(new BezierCurves((BezierCurve)curve.ReverseStartAndEndPoints()), reversed);
+		}
+
+		[Fact]
+		public void CollapsingSidesAcrossTheStartKeepsTheOtherPoints()
+		{
+			Polygon hexagon = new Polygon();
+			for (int i = 0; i < 6; i++)
+				hexagon.Add(Pt(i * 10, i % 2 * 10));
+			hexagon.CollapseSides(4, 1);
+			Assert.Equal(new[] { Pt(20, 0), Pt(30, 10), Pt(40, 0) }, hexagon.Cast<Point2D>());
+		}
+
+		[Fact]
+		public void PathCopiedFromAnotherUnitKeepsItsShape()
+		{
+			Path source = new Ellipse(new Rectangle2D(1, 1, 2, 1, MeasurementUnitType.Inch)).ToPath();
+			Path copy = new Ellipse(Mm(0, 0, 10, 10)).ToPath();
+			copy.CopyFrom(source);
+			Assert.Equal(source.Bounds, copy.Bounds);
+		}
+
+		[Fact]
+		public void PointParsedWithADefaultUnitLeavesLaterParsesAlone()
+		{
+			Point2D before = Point2D.Parse("3, 4", Inv);
+			Point2D.Parse("1, 2", MeasurementUnitType.Inch, Inv);
+			Assert.Equal(before, Point2D.Parse("3, 4", Inv));
 		}
 
 		// --- generator, ruler, grid, guides ---

@@ -194,6 +194,29 @@ namespace IxdaLio.DrariRix.Tests
 		}
 
 		[Fact]
+		public void BarycenterEngineLaysOutAGraphWithFewerElementsThanFixedElements()
+		{
+			var page = NewPage();
+			var first = Box(page, 5, 5);
+			var last = Box(page, 5, 5);
+			var graph = new Graph();
+			var nodes = new GraphNode[5];
+			for (int i = 0; i < nodes.Length; i++)
+			{
+				nodes[i] = new GraphNode(i);
+				graph.Add(nodes[i]);
+				if (i > 0)
+					graph.AddEdge(nodes[i - 1], nodes[i]);
+			}
+			nodes[0].Element = first;
+			nodes[4].Element = last;
+
+			new BarycenterLayoutEngine(page).LayoutGraph(graph);
+
+			AssertNoOverlap(first, last);
+		}
+
+		[Fact]
 		public void SwimlaneEngineFillsLanesOfFourThenStartsTheNextLane()
 		{
 			var page = NewPage();
@@ -277,6 +300,53 @@ namespace IxdaLio.DrariRix.Tests
 		}
 
 		[Fact]
+		public void SpringEngineWithZeroEngineForcesLaysOutWithTheElementForces()
+		{
+			var page = NewPage();
+			var boxes = new Element[] { Box(page, 5, 5), Box(page, 6, 6), Box(page, 7, 5), Box(page, 8, 7) };
+			var connectors = new[] { Connect(page, boxes[0], boxes[1]), Connect(page, boxes[0], boxes[2]), Connect(page, boxes[2], boxes[3]) };
+			page.LayoutStyle = "Spring";
+			var engine = (SpringLayoutEngine)page.LayoutEngine;
+			engine.Stiffness = 0;
+			engine.Repulsion = 0;
+			foreach (var box in boxes)
+				box.ExtendedProperties["Repulsion"] = 1.0;
+			foreach (var connector in connectors)
+				connector.ExtendedProperties["Stiffness"] = 1.0;
+
+			engine.LayoutElements();
+
+			AssertNoOverlap(boxes);
+		}
+
+		[Fact]
+		public void TreeEngineAlignsEachParentWithTheFarEdgeOfItsChildren()
+		{
+			var page = NewPage();
+			var root = Box(page, 5, 5, 60);
+			var parent = Box(page, 5, 5, 50);
+			var sibling = Box(page, 10, 8, 10, 10);
+			var first = Box(page, 12, 9, 10, 10);
+			var second = Box(page, 14, 10, 10, 10);
+			var leaf = Box(page, 14, 10, 10, 10);
+			Connect(page, root, parent);
+			Connect(page, root, sibling);
+			Connect(page, parent, first);
+			Connect(page, parent, second);
+			Connect(page, sibling, leaf);
+			page.LayoutStyle = "Tree";
+			var engine = (TreeLayoutEngine)page.LayoutEngine;
+			engine.ParentAlignment = ParentAlignment.Far;
+			engine.ChildrenArrangement = ChildrenArrangementType.Row;
+
+			engine.LayoutElements();
+
+			Assert.Equal(Mm(parent.Bounds.Right), System.Math.Max(Mm(first.Bounds.Right), Mm(second.Bounds.Right)), 3);
+			Assert.Equal(Mm(root.Bounds.Right), System.Math.Max(Mm(parent.Bounds.Right), Mm(sibling.Bounds.Right)), 3);
+			AssertNoOverlap(root, parent, sibling, first, second, leaf);
+		}
+
+		[Fact]
 		public void TreeGeneratorBuildsAndLaysOutAnOrgChartFromATable()
 		{
 			var table = new DataTable();
@@ -325,6 +395,46 @@ namespace IxdaLio.DrariRix.Tests
 
 			table.Rows.Add(3, 2);
 			Assert.Null(new TreeGenerator { DataSource = table }.GenerateAndLayout("Tree"));
+		}
+
+		[Fact]
+		public void EquallyDistributedEngineLeavesAPageOfHiddenElementsAlone()
+		{
+			var page = NewPage();
+			var first = Box(page, 10, 10);
+			var second = Box(page, 50, 30);
+			first.Visible = false;
+			second.Visible = false;
+			page.LayoutStyle = "Equally Distributed";
+			page.LayoutEngine.LayoutElements();
+
+			Assert.Equal(10, Mm(first.Bounds.Left), 3);
+			Assert.Equal(50, Mm(second.Bounds.Left), 3);
+		}
+
+		public class Person
+		{
+			public int ID { get; set; }
+			public int? ParentID { get; set; }
+			public string Name { get; set; }
+		}
+
+		[Fact]
+		public void TreeGeneratorTakesARecordWithANullParentAsTheRoot()
+		{
+			var people = new List<Person>
+			{
+				new Person { ID = 1, ParentID = null, Name = "Boss" },
+				new Person { ID = 2, ParentID = 1, Name = "Ann" },
+				new Person { ID = 3, ParentID = 1, Name = "Bob" },
+			};
+			var generator = new TreeGenerator { DataSource = people, MemberID = "ID", MemberParentID = "ParentID", TextFormat = "{Name}" };
+
+			Document document = generator.GenerateAndLayout("Tree");
+
+			Assert.NotNull(document);
+			Assert.Equal(5, document.Pages[0].Elements.Count);
+			Assert.Equal("Boss", generator.GetNodeFromId(2).Parent.Element.Text);
 		}
 	}
 }

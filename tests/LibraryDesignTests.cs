@@ -258,6 +258,7 @@ namespace IxdaLio.DrariRix.Tests
         [InlineData("Angle", "45", "45 deg")]
         [InlineData("Style.OutlineProperties.StartCap", "Large Arrow", "Large Arrow Filled")]
         [InlineData("Style.OutlineProperties.Weight", "Thick", "Thick")]
+        [InlineData("Style.OutlineProperties.Weight", "2", "2 mm")]
         [InlineData("Page.ShadowOffset", "0.1 in, 0.2 in", "0.1 in, 0.2 in")]
         [InlineData("Page.ZoomLevel", "150%", "150%")]
         public void PropertyConvertersReadTextAndWriteItBack(string path, string text, string expected)
@@ -289,6 +290,24 @@ namespace IxdaLio.DrariRix.Tests
             object value = converter.ConvertFromString(null, CultureInfo.InvariantCulture, text);
             Assert.IsType(type, value);
             Assert.Equal(expected, converter.ConvertToString(null, CultureInfo.InvariantCulture, value));
+        }
+
+        [Fact]
+        public void ContainerNameTypedInTheGridPicksThatContainer()
+        {
+            var page = NewPage();
+            var boxes = new Element[5];
+            for (int i = 0; i < boxes.Length; i++)
+                page.Elements.Add(boxes[i] = new ElementRectangle(new Rectangle2D(10 + 30 * i, 10, 20, 20, MeasurementUnitType.Millimeter)));
+            var sideBox = Actions.ElementFunctionality.GroupElements(new SimpleElementCollection(new[] { boxes[0], boxes[1] }));
+            sideBox.Name = "SideBox";
+            var box = Actions.ElementFunctionality.GroupElements(new SimpleElementCollection(new[] { boxes[2], boxes[3] }));
+            box.Name = "Box";
+            var property = TypeDescriptor.GetProperties(boxes[4])["Container"];
+            var context = new GridContext(boxes[4], property);
+            Assert.Same(box, property.Converter.ConvertFrom(context, CultureInfo.InvariantCulture, "Box"));
+            Assert.Same(sideBox, property.Converter.ConvertFrom(context, CultureInfo.InvariantCulture, "SideBox"));
+            Assert.Same(boxes[1], property.Converter.ConvertFrom(context, CultureInfo.InvariantCulture, "SideBox." + boxes[1].Name));
         }
 
         sealed class GridContext : ITypeDescriptorContext

@@ -24,6 +24,13 @@ namespace IxdaLio.DrariRix.Tests
         protected GoneBox(StructuredDeserializationArchive archive) : base(archive) { }
     }
 
+    // A settings object a user saves with XmlSerializer, holding a RenderVisibility among other values.
+    public class VisibilitySettings
+    {
+        public RenderVisibility Visibility;
+        public string Name;
+    }
+
     [CollectionDefinition("Clipboard", DisableParallelization = true)]
     public class ClipboardCollection { }
 
@@ -82,6 +89,28 @@ namespace IxdaLio.DrariRix.Tests
             var size = Assert.IsType<PageSize>(reader.ReadObject());
             Assert.Equal(100, size.LogicalSize.Width.Millimeter, 3);
             Assert.Equal(new Scale(1, 2), size.Scale);
+        }
+
+        [Fact]
+        public void RotatedImageIsSavedRotated()
+        {
+            var bytes = new MemoryStream();
+            using (var bitmap = new Bitmap(20, 10))
+                bitmap.Save(bytes, System.Drawing.Imaging.ImageFormat.Png);
+            var descriptor = new ImageDescriptor(bytes.ToArray());
+            descriptor.RotateFlip(RotateFlipType.Rotate90FlipNone);
+
+            var stream = new MemoryStream();
+            var storage = NewStorage(stream, out var documentStorage);
+            var file = storage.RootFolder.CreateFile("Image");
+            new StructuredSerializationArchive(file.Stream, new SerializationArchiveContext(storage, null, SerializationMethod.Undefined)).WriteObject(descriptor);
+            file.Close();
+            documentStorage.Close();
+
+            storage = NewStorage(new MemoryStream(stream.ToArray()), out documentStorage);
+            var reader = new StructuredDeserializationArchive(storage.RootFolder.OpenFile("Image").Stream, new SerializationArchiveContext(storage, null, SerializationMethod.Undefined));
+            var loaded = Assert.IsType<ImageDescriptor>(reader.ReadObject());
+            Assert.Equal(new Size(10, 20), loaded.Image.Size);
         }
 
         [Fact]
@@ -170,6 +199,34 @@ namespace IxdaLio.DrariRix.Tests
                     return i;
             }
             return -1;
+        }
+
+        [Fact]
+        public void CustomTemplateWhoseStoredClippingIsDamagedIsRebuiltFromItsElementType()
+        {
+            var clipping = new ElementClipping();
+            clipping.CopyElement(new ElementRectangle(R(10, 10, 40, 20)));
+            var template = new Template(clipping);
+            template.Name = "Item";
+            template.ElementType = new CustomElementTypeDescriptor(typeof(ElementRectangle).Assembly.FullName, typeof(ElementRectangle).FullName, "Rebuilt");
+            var stream = new MemoryStream();
+            var storage = NewStorage(stream, out var documentStorage);
+            var file = storage.RootFolder.CreateFile("Template");
+            storage.SaveObject(file.Stream, template);
+            file.Close();
+            // Damage the stored clipping: only its version record is left.
+            var folder = storage.RootFolder.OpenFolder(template.ObjectId.ToString());
+            folder.RemoveFile("Clipping");
+            file = folder.CreateFile("Clipping");
+            new StructuredSerializationArchive(file.Stream, new SerializationArchiveContext(storage, null, SerializationMethod.Undefined)).WriteVersion(1, 0, 0, 0);
+            file.Close();
+            documentStorage.Close();
+
+            storage = NewStorage(new MemoryStream(stream.ToArray()), out documentStorage);
+            var loaded = (Template)storage.LoadObject(storage.RootFolder.OpenFile("Template").Stream);
+            var element = Assert.Single(((ElementClipping)loaded.DocumentClipping).Elements.Cast<ElementClippingData>()).Element;
+            Assert.IsType<ElementRectangle>(element);
+            Assert.Equal("Rebuilt", element.Name);
         }
 
         [Fact]
@@ -310,6 +367,22 @@ namespace IxdaLio.DrariRix.Tests
         }
 
         [Fact]
+        public void RenderVisibilityWithADeviceEntryRoundTripsThroughXmlBeforeOtherValues()
+        {
+            var settings = new VisibilitySettings { Visibility = new RenderVisibility(true), Name = "Plan" };
+            settings.Visibility["Printer"] = false;
+            var serializer = new System.Xml.Serialization.XmlSerializer(typeof(VisibilitySettings));
+            var writer = new StringWriter();
+            serializer.Serialize(writer, settings);
+
+            var loaded = (VisibilitySettings)serializer.Deserialize(new StringReader(writer.ToString()));
+
+            Assert.True(loaded.Visibility.DefaultVisibility);
+            Assert.False(loaded.Visibility["Printer"]);
+            Assert.Equal("Plan", loaded.Name);
+        }
+
+        [Fact]
         public void CopiedElementsArePastedOnTheirPageOffsetEachTime()
         {
             OnSta(() =>
@@ -343,6 +416,18 @@ namespace IxdaLio.DrariRix.Tests
                 Assert.Equal(3, other.Elements.Count);
                 AssertPasted(other, 0, 0, 0);
             });
+        }
+
+        [Fact]
+        public void SingleElementCopiedAfterGluedElementsPastesAlone()
+        {
+            var page = Diagram();
+            var clipping = new ElementClipping();
+            clipping.CopyElements(new SimpleElementCollection(page.Elements));
+            clipping.CopyElement(page.Elements[1]);
+            var pasted = Assert.Single(clipping.PasteToDocument(page.Document).Cast<Element>());
+            Assert.Equal(4, page.Elements.Count);
+            Assert.Equal(0, pasted.ConnectionPoints[0].ConnectionsCount);
         }
 
         [Fact]

@@ -205,6 +205,21 @@ namespace IxdaLio.DrariRix.Tests
         }
 
         [Fact]
+        public void ElementSetAtAnIndexIsFoundByItsNameInsteadOfTheOldOne()
+        {
+            var page = NewPage();
+            var box = AddBox(page, 10, 10, 40, 20);
+            box.Name = "Old";
+            var ellipse = new ElementEllipse(new Rectangle2D(80, 10, 30, 30, Mm));
+            ellipse.Name = "New";
+
+            page.Elements[0] = ellipse;
+
+            Assert.Same(ellipse, page.Elements["New"]);
+            Assert.Null(page.Elements["Old"]);
+        }
+
+        [Fact]
         public void LockedLayerRefusesTheElementOnBothSides()
         {
             var page = NewPage();
@@ -342,6 +357,15 @@ namespace IxdaLio.DrariRix.Tests
             bag.RemoveHandler("Click", ten);
             Assert.False(bag.HasEventHandler("Click"));
             Assert.Null(bag["Click"]);
+        }
+
+        [Fact]
+        public void MergeWithoutParentKeepsTheSourceOfTheInheritingProperty()
+        {
+            var source = new StyleLineDashStyle("DashStyle", LineDashStyle.Dot);
+            var first = new StyleLineDashStyle("DashStyle", source);
+            var merged = first.Merge(new StyleLineDashStyle("DashStyle"), null);
+            Assert.Equal(LineDashStyle.Dot, merged.Current);
         }
     }
 }
