@@ -116,8 +116,7 @@ namespace IxdaLio.DrariRix {
                 invertedPoint = CoordinateConverter.WorldToPage(this, invertedPoint);
                 bool flag = true;
                 MeasurementUnit measurementUnit = UnitPixel.FromPixel(1.0, MeasurementUnitType.Point);
-                IGeometryPrimitive[] array = geometry;
-                foreach (IGeometryPrimitive geometryPrimitive in array) {
+                foreach (IGeometryPrimitive geometryPrimitive in geometry) {
                     // Once some primitive has been hit and the pad is already down to one pixel or
                     // less, further primitives cannot shrink it more, so the scan stops early.
                     if (!flag && padWidth <= measurementUnit) {
@@ -159,8 +158,7 @@ namespace IxdaLio.DrariRix {
                         bool flag2 = true;
                         invertedPoint = GetInvertedPoint(location);
                         invertedPoint = CoordinateConverter.WorldToPage(this, invertedPoint);
-                        IGeometryPrimitive[] array2 = geometry;
-                        foreach (IGeometryPrimitive geometryPrimitive3 in array2) {
+                        foreach (IGeometryPrimitive geometryPrimitive3 in geometry) {
                             IGeometryPrimitive geometryPrimitive4 = CoordinateConverter.WorldToPage(this, geometryPrimitive3);
                             // An exact hit ends the search; the current primitive copy is disposed
                             // here because the return skips the disposal further down.
@@ -294,8 +292,7 @@ namespace IxdaLio.DrariRix {
             System.Collections.Specialized.StringCollection entries = this.Cache.GetAllEntries();
             string[] allEntries = new string[entries.Count];
             entries.CopyTo(allEntries, 0);
-            string[] array = allEntries;
-            foreach (string text in array) {
+            foreach (string text in allEntries) {
                 if (text == "FrameRectangle") {
                     Geometry2D.Rectangle2D value = (Geometry2D.Rectangle2D)Cache[text];
                     elementTo.Cache.Add(text, value, Cache.IsSerializable(text));
