@@ -114,34 +114,34 @@ namespace IxdaLio.DrariRix {
                 IGeometryPrimitive[] geometry = GetGeometry(false);
                 Geometry2D.Point2D invertedPoint = GetInvertedPoint(point);
                 invertedPoint = CoordinateConverter.WorldToPage(this, invertedPoint);
-                bool flag = true;
-                MeasurementUnit measurementUnit = UnitPixel.FromPixel(1.0, MeasurementUnitType.Point);
+                bool noPrimitiveHit = true;
+                MeasurementUnit onePixel = UnitPixel.FromPixel(1.0, MeasurementUnitType.Point);
                 foreach (IGeometryPrimitive geometryPrimitive in geometry) {
                     // Once some primitive has been hit and the pad is already down to one pixel or
                     // less, further primitives cannot shrink it more, so the scan stops early.
-                    if (!flag && padWidth <= measurementUnit) {
+                    if (!noPrimitiveHit && padWidth <= onePixel) {
                         break;
                     }
-                    IGeometryPrimitive geometryPrimitive2 = CoordinateConverter.WorldToPage(this, geometryPrimitive);
-                    if (geometryPrimitive2.ContainsOnOutline(invertedPoint, 2.0 * padWidth)) {
-                        MeasurementUnit measurementUnit2;
+                    IGeometryPrimitive pagePrimitive = CoordinateConverter.WorldToPage(this, geometryPrimitive);
+                    if (pagePrimitive.ContainsOnOutline(invertedPoint, 2.0 * padWidth)) {
+                        MeasurementUnit halfPad;
                         // Halves padWidth while the outline is still hit at the halved width, so
                         // the search radius shrinks toward the smallest band that still touches
                         // the outline, but never to one pixel or less. Example: a pad of 8 pt hit
                         // at 4 and 2 but not at 1 ends at 2 pt, given one pixel is under 1 pt.
-                        while ((measurementUnit2 = padWidth / 2.0) > measurementUnit && geometryPrimitive2.ContainsOnOutline(invertedPoint, 2.0 * measurementUnit2)) {
-                            padWidth = measurementUnit2;
+                        while ((halfPad = padWidth / 2.0) > onePixel && pagePrimitive.ContainsOnOutline(invertedPoint, 2.0 * halfPad)) {
+                            padWidth = halfPad;
                         }
-                        flag = false;
+                        noPrimitiveHit = false;
                     }
                     // Only the page-space copy made here is disposed; when WorldToPage returns the
                     // same instance it still belongs to the geometry array and is reused in the
                     // search below.
-                    if (geometryPrimitive2 is IDisposable && geometryPrimitive2 != geometryPrimitive) {
-                        (geometryPrimitive2 as IDisposable).Dispose();
+                    if (pagePrimitive is IDisposable && pagePrimitive != geometryPrimitive) {
+                        (pagePrimitive as IDisposable).Dispose();
                     }
                 }
-                if (!flag) {
+                if (!noPrimitiveHit) {
                     // Best-first search: the list is keyed by distance in inches from the original
                     // point, so GetByIndex(0) is always the nearest pending candidate and the
                     // first candidate lying exactly on the outline is the closest one found.
@@ -149,22 +149,22 @@ namespace IxdaLio.DrariRix {
                     sortedList.Add(MeasurementUnit.Empty, new HitTestPoint(point, padWidth, HitTestDirection.All));
                     // One pixel on the page converted to container units is the step between
                     // neighbouring candidates.
-                    Size2D size2D = CoordinateConverter.PageToContainer(this, new Geometry2D.Size2D(measurementUnit, measurementUnit));
+                    Size2D size2D = CoordinateConverter.PageToContainer(this, new Geometry2D.Size2D(onePixel, onePixel));
                     while (sortedList.Count > 0) {
                         HitTestPoint hitTestPoint = (HitTestPoint)sortedList.GetByIndex(0);
                         sortedList.RemoveAt(0);
                         Geometry2D.Point2D location = hitTestPoint.Location;
-                        MeasurementUnit padWidth2 = hitTestPoint.PadWidth;
-                        bool flag2 = true;
+                        MeasurementUnit candidatePad = hitTestPoint.PadWidth;
+                        bool outlineOutOfReach = true;
                         invertedPoint = GetInvertedPoint(location);
                         invertedPoint = CoordinateConverter.WorldToPage(this, invertedPoint);
-                        foreach (IGeometryPrimitive geometryPrimitive3 in geometry) {
-                            IGeometryPrimitive geometryPrimitive4 = CoordinateConverter.WorldToPage(this, geometryPrimitive3);
+                        foreach (IGeometryPrimitive geometryPrimitive in geometry) {
+                            IGeometryPrimitive pagePrimitive = CoordinateConverter.WorldToPage(this, geometryPrimitive);
                             // An exact hit ends the search; the current primitive copy is disposed
                             // here because the return skips the disposal further down.
-                            if (geometryPrimitive4.ContainsOnOutline(invertedPoint)) {
-                                if (geometryPrimitive4 is IDisposable && geometryPrimitive4 != geometryPrimitive3) {
-                                    (geometryPrimitive4 as IDisposable).Dispose();
+                            if (pagePrimitive.ContainsOnOutline(invertedPoint)) {
+                                if (pagePrimitive is IDisposable && pagePrimitive != geometryPrimitive) {
+                                    (pagePrimitive as IDisposable).Dispose();
                                 }
                                 point = location;
                                 return true;
@@ -172,103 +172,103 @@ namespace IxdaLio.DrariRix {
                             // Records whether any primitive still lies within this candidate's
                             // pad; if none does, no neighbours are queued from it and that branch
                             // dies out.
-                            if (flag2 && padWidth2 > measurementUnit && geometryPrimitive4.ContainsOnOutline(invertedPoint, 2.0 * padWidth2)) {
-                                flag2 = false;
+                            if (outlineOutOfReach && candidatePad > onePixel && pagePrimitive.ContainsOnOutline(invertedPoint, 2.0 * candidatePad)) {
+                                outlineOutOfReach = false;
                             }
-                            if (geometryPrimitive4 is IDisposable && geometryPrimitive4 != geometryPrimitive3) {
-                                (geometryPrimitive4 as IDisposable).Dispose();
+                            if (pagePrimitive is IDisposable && pagePrimitive != geometryPrimitive) {
+                                (pagePrimitive as IDisposable).Dispose();
                             }
                         }
                         // A candidate whose pad has shrunk to one pixel or less ends the whole
                         // search with false, even if other candidates are still queued.
-                        if (padWidth2 <= measurementUnit) {
+                        if (candidatePad <= onePixel) {
                             return false;
                         }
-                        if (!flag2) {
+                        if (!outlineOutOfReach) {
                             // Every step outward spends one pixel of pad, so the search depth from
                             // the start point is bounded by the pad width in pixels.
-                            MeasurementUnit padWidth3 = padWidth2 - measurementUnit;
+                            MeasurementUnit nextPad = candidatePad - onePixel;
                             HitTestDirection nextAnalyzedLocations = hitTestPoint.NextAnalyzedLocations;
                             if ((nextAnalyzedLocations & HitTestDirection.Right) == HitTestDirection.Right) {
-                                Geometry2D.Point2D point2 = location;
-                                point2.Offset(new Geometry2D.Point2D(size2D.Width, MeasurementUnit.Empty));
-                                double num = new Line(point, point2).Length.Inch;
+                                Geometry2D.Point2D neighbour = location;
+                                neighbour.Offset(new Geometry2D.Point2D(size2D.Width, MeasurementUnit.Empty));
+                                double distance = new Line(point, neighbour).Length.Inch;
                                 // SortedList rejects duplicate keys, so an equal distance is
                                 // nudged up by a thousandth of a pixel until it is unique; without
                                 // this, Add would throw when two candidates are equally far from
                                 // the start.
-                                while (sortedList.ContainsKey(num)) {
-                                    num += measurementUnit.Inch / 1000.0;
+                                while (sortedList.ContainsKey(distance)) {
+                                    distance += onePixel.Inch / 1000.0;
                                 }
                                 // A straight step only continues in its own direction, which keeps
                                 // the candidates from doubling back onto cells already queued.
-                                sortedList.Add(num, new HitTestPoint(point2, padWidth3, HitTestDirection.Right));
+                                sortedList.Add(distance, new HitTestPoint(neighbour, nextPad, HitTestDirection.Right));
                             }
                             if ((nextAnalyzedLocations & HitTestDirection.Left) == HitTestDirection.Left) {
-                                Geometry2D.Point2D point3 = location;
-                                point3.Offset(new Geometry2D.Point2D(-size2D.Width, MeasurementUnit.Empty));
-                                double num2 = new Line(point, point3).Length.Inch;
-                                while (sortedList.ContainsKey(num2)) {
-                                    num2 += measurementUnit.Inch / 1000.0;
+                                Geometry2D.Point2D neighbour = location;
+                                neighbour.Offset(new Geometry2D.Point2D(-size2D.Width, MeasurementUnit.Empty));
+                                double distance = new Line(point, neighbour).Length.Inch;
+                                while (sortedList.ContainsKey(distance)) {
+                                    distance += onePixel.Inch / 1000.0;
                                 }
-                                sortedList.Add(num2, new HitTestPoint(point3, padWidth3, HitTestDirection.Left));
+                                sortedList.Add(distance, new HitTestPoint(neighbour, nextPad, HitTestDirection.Left));
                             }
                             if ((nextAnalyzedLocations & HitTestDirection.Bottom) == HitTestDirection.Bottom) {
-                                Geometry2D.Point2D point4 = location;
-                                point4.Offset(new Geometry2D.Point2D(MeasurementUnit.Empty, size2D.Height));
-                                double num3 = new Line(point, point4).Length.Inch;
-                                while (sortedList.ContainsKey(num3)) {
-                                    num3 += measurementUnit.Inch / 1000.0;
+                                Geometry2D.Point2D neighbour = location;
+                                neighbour.Offset(new Geometry2D.Point2D(MeasurementUnit.Empty, size2D.Height));
+                                double distance = new Line(point, neighbour).Length.Inch;
+                                while (sortedList.ContainsKey(distance)) {
+                                    distance += onePixel.Inch / 1000.0;
                                 }
-                                sortedList.Add(num3, new HitTestPoint(point4, padWidth3, HitTestDirection.Bottom));
+                                sortedList.Add(distance, new HitTestPoint(neighbour, nextPad, HitTestDirection.Bottom));
                             }
                             if ((nextAnalyzedLocations & HitTestDirection.Top) == HitTestDirection.Top) {
-                                Geometry2D.Point2D point5 = location;
-                                point5.Offset(new Geometry2D.Point2D(MeasurementUnit.Empty, -size2D.Height));
-                                double num4 = new Line(point, point5).Length.Inch;
-                                while (sortedList.ContainsKey(num4)) {
-                                    num4 += measurementUnit.Inch / 1000.0;
+                                Geometry2D.Point2D neighbour = location;
+                                neighbour.Offset(new Geometry2D.Point2D(MeasurementUnit.Empty, -size2D.Height));
+                                double distance = new Line(point, neighbour).Length.Inch;
+                                while (sortedList.ContainsKey(distance)) {
+                                    distance += onePixel.Inch / 1000.0;
                                 }
-                                sortedList.Add(num4, new HitTestPoint(point5, padWidth3, HitTestDirection.Top));
+                                sortedList.Add(distance, new HitTestPoint(neighbour, nextPad, HitTestDirection.Top));
                             }
                             if ((nextAnalyzedLocations & HitTestDirection.BottomRight) == HitTestDirection.BottomRight) {
-                                Geometry2D.Point2D point6 = location;
-                                point6.Offset(new Geometry2D.Point2D(size2D.Width, size2D.Height));
-                                double num5 = new Line(point, point6).Length.Inch;
-                                while (sortedList.ContainsKey(num5)) {
-                                    num5 += measurementUnit.Inch / 1000.0;
+                                Geometry2D.Point2D neighbour = location;
+                                neighbour.Offset(new Geometry2D.Point2D(size2D.Width, size2D.Height));
+                                double distance = new Line(point, neighbour).Length.Inch;
+                                while (sortedList.ContainsKey(distance)) {
+                                    distance += onePixel.Inch / 1000.0;
                                 }
                                 // A diagonal step may keep expanding along both of its axes and
                                 // the same diagonal, so the search fans out in a quadrant without
                                 // revisiting the direction it came from.
-                                sortedList.Add(num5, new HitTestPoint(point6, padWidth3, HitTestDirection.Right | HitTestDirection.Bottom | HitTestDirection.BottomRight));
+                                sortedList.Add(distance, new HitTestPoint(neighbour, nextPad, HitTestDirection.Right | HitTestDirection.Bottom | HitTestDirection.BottomRight));
                             }
                             if ((nextAnalyzedLocations & HitTestDirection.TopLeft) == HitTestDirection.TopLeft) {
-                                Geometry2D.Point2D point7 = location;
-                                point7.Offset(new Geometry2D.Point2D(-size2D.Width, -size2D.Height));
-                                double num6 = new Line(point, point7).Length.Inch;
-                                while (sortedList.ContainsKey(num6)) {
-                                    num6 += measurementUnit.Inch / 1000.0;
+                                Geometry2D.Point2D neighbour = location;
+                                neighbour.Offset(new Geometry2D.Point2D(-size2D.Width, -size2D.Height));
+                                double distance = new Line(point, neighbour).Length.Inch;
+                                while (sortedList.ContainsKey(distance)) {
+                                    distance += onePixel.Inch / 1000.0;
                                 }
-                                sortedList.Add(num6, new HitTestPoint(point7, padWidth3, HitTestDirection.Left | HitTestDirection.Top | HitTestDirection.TopLeft));
+                                sortedList.Add(distance, new HitTestPoint(neighbour, nextPad, HitTestDirection.Left | HitTestDirection.Top | HitTestDirection.TopLeft));
                             }
                             if ((nextAnalyzedLocations & HitTestDirection.BottomLeft) == HitTestDirection.BottomLeft) {
-                                Geometry2D.Point2D point8 = location;
-                                point8.Offset(new Geometry2D.Point2D(-size2D.Width, size2D.Height));
-                                double num7 = new Line(point, point8).Length.Inch;
-                                while (sortedList.ContainsKey(num7)) {
-                                    num7 += measurementUnit.Inch / 1000.0;
+                                Geometry2D.Point2D neighbour = location;
+                                neighbour.Offset(new Geometry2D.Point2D(-size2D.Width, size2D.Height));
+                                double distance = new Line(point, neighbour).Length.Inch;
+                                while (sortedList.ContainsKey(distance)) {
+                                    distance += onePixel.Inch / 1000.0;
                                 }
-                                sortedList.Add(num7, new HitTestPoint(point8, padWidth3, HitTestDirection.Left | HitTestDirection.Bottom | HitTestDirection.BottomLeft));
+                                sortedList.Add(distance, new HitTestPoint(neighbour, nextPad, HitTestDirection.Left | HitTestDirection.Bottom | HitTestDirection.BottomLeft));
                             }
                             if ((nextAnalyzedLocations & HitTestDirection.TopRight) == HitTestDirection.TopRight) {
-                                Geometry2D.Point2D point9 = location;
-                                point9.Offset(new Geometry2D.Point2D(size2D.Width, -size2D.Height));
-                                double num8 = new Line(point, point9).Length.Inch;
-                                while (sortedList.ContainsKey(num8)) {
-                                    num8 += measurementUnit.Inch / 1000.0;
+                                Geometry2D.Point2D neighbour = location;
+                                neighbour.Offset(new Geometry2D.Point2D(size2D.Width, -size2D.Height));
+                                double distance = new Line(point, neighbour).Length.Inch;
+                                while (sortedList.ContainsKey(distance)) {
+                                    distance += onePixel.Inch / 1000.0;
                                 }
-                                sortedList.Add(num8, new HitTestPoint(point9, padWidth3, HitTestDirection.Right | HitTestDirection.Top | HitTestDirection.TopRight));
+                                sortedList.Add(distance, new HitTestPoint(neighbour, nextPad, HitTestDirection.Right | HitTestDirection.Top | HitTestDirection.TopRight));
                             }
                         }
                     }
@@ -297,17 +297,17 @@ namespace IxdaLio.DrariRix {
                     Geometry2D.Rectangle2D value = (Geometry2D.Rectangle2D)Cache[text];
                     elementTo.Cache.Add(text, value, Cache.IsSerializable(text));
                 } else if (text == "Bounds") {
-                    Geometry2D.Rectangle2D value2 = (Geometry2D.Rectangle2D)Cache[text];
-                    elementTo.Cache.Add(text, value2, Cache.IsSerializable(text));
+                    Geometry2D.Rectangle2D value = (Geometry2D.Rectangle2D)Cache[text];
+                    elementTo.Cache.Add(text, value, Cache.IsSerializable(text));
                 } else if (text.StartsWith("FrameRectangleBounds")) {
-                    Rectangle2D value3 = (Rectangle2D)Cache[text];
-                    elementTo.Cache.Add(text, value3, Cache.IsSerializable(text));
+                    Rectangle2D value = (Rectangle2D)Cache[text];
+                    elementTo.Cache.Add(text, value, Cache.IsSerializable(text));
                 } else if (text.StartsWith("ElementPointsBounds")) {
-                    Rectangle2D value4 = (Rectangle2D)Cache[text];
-                    elementTo.Cache.Add(text, value4, Cache.IsSerializable(text));
+                    Rectangle2D value = (Rectangle2D)Cache[text];
+                    elementTo.Cache.Add(text, value, Cache.IsSerializable(text));
                 } else if (text.StartsWith("RenderArea")) {
-                    Rectangle2D value5 = (Rectangle2D)Cache[text];
-                    elementTo.Cache.Add(text, value5, Cache.IsSerializable(text));
+                    Rectangle2D value = (Rectangle2D)Cache[text];
+                    elementTo.Cache.Add(text, value, Cache.IsSerializable(text));
                 }
             }
         }
@@ -332,11 +332,11 @@ namespace IxdaLio.DrariRix {
             // Example: a point 25 mm right of center on a 100 mm wide frame gives X = 25%. A frame
             // of zero width or height divides by zero here.
             Geometry2D.Point2D invertedPoint = GetInvertedPoint(point);
-            Geometry2D.Rectangle2D rectangle2D = FrameRectangle;
-            Geometry2D.Point2D center = rectangle2D.Center;
-            MeasurementUnit measurementUnit = invertedPoint.X - center.X;
-            MeasurementUnit measurementUnit2 = invertedPoint.Y - center.Y;
-            return new DynamicConnectionPoint(ConnectionPointType.InputOutput, ElementPointPositionType.MiddleCenter, new Geometry2D.Point2DExtended(new MeasurementUnitExtended(new UnitPercentage(measurementUnit.Millimeter / rectangle2D.Width.Millimeter) * 100.0), new MeasurementUnitExtended(new UnitPercentage(measurementUnit2.Millimeter / rectangle2D.Height.Millimeter) * 100.0)), true);
+            Geometry2D.Rectangle2D frameRectangle = FrameRectangle;
+            Geometry2D.Point2D center = frameRectangle.Center;
+            MeasurementUnit offsetX = invertedPoint.X - center.X;
+            MeasurementUnit offsetY = invertedPoint.Y - center.Y;
+            return new DynamicConnectionPoint(ConnectionPointType.InputOutput, ElementPointPositionType.MiddleCenter, new Geometry2D.Point2DExtended(new MeasurementUnitExtended(new UnitPercentage(offsetX.Millimeter / frameRectangle.Width.Millimeter) * 100.0), new MeasurementUnitExtended(new UnitPercentage(offsetY.Millimeter / frameRectangle.Height.Millimeter) * 100.0)), true);
         }
         [Description("Deserializes the requested parts.")]
         public override void Deserialize(StructuredDeserializationArchive archive, int parts) {
@@ -347,8 +347,8 @@ namespace IxdaLio.DrariRix {
                 // file beside the object info file, and then marked clean.
                 if ((parts & 2) == 2 && (DeserializedParts & 2) != 2) {
                     documentFile = archive.Context.ObjectInfoFile.Parent.OpenFile("Data");
-                    StructuredDeserializationArchive archive2 = new StructuredDeserializationArchive(documentFile.Stream, archive.Context);
-                    DeserializeData(archive2);
+                    StructuredDeserializationArchive dataArchive = new StructuredDeserializationArchive(documentFile.Stream, archive.Context);
+                    DeserializeData(dataArchive);
                     DeserializedParts |= 2;
                     DirtyParts &= ~2;
                 }
@@ -365,12 +365,12 @@ namespace IxdaLio.DrariRix {
             base.DeserializeObjectInfo(archive);
             // Fields below are read in the exact order they were written, with branches per saved
             // format version; moving a read shifts every later field.
-            int num = archive.ReadVersion(1, 0, 0, 9);
+            int version = archive.ReadVersion(1, 0, 0, 9);
             container = (archive.ReadObject() as IElementContainer);
-            if (num >= DottedVersion.BuildVersion(1, 0, 0, 7)) {
+            if (version >= DottedVersion.BuildVersion(1, 0, 0, 7)) {
                 if (archive.ReadBoolean()) {
                     string name;
-                    if (num >= DottedVersion.BuildVersion(1, 0, 0, 8)) {
+                    if (version >= DottedVersion.BuildVersion(1, 0, 0, 8)) {
                         name = archive.ReadHashedString();
                     } else {
                         name = archive.ReadString();
@@ -383,13 +383,13 @@ namespace IxdaLio.DrariRix {
                 style = archive.ReadObject() as Style;
             }
             ownsStyle = true;
-            if (num >= DottedVersion.BuildVersion(1, 0, 0, 4)) {
+            if (version >= DottedVersion.BuildVersion(1, 0, 0, 4)) {
                 ownsStyle = archive.ReadBoolean();
-                if (num == DottedVersion.BuildVersion(1, 0, 0, 4)) {
+                if (version == DottedVersion.BuildVersion(1, 0, 0, 4)) {
                     ownsStyle = true;
                 }
             }
-            if (num < DottedVersion.BuildVersion(1, 0, 0, 9)) {
+            if (version < DottedVersion.BuildVersion(1, 0, 0, 9)) {
                 behaviorNeedsSerialization = true;
                 behavior = (archive.ReadObject() as ElementBehavior);
             } else {
@@ -402,27 +402,27 @@ namespace IxdaLio.DrariRix {
             }
             text = archive.ReadString();
             tooltip = archive.ReadString();
-            if (num < DottedVersion.BuildVersion(1, 0, 0, 9)) {
+            if (version < DottedVersion.BuildVersion(1, 0, 0, 9)) {
                 angle = DomSerializationHelper.ReadAngle(archive);
             } else if (!archive.ReadBoolean()) {
                 angle = DomSerializationHelper.ReadAngle(archive);
             }
-            if (num < DottedVersion.BuildVersion(1, 0, 0, 9)) {
+            if (version < DottedVersion.BuildVersion(1, 0, 0, 9)) {
                 transformQueue = (archive.ReadObject() as TransformOperationQueue);
             } else if (!archive.ReadBoolean()) {
                 transformQueue = (archive.ReadObject() as TransformOperationQueue);
             }
-            if (num < DottedVersion.BuildVersion(1, 0, 0, 1)) {
+            if (version < DottedVersion.BuildVersion(1, 0, 0, 1)) {
                 archive.ReadObject();
             }
-            if (num < DottedVersion.BuildVersion(1, 0, 0, 9)) {
+            if (version < DottedVersion.BuildVersion(1, 0, 0, 9)) {
                 layers = (archive.ReadObject() as ElementLayerCollection);
             } else if (!archive.ReadBoolean()) {
                 layers = (archive.ReadObject() as ElementLayerCollection);
             }
             masterLayer = (archive.ReadObject() as Layer);
             visible = archive.ReadBoolean();
-            if (num < DottedVersion.BuildVersion(1, 0, 0, 2)) {
+            if (version < DottedVersion.BuildVersion(1, 0, 0, 2)) {
                 archive.ReadBoolean();
                 archive.ReadBoolean();
             }
@@ -442,21 +442,21 @@ namespace IxdaLio.DrariRix {
             heightUnitType = archive.ReadInt32();
             locationXUnitType = archive.ReadInt32();
             locationYUnitType = archive.ReadInt32();
-            if (num < DottedVersion.BuildVersion(1, 0, 0, 3)) {
+            if (version < DottedVersion.BuildVersion(1, 0, 0, 3)) {
                 usingTemporaryStyle = false;
             } else {
                 usingTemporaryStyle = archive.ReadBoolean();
             }
-            if (num >= DottedVersion.BuildVersion(1, 0, 0, 5)) {
+            if (version >= DottedVersion.BuildVersion(1, 0, 0, 5)) {
                 opacity = archive.ReadSingle();
             }
-            if (num <= DottedVersion.BuildVersion(1, 0, 0, 5)) {
+            if (version <= DottedVersion.BuildVersion(1, 0, 0, 5)) {
                 Cache.Remove("Bounds", false);
                 Cache.Remove("RenderArea", true);
             }
             // Older files cached a single visibility flag; it is moved to the per-type, per-state
             // key used now.
-            if (num < DottedVersion.BuildVersion(1, 0, 0, 9) && Cache.Contains("HasVisibleElementPoints")) {
+            if (version < DottedVersion.BuildVersion(1, 0, 0, 9) && Cache.Contains("HasVisibleElementPoints")) {
                 bool value = (bool)Cache["HasVisibleElementPoints"];
                 Cache.Remove("HasVisibleElementPoints");
                 string item = "HasVisibleElementPoints_" + typeof(ElementPoint).Name + "_Normal";
@@ -554,11 +554,11 @@ namespace IxdaLio.DrariRix {
                     DrawFrame(engine);
                 }
                 if (HasVisibleElementPoints() && (showElementAttributes & ShowElementAttributes.AllPoints) != 0) {
-                    bool flag = false;
+                    bool overThreshold = false;
                     // With more than 20 selected elements and the threshold enabled, only
                     // connection and plug points are drawn, to keep redraws light.
                     if (Selected && Page != null && Page.UseSelectedElementThreshold && Page.SelectedElements.Count > 20) {
-                        flag = true;
+                        overThreshold = true;
                     }
                     if (HasVisibleElementPoints(typeof(ConnectionPoint)) && (showElementAttributes & ShowElementAttributes.ConnectionPoints) != 0) {
                         foreach (ConnectionPoint connectionPoint in ConnectionPoints) {
@@ -567,21 +567,21 @@ namespace IxdaLio.DrariRix {
                             }
                         }
                     }
-                    if (!flag && HasVisibleElementPoints(typeof(ResizeHandle)) && (showElementAttributes & ShowElementAttributes.ResizeHandles) != 0) {
+                    if (!overThreshold && HasVisibleElementPoints(typeof(ResizeHandle)) && (showElementAttributes & ShowElementAttributes.ResizeHandles) != 0) {
                         foreach (ResizeHandle resizeHandle in ResizeHandles) {
                             if (resizeHandle.Visible) {
                                 resizeHandle.Render(engine);
                             }
                         }
                     }
-                    if (!flag && HasVisibleElementPoints(typeof(RotationPoint)) && (showElementAttributes & ShowElementAttributes.RotationPoints) != 0) {
+                    if (!overThreshold && HasVisibleElementPoints(typeof(RotationPoint)) && (showElementAttributes & ShowElementAttributes.RotationPoints) != 0) {
                         foreach (RotationPoint rotationPoint in RotationPoints) {
                             if (rotationPoint.Visible) {
                                 rotationPoint.Render(engine);
                             }
                         }
                     }
-                    if (!flag && HasVisibleElementPoints(typeof(ElementPinPoint)) && (showElementAttributes & ShowElementAttributes.PinPoint) != 0 && PinPoint.Visible) {
+                    if (!overThreshold && HasVisibleElementPoints(typeof(ElementPinPoint)) && (showElementAttributes & ShowElementAttributes.PinPoint) != 0 && PinPoint.Visible) {
                         PinPoint.Render(engine);
                     }
                     if (HasVisibleElementPoints(typeof(PlugPoint)) && (showElementAttributes & ShowElementAttributes.PlugPoints) != 0) {
@@ -591,14 +591,14 @@ namespace IxdaLio.DrariRix {
                             }
                         }
                     }
-                    if (!flag && HasVisibleElementPoints(typeof(ControlPoint)) && (showElementAttributes & ShowElementAttributes.AllControlPoints) != 0) {
+                    if (!overThreshold && HasVisibleElementPoints(typeof(ControlPoint)) && (showElementAttributes & ShowElementAttributes.AllControlPoints) != 0) {
                         // Custom and geometry control points are shown only when both the behavior
                         // for the current selection state and the application setting allow them.
-                        bool flag2 = (((Selected ? Behavior.ShowInSelectedState : Behavior.ShowInNormalState) & ShowElementAttributes.CustomControlPoints) != 0) && (showElementAttributes & ShowElementAttributes.CustomControlPoints) != 0;
-                        bool flag3 = (((Selected ? Behavior.ShowInSelectedState : Behavior.ShowInNormalState) & ShowElementAttributes.GeometryControlPoints) != 0) && (showElementAttributes & ShowElementAttributes.GeometryControlPoints) != 0;
+                        bool showCustom = (((Selected ? Behavior.ShowInSelectedState : Behavior.ShowInNormalState) & ShowElementAttributes.CustomControlPoints) != 0) && (showElementAttributes & ShowElementAttributes.CustomControlPoints) != 0;
+                        bool showGeometry = (((Selected ? Behavior.ShowInSelectedState : Behavior.ShowInNormalState) & ShowElementAttributes.GeometryControlPoints) != 0) && (showElementAttributes & ShowElementAttributes.GeometryControlPoints) != 0;
                         foreach (ControlPoint controlPoint in ControlPoints) {
-                            bool flag4 = controlPoint is IGeometryControlPoint;
-                            if (((flag3 && flag4) || (flag2 && !flag4)) && controlPoint.Visible) {
+                            bool isGeometryPoint = controlPoint is IGeometryControlPoint;
+                            if (((showGeometry && isGeometryPoint) || (showCustom && !isGeometryPoint)) && controlPoint.Visible) {
                                 controlPoint.Render(engine);
                             }
                         }
