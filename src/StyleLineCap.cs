@@ -120,8 +120,8 @@ namespace IxdaLio.DrariRix
 			{
 				// Events fire only if the visible value actually changes. With a source, after
 				// clearing, Current is the source's value; without one, it is the default.
-				bool flag = (external != null && external.Current != local) || (external == null && local != DefaultValue);
-				if (flag)
+				bool doUpdate = (external != null && external.Current != local) || (external == null && local != DefaultValue);
+				if (doUpdate)
 				{
 					RaiseValueChangingEvent(this);
 				}
@@ -136,7 +136,7 @@ namespace IxdaLio.DrariRix
 				local = DefaultValue;
 				isLocal = false;
 
-				if (flag)
+				if (doUpdate)
 				{
 					RaiseValueChangedEvent(this);
 				}
@@ -173,8 +173,8 @@ namespace IxdaLio.DrariRix
 		/// </summary>
 		public void CopyValue(StyleLineCap copyTo)
 		{
-			bool flag = Current != copyTo.Current;
-			if (flag)
+			bool raiseEvents = Current != copyTo.Current;
+			if (raiseEvents)
 			{
 				copyTo.RaiseValueChangingEvent(copyTo);
 			}
@@ -210,7 +210,7 @@ namespace IxdaLio.DrariRix
 				}
 			}
 
-			if (flag)
+			if (raiseEvents)
 			{
 				copyTo.RaiseValueChangedEvent(copyTo);
 			}

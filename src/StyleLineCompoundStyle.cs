@@ -111,8 +111,8 @@ namespace IxdaLio.DrariRix
 			{
 				// Events fire only if clearing changes Current. That becomes the source's value if
 				// linked, or OneLine if not.
-				bool flag = (external != null && external.Current != local) || (external == null && local != DefaultValue);
-				if (flag)
+				bool doUpdate = (external != null && external.Current != local) || (external == null && local != DefaultValue);
+				if (doUpdate)
 				{
 					RaiseValueChangingEvent(this);
 				}
@@ -127,7 +127,7 @@ namespace IxdaLio.DrariRix
 				local = DefaultValue;
 				isLocal = false;
 
-				if (flag)
+				if (doUpdate)
 				{
 					RaiseValueChangedEvent(this);
 				}
@@ -159,8 +159,8 @@ namespace IxdaLio.DrariRix
 		/// </summary>
 		public void CopyValue(StyleLineCompoundStyle copyTo)
 		{
-			bool flag = Current != copyTo.Current;
-			if (flag)
+			bool raiseEvents = Current != copyTo.Current;
+			if (raiseEvents)
 			{
 				copyTo.RaiseValueChangingEvent(copyTo);
 			}
@@ -195,7 +195,7 @@ namespace IxdaLio.DrariRix
 				}
 			}
 
-			if (flag)
+			if (raiseEvents)
 			{
 				copyTo.RaiseValueChangedEvent(copyTo);
 			}

@@ -110,8 +110,8 @@ namespace IxdaLio.DrariRix
 			{
 				// Fires events only if Current changes after clearing. That becomes the source's
 				// value, or Solid if unlinked.
-				bool flag = (external != null && external.Current != local) || (external == null && local != DefaultValue);
-				if (flag)
+				bool doUpdate = (external != null && external.Current != local) || (external == null && local != DefaultValue);
+				if (doUpdate)
 				{
 					RaiseValueChangingEvent(this);
 				}
@@ -125,7 +125,7 @@ namespace IxdaLio.DrariRix
 				local = DefaultValue;
 				isLocal = false;
 
-				if (flag)
+				if (doUpdate)
 				{
 					RaiseValueChangedEvent(this);
 				}
@@ -157,8 +157,8 @@ namespace IxdaLio.DrariRix
 		/// </summary>
 		public void CopyValue(StyleLineDashStyle copyTo)
 		{
-			bool flag = Current != copyTo.Current;
-			if (flag)
+			bool raiseEvents = Current != copyTo.Current;
+			if (raiseEvents)
 			{
 				copyTo.RaiseValueChangingEvent(copyTo);
 			}
@@ -193,7 +193,7 @@ namespace IxdaLio.DrariRix
 				}
 			}
 
-			if (flag)
+			if (raiseEvents)
 			{
 				copyTo.RaiseValueChangedEvent(copyTo);
 			}
