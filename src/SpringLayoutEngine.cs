@@ -381,8 +381,7 @@ namespace IxdaLio.DrariRix
 			// target graph
 			// preamble
 			MeasurementUnitType unitType = (this.Container is Page) ? (this.Container as Page).PageUnitType : (this.Container is Element) ? (this.Container as Element).UnitType : MeasurementUnitType.Millimeter;
-			Size2D m_recommendedDistance = this.RecommendedDistance;
-			SizeF recommendedDistance = m_recommendedDistance.ToSizeF(unitType);
+			SizeF recommendedDistance = this.RecommendedDistance.ToSizeF(unitType);
 			Hashtable nodesLocation = new Hashtable();
 			foreach(GraphNode node in graph) 
 			{
@@ -402,12 +401,10 @@ namespace IxdaLio.DrariRix
 			// If every node starts at the same point, all distances are zero and no force can
 			// separate them, so the nodes are first spread on a grid.
 			bool flag = true;
-			Point2D m_point2d = (Point2D)nodesLocation[graph[0].ID];
-			PointF location2F = m_point2d.ToPointF(unitType);
+			PointF location2F = ((Point2D)nodesLocation[graph[0].ID]).ToPointF(unitType);
 			for(int i = 1; i < graph.Count;i++)
 			{
-				Point2D m_point2d1 = (Point2D)nodesLocation[graph[i].ID];
-				PointF location2 = m_point2d1.ToPointF(unitType);
+				PointF location2 = ((Point2D)nodesLocation[graph[i].ID]).ToPointF(unitType);
 				if(location2F != location2)
 				{
 					flag = false;
@@ -428,8 +425,7 @@ namespace IxdaLio.DrariRix
 					SizeF size;
 					if(node.Element != null)
 					{
-						Size2D lm_node_size = GetNodeSize(node);
-						size = lm_node_size.ToSizeF(unitType);
+						size = GetNodeSize(node).ToSizeF(unitType);
 					}
 					else
 					{
@@ -459,8 +455,7 @@ namespace IxdaLio.DrariRix
 						SizeF leftMostNodeSize;
 						if(leftMostNode.Element != null)
 						{
-							Size2D lm_node_size = GetNodeSize(leftMostNode);
-							leftMostNodeSize = lm_node_size.ToSizeF(unitType);
+							leftMostNodeSize = GetNodeSize(leftMostNode).ToSizeF(unitType);
 						}
 						else
 						{
@@ -515,8 +510,7 @@ namespace IxdaLio.DrariRix
 				foreach(GraphNode node in graph) 
 				{
 					// node location
-					Point2D lm_point2D = (Point2D)nodesLocation[node.ID];
-					PointF location = lm_point2D.ToPointF(unitType);
+					PointF location = ((Point2D)nodesLocation[node.ID]).ToPointF(unitType);
 
 					// node force
 					PointF force = PointF.Empty;
@@ -541,8 +535,7 @@ namespace IxdaLio.DrariRix
 							if(data == null) 
 							{
 								// compute new layout data
-								Point2D m_point2D = (Point2D)nodesLocation[innerNode.ID];
-								PointF otherLocation = m_point2D.ToPointF(unitType);
+								PointF otherLocation = ((Point2D)nodesLocation[innerNode.ID]).ToPointF(unitType);
 								data = CalculateLayoutData(node, innerNode, location, otherLocation, recommendedDistance, unitType);
 								// save data or reverse data
 								if(!swap) 
@@ -600,8 +593,7 @@ namespace IxdaLio.DrariRix
 				foreach(GraphNode node in graph) 
 				{
 					// find nodes position
-					Point2D lm_point2D = (Point2D)nodesLocation[node.ID];
-					PointF location = lm_point2D.ToPointF(unitType);
+					PointF location = ((Point2D)nodesLocation[node.ID]).ToPointF(unitType);
 					PointF force = (PointF)forces[node.ID];
 
 					// A node with zero force keeps its location. This covers fixed nodes and nodes
