@@ -400,18 +400,18 @@ namespace IxdaLio.DrariRix
 
 			// If every node starts at the same point, all distances are zero and no force can
 			// separate them, so the nodes are first spread on a grid.
-			bool flag = true;
+			bool allAtSamePoint = true;
 			PointF location2F = ((Point2D)nodesLocation[graph[0].ID]).ToPointF(unitType);
 			for(int i = 1; i < graph.Count;i++)
 			{
-				PointF location2 = ((Point2D)nodesLocation[graph[i].ID]).ToPointF(unitType);
-				if(location2F != location2)
+				PointF nodeLocation = ((Point2D)nodesLocation[graph[i].ID]).ToPointF(unitType);
+				if(location2F != nodeLocation)
 				{
-					flag = false;
+					allAtSamePoint = false;
 					break;
 				}
 			}
-			if(flag)
+			if(allAtSamePoint)
 			{
 				// Example with 10 nodes: rowLen = 3 and colLen = 10/3 + 0 = 3. With 9 nodes,
 				// colLen = 9/3 + 1 = 4. rowLen is at least 1 because graph.Count is at least 2
@@ -472,7 +472,7 @@ namespace IxdaLio.DrariRix
 
 			// algorithm variables
 			Hashtable forces = new Hashtable();
-			PointF overall = PointF.Empty, goverall = overall;
+			PointF overall = PointF.Empty, previousOverall = overall;
 
 			// Per-node repulsion and per-edge stiffness are cached by ID for one layout run only.
 			// Clearing them here makes changes to element properties take effect on the next run.
@@ -503,7 +503,7 @@ namespace IxdaLio.DrariRix
 				Hashtable layout = new Hashtable();
 
 				// forces
-				goverall = overall;
+				previousOverall = overall;
 				overall = PointF.Empty;
 
 				// iterate nodesAfterLayout and compute forces
@@ -570,20 +570,20 @@ namespace IxdaLio.DrariRix
 				{
 					// When the total force grows, the system is overshooting, so the step is
 					// shrunk by the ratio of old to new force. Example: a recommended width of 10,
-					// goverall.X of 4, overall.X of 8 and Stiffness + Repulsion of 2 give a step
+					// previousOverall.X of 4, overall.X of 8 and Stiffness + Repulsion of 2 give a step
 					// width of 5.
-					if(overall.X > goverall.X) 
+					if(overall.X > previousOverall.X) 
 					{
-						effectiveness.Width = ((recommendedDistance.Width <= 0) ? 1.0F : recommendedDistance.Width) * (goverall.X / overall.X);
+						effectiveness.Width = ((recommendedDistance.Width <= 0) ? 1.0F : recommendedDistance.Width) * (previousOverall.X / overall.X);
 						// This divides by Stiffness + Repulsion. Both can legally be zero, and then
 						// the division is skipped.
 						if(this.Stiffness+this.Repulsion > 0)
 						effectiveness.Width *= 2.0F/(this.Stiffness+this.Repulsion);							
 					}
 
-					if(overall.Y > goverall.Y) 
+					if(overall.Y > previousOverall.Y) 
 					{
-						effectiveness.Height = ((recommendedDistance.Height <= 0) ? 1.0F : recommendedDistance.Height) * (goverall.Y / overall.Y);
+						effectiveness.Height = ((recommendedDistance.Height <= 0) ? 1.0F : recommendedDistance.Height) * (previousOverall.Y / overall.Y);
 						if(this.Stiffness+this.Repulsion > 0)
 							effectiveness.Height *= 2.0F/(this.Stiffness+this.Repulsion);
 					}
@@ -612,7 +612,7 @@ namespace IxdaLio.DrariRix
 					
 				}
 			} 
-			while(RaiseContinueEvent(graph, nodesLocation, overall, forces, iteration, ((iteration <= limit) && ((overall.X >= epsilon.Width || overall.Y >= epsilon.Height) && ((effectiveness.Width != 0 || overall.Y >= epsilon.Height) && (effectiveness.Height != 0 || overall.X >= epsilon.Width)) && !((overall.X < epsilon.Width * graph.Count / 2.0F) && (overall.Y < epsilon.Height * graph.Count / 2.0F) && (Math.Abs((float)(overall.X - goverall.X)) < epsilon.Width) && (Math.Abs((float)(overall.Y - goverall.Y)) < epsilon.Height))))));
+			while(RaiseContinueEvent(graph, nodesLocation, overall, forces, iteration, ((iteration <= limit) && ((overall.X >= epsilon.Width || overall.Y >= epsilon.Height) && ((effectiveness.Width != 0 || overall.Y >= epsilon.Height) && (effectiveness.Height != 0 || overall.X >= epsilon.Width)) && !((overall.X < epsilon.Width * graph.Count / 2.0F) && (overall.Y < epsilon.Height * graph.Count / 2.0F) && (Math.Abs((float)(overall.X - previousOverall.X)) < epsilon.Width) && (Math.Abs((float)(overall.Y - previousOverall.Y)) < epsilon.Height))))));
 			
 			RaiseFinalizeLayoutEvent(graph, nodesLocation);
 			// update nodesAfterLayout
