@@ -416,26 +416,26 @@ namespace IxdaLio.DrariRix
                     // Resizing keeps the layout rectangle's centre fixed, in transformed
                     // coordinates for the scale check.
                     Point2D fixedPoint = GetTransformedPoint(InternalLayoutRectangle.Center);
-                    bool flag2 = false;
+                    bool canScale = false;
                     // If scaling both axes is refused, the code tries one axis at a time and keeps
                     // the other dimension at its current size.
                     if (CanScale(scaleX, scaleY, fixedPoint))
                     {
-                        flag2 = true;
+                        canScale = true;
                     }
                     else if (CanScale(scaleX, 1f, fixedPoint))
                     {
                         value.Height = Size.Height;
                         scaleY = 1f;
-                        flag2 = true;
+                        canScale = true;
                     }
                     else if (CanScale(1f, scaleY, fixedPoint))
                     {
                         value.Width = Size.Width;
                         scaleX = 1f;
-                        flag2 = true;
+                        canScale = true;
                     }
-                    if (flag2)
+                    if (canScale)
                     {
                         // An empty rectangle has no meaningful centre, so the new size is anchored
                         // at the origin instead.
