@@ -88,11 +88,11 @@ namespace IxdaLio.DrariRix
     public void Deserialize(StructuredDeserializationArchive archive)
     {
       archive.ReadVersion(1, 0, 0, 0);
-      int num = archive.ReadInt32();
+      int count = archive.ReadInt32();
       // Cleared after the header and count are read, so a failed read in either leaves the
       // existing overrides in place.
       snappingPoints.Clear();
-      for(int i = 0; i < num; ++i)
+      for(int i = 0; i < count; ++i)
       {
         SnappingPointType key = (SnappingPointType) archive.ReadInt32();
         SnappingOptions snappingOptions = (SnappingOptions) archive.ReadInt32();

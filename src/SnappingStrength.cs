@@ -88,13 +88,13 @@ namespace IxdaLio.DrariRix
     public void Deserialize(StructuredDeserializationArchive archive)
     {
       archive.ReadVersion(1, 0, 0, 0);
-      int num = archive.ReadInt32();
+      int count = archive.ReadInt32();
       snappingStrength.Clear();
-      for(int i = 0; i < num; ++i)
+      for(int i = 0; i < count; ++i)
       {
         SnappingOptions key = (SnappingOptions) archive.ReadInt32();
-        int num2 = archive.ReadInt32();
-        snappingStrength.Add(key, num2);
+        int strength = archive.ReadInt32();
+        snappingStrength.Add(key, strength);
       }
     }
 
