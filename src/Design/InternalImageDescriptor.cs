@@ -813,11 +813,11 @@ namespace IxdaLio.DrariRix.Design
             MethodInfo createInfo = typeof(ImageEditor).GetMethod("CreateExtensionsString", BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Public);
             string description = getInfo.Invoke(editor, null) as string;
             string[] extensions = extensionsInfo.Invoke(editor, null) as string[];
-            string str2 = createInfo.Invoke(null, new object[] { extensions, "," }) as string;
-            string str3 = createInfo.Invoke(null, new object[] { extensions, ";" }) as string;
+            string displayExtensions = createInfo.Invoke(null, new object[] { extensions, "," }) as string;
+            string filterExtensions = createInfo.Invoke(null, new object[] { extensions, ";" }) as string;
             // Each entry has the form "description(ext list)|pattern list", with the list joined
             // by "," for display and by ";" for matching.
-            return (description + "(" + str2 + ")|" + str3);
+            return (description + "(" + displayExtensions + ")|" + filterExtensions);
         }
 
         ///-------------------------------------------------------------------
