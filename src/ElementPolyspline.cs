@@ -63,11 +63,11 @@ namespace IxdaLio.DrariRix
 			{
 				string friendlyTypeName = "Polyspline";
 
-				string str = base.FriendlyTypeName;
-				if (str != GetType().Name)
+				string baseName = base.FriendlyTypeName;
+				if (baseName != GetType().Name)
 				{
 					// base.FriendlyTypeName is overriden in derivation
-					friendlyTypeName= str;
+					friendlyTypeName= baseName;
 				}
 				return friendlyTypeName;
 			}
