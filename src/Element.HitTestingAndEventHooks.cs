@@ -38,9 +38,9 @@ namespace IxdaLio.DrariRix
             // Paths larger than 4000 points in either direction are scaled down before testing,
             // and the point is scaled the same way so both stay in one space. The later test runs
             // against the reduced path.
-            if ((double)biggestDimension > 4000)
+            if ((double)biggestDimension > GenericGeometry2D.MaxPathLengthForHitTesting)
             {
-                Scale scale = new Scale(4000, (double)biggestDimension);
+                Scale scale = new Scale(GenericGeometry2D.MaxPathLengthForHitTesting, (double)biggestDimension);
                 scalingMultiplier = (float)scale.Value;
                 point = scale.OriginalToScaled(point);
                 // This transforms the path in place, so it has to be undone at the end of the
@@ -373,10 +373,10 @@ namespace IxdaLio.DrariRix
                     // autodetect primitive bounds
                     RectangleF gpBounds = gp.GetBounds();
                     float biggestDimension = (float)Math.Max(gpBounds.Width, gpBounds.Height);
-                    if ((double)biggestDimension > 4000)
+                    if ((double)biggestDimension > GenericGeometry2D.MaxPathLengthForHitTesting)
                     {
                         // scale down the primitive in order to avoid out of memory exception if the primitive is too big
-                        Scale scale = new Scale(4000, (double)biggestDimension);
+                        Scale scale = new Scale(GenericGeometry2D.MaxPathLengthForHitTesting, (double)biggestDimension);
                         point = scale.OriginalToScaled(point);
                         // The pad is scaled together with the point and the path, so the tolerance
                         // keeps the same proportion to the shape.
