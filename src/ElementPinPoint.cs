@@ -121,17 +121,17 @@ namespace IxdaLio.DrariRix
             if (Owner.CheckCapabilities(ElementCapabilities.CanChangePinPointOffset, false) &&
                 !Owner.Behavior.CheckProtection(Protection.PinPointOffset, true))
             {
-                return 0;
+                return ElementPointCursorHelper.MoveCursorIndex;
             }
             else if (Owner.CheckCapabilities(ElementCapabilities.CanChangePinPointOffsetY, false) &&
                 !Owner.Behavior.CheckProtection(Protection.PinPointOffsetY, false))
             {
-                return 2;
+                return ElementPointCursorHelper.SizeNSCursorIndex;
             }
             else if (Owner.CheckCapabilities(ElementCapabilities.CanChangePinPointOffsetX, false) &&
                 !Owner.Behavior.CheckProtection(Protection.PinPointOffsetX, false))
             {
-                return 3;
+                return ElementPointCursorHelper.SizeWECursorIndex;
             }
 
             return -1;

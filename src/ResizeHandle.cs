@@ -485,7 +485,7 @@ namespace IxdaLio.DrariRix
                     }
                 default:
                     {
-                        return (0);
+                        return (ElementPointCursorHelper.MoveCursorIndex);
                     }
             }
 
@@ -500,21 +500,21 @@ namespace IxdaLio.DrariRix
             if ((x >= 0) && ((Math.Abs(y) < x * Math.Sin(Angle.Degree30.Radian))) ||
                 (x <= 0) && ((Math.Abs(y) < -x * Math.Sin(Angle.Degree30.Radian))))
             {
-                return (3);
+                return (ElementPointCursorHelper.SizeWECursorIndex);
             }
             if ((y >= 0) && (Math.Abs(x) < y * Math.Sin(Angle.Degree30.Radian)) ||
                 (y <= 0) && (Math.Abs(x) < -y * Math.Sin(Angle.Degree30.Radian)))
             {
-                return (2);
+                return (ElementPointCursorHelper.SizeNSCursorIndex);
             }
             // Any direction left over is diagonal. Opposite signs mean the top-right to
             // bottom-left diagonal, whichever way Y points in world space.
             if (((x > 0) && (y < 0)) ||
                 ((x < 0) && (y > 0)))
             {
-                return (4);
+                return (ElementPointCursorHelper.SizeNESWCursorIndex);
             }
-            return (5);
+            return (ElementPointCursorHelper.SizeNWSECursorIndex);
         }
 		/// <summary>
 		/// Draws the tool within an element.

@@ -131,7 +131,7 @@ namespace IxdaLio.DrariRix
 		{
 			if (this.Type != RoutingBridgeControlPointType.Middle)
 			{
-				return 0;
+				return ElementPointCursorHelper.MoveCursorIndex;
 			}
 
 			Angle angle = ((ElementRoutingLine)this.Owner).GetBridgeLine(this.IndexBridge).Angle
@@ -143,21 +143,21 @@ namespace IxdaLio.DrariRix
 				|| (angle.Degree >= 157.5 && angle.Degree <= 202.5)
 				|| (angle.Degree >= 337.5 && angle.Degree <= 360))
 			{
-				return 3;
+				return ElementPointCursorHelper.SizeWECursorIndex;
 			}
 			else if ((angle.Degree >= 67.5 && angle.Degree <= 112.5)
 				|| (angle.Degree >= 247.5 && angle.Degree <= 292.5))
 			{
-				return 2;
+				return ElementPointCursorHelper.SizeNSCursorIndex;
 			}
 			else if ((angle.Degree >= 112.5 && angle.Degree <= 157.5)
 				|| (angle.Degree >= 292.5 && angle.Degree <= 337.5))
 			{
-				return 4;
+				return ElementPointCursorHelper.SizeNESWCursorIndex;
 			}
 			else
 			{
-				return 5;
+				return ElementPointCursorHelper.SizeNWSECursorIndex;
 			}
 		}
 
