@@ -188,19 +188,19 @@ namespace IxdaLio.DrariRix
                                 Angle arcMiddleAngle = Angle.Degree0;
                                 if (lineSin == -1d && nextCos == 1d || lineCos == -1d && nextSin == 1d)
                                 {
-                                    arcMiddleAngle = new Angle(225d, AngleUnitType.Degree);
+                                    arcMiddleAngle = Angle.Degree225;
                                 }
                                 else if (lineCos == 1d && nextSin == 1d || lineSin == -1d && nextCos == -1d)
                                 {
-                                    arcMiddleAngle = new Angle(315d, AngleUnitType.Degree);
+                                    arcMiddleAngle = Angle.Degree315;
                                 }
                                 else if (lineSin == 1d && nextCos == -1d || lineCos == 1d && nextSin == -1d)
                                 {
-                                    arcMiddleAngle = new Angle(45d, AngleUnitType.Degree);
+                                    arcMiddleAngle = Angle.Degree45;
                                 }
                                 else if (lineCos == -1d && nextSin == -1d || lineSin == 1d && nextCos == 1d)
                                 {
-                                    arcMiddleAngle = new Angle(135d, AngleUnitType.Degree);
+                                    arcMiddleAngle = Angle.Degree135;
                                 }
 
                                 sideRevolver = new CircularArc(oldEndPoint, nextStartPoint,

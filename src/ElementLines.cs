@@ -142,19 +142,19 @@ namespace IxdaLio.DrariRix {
 										// matches, the angle stays at 0.
 										if (Math.Round(Math.Sin(angle.Radian)) == -1 && Math.Round(Math.Cos(nextLAngle.Radian)) == 1 ||
 											Math.Round(Math.Cos(angle.Radian)) == -1 && Math.Round(Math.Sin(nextLAngle.Radian)) == 1) {
-											startAngle = new Angle(225, AngleUnitType.Degree);
+											startAngle = Angle.Degree225;
 										}
 										else if (Math.Round(Math.Cos(angle.Radian)) == 1 && Math.Round(Math.Sin(nextLAngle.Radian)) == 1 ||
 											Math.Round(Math.Sin(angle.Radian)) == -1 && Math.Round(Math.Cos(nextLAngle.Radian)) == -1) {
-											startAngle = new Angle(315, AngleUnitType.Degree);
+											startAngle = Angle.Degree315;
 										}
 										else if (Math.Round(Math.Sin(angle.Radian)) == 1 && Math.Round(Math.Cos(nextLAngle.Radian)) == -1 ||
 											Math.Round(Math.Cos(angle.Radian)) == 1 && Math.Round(Math.Sin(nextLAngle.Radian)) == -1) {
-											startAngle = new Angle(45, AngleUnitType.Degree);
+											startAngle = Angle.Degree45;
 										}
 										else if (Math.Round(Math.Cos(angle.Radian)) == -1 && Math.Round(Math.Sin(nextLAngle.Radian)) == -1 ||
 											Math.Round(Math.Sin(angle.Radian)) == 1 && Math.Round(Math.Cos(nextLAngle.Radian)) == 1) {
-											startAngle = new Angle(135, AngleUnitType.Degree);
+											startAngle = Angle.Degree135;
 										}
 										// The arc runs through three points: the trimmed end, the
 										// next segment's trimmed start, and a point on the box at

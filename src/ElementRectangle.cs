@@ -176,7 +176,7 @@ namespace IxdaLio.DrariRix
             {
                 // The third point is taken at 225 degrees on the corner box, the middle of the
                 // quarter arc, which fixes which side of the chord the arc bulges.
-                roundedRect.AddToTail(new CircularArc(new Point2D(rect.Left, rect.Top + tl.Height), new Point2D(rect.Left + tl.Width, rect.Top), Arc.CalculatePoint(new Angle(225.0, AngleUnitType.Degree), rectTL, rectTL.GetUnitType())));
+                roundedRect.AddToTail(new CircularArc(new Point2D(rect.Left, rect.Top + tl.Height), new Point2D(rect.Left + tl.Width, rect.Top), Arc.CalculatePoint(Angle.Degree225, rectTL, rectTL.GetUnitType())));
             }
 
             // Top side
@@ -190,7 +190,7 @@ namespace IxdaLio.DrariRix
             if (!rectTR.Width.IsEmpty && !rectTR.Height.IsEmpty)
             {
                 // 315 degrees gives the midpoint of the top-right quarter arc.
-                roundedRect.AddToTail(new CircularArc(new Point2D(rect.Right - tr.Width, rect.Top), new Point2D(rect.Right, rect.Top + tr.Height), Arc.CalculatePoint(new Angle(315.0, AngleUnitType.Degree), rectTR, rectTR.GetUnitType())));
+                roundedRect.AddToTail(new CircularArc(new Point2D(rect.Right - tr.Width, rect.Top), new Point2D(rect.Right, rect.Top + tr.Height), Arc.CalculatePoint(Angle.Degree315, rectTR, rectTR.GetUnitType())));
             }
 
             // Right side
@@ -204,7 +204,7 @@ namespace IxdaLio.DrariRix
             if (!rectBR.Width.IsEmpty && !rectBR.Height.IsEmpty)
             {
                 // 45 degrees gives the midpoint of the bottom-right quarter arc.
-                roundedRect.AddToTail(new CircularArc(new Point2D(rect.Right, rect.Bottom - br.Height), new Point2D(rect.Right - br.Width, rect.Bottom), Arc.CalculatePoint(new Angle(45.0, AngleUnitType.Degree), rectBR, rectBR.GetUnitType())));
+                roundedRect.AddToTail(new CircularArc(new Point2D(rect.Right, rect.Bottom - br.Height), new Point2D(rect.Right - br.Width, rect.Bottom), Arc.CalculatePoint(Angle.Degree45, rectBR, rectBR.GetUnitType())));
             }
 
             // Bottom side
@@ -222,7 +222,7 @@ namespace IxdaLio.DrariRix
                 if (!rectBL.Width.IsEmpty && !rectBL.Height.IsEmpty)
                 {
                     // 135 degrees gives the midpoint of the bottom-left quarter arc.
-                    roundedRect.AddToTail(new CircularArc(new Point2D(rect.Left + bl.Width, rect.Bottom), new Point2D(rect.Left, rect.Bottom - bl.Height), Arc.CalculatePoint(new Angle(135.0, AngleUnitType.Degree), rectBL, rectBL.GetUnitType())));
+                    roundedRect.AddToTail(new CircularArc(new Point2D(rect.Left + bl.Width, rect.Bottom), new Point2D(rect.Left, rect.Bottom - bl.Height), Arc.CalculatePoint(Angle.Degree135, rectBL, rectBL.GetUnitType())));
                 }
                 // Left side
                 roundedRect.CloseFigure(new Line(new Point2D(rect.Left, rect.Bottom - bl.Height), new Point2D(rect.Left, rect.Top + tl.Height)));
@@ -231,7 +231,7 @@ namespace IxdaLio.DrariRix
             {
                 // Closing with the arc is required because the figure would otherwise stay open
                 // without a left line; this branch does not check for an empty arc box.
-                roundedRect.CloseFigure(new CircularArc(new Point2D(rect.Left + bl.Width, rect.Bottom), new Point2D(rect.Left, rect.Bottom - bl.Height), Arc.CalculatePoint(new Angle(135.0, AngleUnitType.Degree), rectBL, rectBL.GetUnitType())));
+                roundedRect.CloseFigure(new CircularArc(new Point2D(rect.Left + bl.Width, rect.Bottom), new Point2D(rect.Left, rect.Bottom - bl.Height), Arc.CalculatePoint(Angle.Degree135, rectBL, rectBL.GetUnitType())));
             }
 
             return roundedRect;
