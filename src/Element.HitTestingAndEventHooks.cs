@@ -31,16 +31,16 @@ namespace IxdaLio.DrariRix
             MeasurementUnitType unit = MeasurementUnitType.Point;
             // The hit area is built in points and widened by twice the pad plus the outline
             // weight, so a click on a thick outline still counts as a hit.
-            GraphicsPath gp = this.GetHitTestArea(unit, (IMeasurementUnit)innerPadWidth, true);
+            GraphicsPath gp = this.GetHitTestArea(unit, innerPadWidth, true);
             RectangleF bounds = gp.GetBounds();
-            float biggestDimension = (float)Math.Max(bounds.Width, bounds.Height);
+            float biggestDimension = Math.Max(bounds.Width, bounds.Height);
             float scalingMultiplier = 1f;
             // Paths larger than 4000 points in either direction are scaled down before testing,
             // and the point is scaled the same way so both stay in one space. The later test runs
             // against the reduced path.
-            if ((double)biggestDimension > GenericGeometry2D.MaxPathLengthForHitTesting)
+            if (biggestDimension > GenericGeometry2D.MaxPathLengthForHitTesting)
             {
-                Scale scale = new Scale(GenericGeometry2D.MaxPathLengthForHitTesting, (double)biggestDimension);
+                Scale scale = new Scale(GenericGeometry2D.MaxPathLengthForHitTesting, biggestDimension);
                 scalingMultiplier = (float)scale.Value;
                 point = scale.OriginalToScaled(point);
                 // This transforms the path in place, so it has to be undone at the end of the
@@ -372,11 +372,11 @@ namespace IxdaLio.DrariRix
                     primitive.AddToGraphicsPath(gp, unit, false);
                     // autodetect primitive bounds
                     RectangleF gpBounds = gp.GetBounds();
-                    float biggestDimension = (float)Math.Max(gpBounds.Width, gpBounds.Height);
-                    if ((double)biggestDimension > GenericGeometry2D.MaxPathLengthForHitTesting)
+                    float biggestDimension = Math.Max(gpBounds.Width, gpBounds.Height);
+                    if (biggestDimension > GenericGeometry2D.MaxPathLengthForHitTesting)
                     {
                         // scale down the primitive in order to avoid out of memory exception if the primitive is too big
-                        Scale scale = new Scale(GenericGeometry2D.MaxPathLengthForHitTesting, (double)biggestDimension);
+                        Scale scale = new Scale(GenericGeometry2D.MaxPathLengthForHitTesting, biggestDimension);
                         point = scale.OriginalToScaled(point);
                         // The pad is scaled together with the point and the path, so the tolerance
                         // keeps the same proportion to the shape.

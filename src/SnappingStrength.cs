@@ -43,14 +43,14 @@ namespace IxdaLio.DrariRix
       SnappingStrength.DefaultSnappingStrength = new Hashtable();
       lock(DefaultSnappingStrength)
       {
-        SnappingStrength.DefaultSnappingStrength[SnappingOptions.ElementGeometry] = (int)12;
-        SnappingStrength.DefaultSnappingStrength[SnappingOptions.Grid] = (int)3;
-        SnappingStrength.DefaultSnappingStrength[SnappingOptions.Ruler] = (int)3;
-        SnappingStrength.DefaultSnappingStrength[SnappingOptions.Guide] = (int)10;
-        SnappingStrength.DefaultSnappingStrength[SnappingOptions.DynamicGuide] = (int)8;
-        SnappingStrength.DefaultSnappingStrength[SnappingOptions.ConnectionPoint] = (int)12;
-        SnappingStrength.DefaultSnappingStrength[SnappingOptions.PlugPoint] = (int)5;
-        SnappingStrength.DefaultSnappingStrength[SnappingOptions.ControlPoint] = (int)5;
+        SnappingStrength.DefaultSnappingStrength[SnappingOptions.ElementGeometry] = 12;
+        SnappingStrength.DefaultSnappingStrength[SnappingOptions.Grid] = 3;
+        SnappingStrength.DefaultSnappingStrength[SnappingOptions.Ruler] = 3;
+        SnappingStrength.DefaultSnappingStrength[SnappingOptions.Guide] = 10;
+        SnappingStrength.DefaultSnappingStrength[SnappingOptions.DynamicGuide] = 8;
+        SnappingStrength.DefaultSnappingStrength[SnappingOptions.ConnectionPoint] = 12;
+        SnappingStrength.DefaultSnappingStrength[SnappingOptions.PlugPoint] = 5;
+        SnappingStrength.DefaultSnappingStrength[SnappingOptions.ControlPoint] = 5;
       }
     }
 

@@ -947,7 +947,7 @@ namespace IxdaLio.DrariRix.Generator {
     // VisitNodes from the first node gives that node's component. If it covers every remaining
     // node, the clone itself is the last component and is returned without copying.
     GraphNode[] visitedNodes = inputGraph[0].VisitNodes();
-    if (visitedNodes.Length == (int) inputGraph.Count) {
+    if (visitedNodes.Length == inputGraph.Count) {
      inputGraph.Cache.Add("IsConnected", true, false);
      nodes.Add(inputGraph);
      return nodes;

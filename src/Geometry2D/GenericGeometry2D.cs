@@ -322,7 +322,7 @@ namespace IxdaLio.DrariRix.Geometry2D
                     // 0 corresponds to 1 pixel width in WinForms, this is why we set it to 2 points.
                     if (penWidth == 0)
                     {
-                        penWidth = (float)2.0;
+                        penWidth = 2f;
                     }
 
                     primitive.AddToGraphicsPath(path, unitType, false);
@@ -456,7 +456,7 @@ namespace IxdaLio.DrariRix.Geometry2D
                 // 0 corresponds to 1 pixel width in WinForms, this is why we set it to 2 points.
                 if (penWidth == 0)
                 {
-                    penWidth = (float)2.0;
+                    penWidth = 2f;
                 }
                 using (Pen pen = new Pen(System.Drawing.Color.Black, penWidth))
                 {

@@ -18,7 +18,7 @@ namespace IxdaLio.DrariRix.Measurement
 		/// We can't compare floating point values with straight equality tests due to 
 		/// floating point rounding errors.
 		/// </summary>
-		public const double Epsilon = (double)0.0009999;
+		public const double Epsilon = 0.0009999;
 		#endregion
 
 		#region Static Members
