@@ -233,7 +233,7 @@ namespace IxdaLio.DrariRix
                 bool itemsInMenu = menu.MenuItems.Count > 0;
 
                 // With one object, only this connector's own CanBeConverted decides.
-                bool okToCreate = CanBeConverted() ? true : false;
+                bool okToCreate = CanBeConverted();
                 // With several objects, the menu is offered only when every one is this connector
                 // type and at least one of them can be converted.
                 if (ContextMenuObjects.Count > 1)
