@@ -846,13 +846,11 @@ namespace IxdaLio.DrariRix
 			// this and restore what they changed before rethrowing.
 			if (aResult.Value < MinZoomValue)
 			{
-				double minZoomValue = MinZoomValue;
-				throw new OverflowException("Calculated zoom level is less than allowed minimum of " + minZoomValue.ToString() + "%");
+				throw new OverflowException("Calculated zoom level is less than allowed minimum of " + MinZoomValue.ToString() + "%");
 			}
 			if (aResult.Value > MaxZoomValue)
 			{
-				double maxZoomValue = MaxZoomValue;
-				throw new OverflowException("Calculated zoom level is more than allowed maximum of " + maxZoomValue.ToString() + "%");
+				throw new OverflowException("Calculated zoom level is more than allowed maximum of " + MaxZoomValue.ToString() + "%");
 			}
 
 			return aResult;
