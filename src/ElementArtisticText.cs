@@ -85,9 +85,8 @@ namespace IxdaLio.DrariRix
 
                 if (enabled)
                 {
-                    MenuItem toplp = null;
                     bool hadItems = (menu.MenuItems.Count > 0);
-                    toplp = new MenuItem("To paragraph text",
+                    MenuItem toplp = new MenuItem("To paragraph text",
                         new EventHandler(OnContextMenuToParagraphTextClicked));
                     // The new item always goes first; a separator follows only when the menu
                     // already held items.
