@@ -5,7 +5,6 @@ using System.Reflection;
 using IxdaLio.DrariRix.Actions;
 using IxdaLio.DrariRix.Logging;
 using IxdaLio.Serialization;
-using IntHelper = System.Int32;
 
 namespace IxdaLio.DrariRix
 {
@@ -362,14 +361,14 @@ namespace IxdaLio.DrariRix
             archive.ReadVersion( 1, 0, 0, 0 );
 
             // read the number of elements stored in the archive
-            IntHelper size = archive.ReadInt32();
+            int size = archive.ReadInt32();
 
             // deserialize each element in the stream
             InnerList.Clear();
             // The layout must match Serialize: version, count, that many objects, then the
             // subclass's extra data. Items go straight into InnerList, so no insert events,
             // InitializeItem calls or per-item hooking happen while reading.
-            for (IntHelper index = 0; index < size; index++) {
+            for (int index = 0; index < size; index++) {
                 // Each object passes through MapDeserializedObject and the mapped value is what is
                 // stored. The object handed to it may be null.
                 InnerList.Add( MapDeserializedObject( archive.ReadObject() ) );
@@ -437,7 +436,7 @@ namespace IxdaLio.DrariRix
         /// <param name="newIndex">
         /// The new index for the item to be moved.
         /// </param>
-        public virtual void Move( IntHelper oldIndex, IntHelper newIndex )
+        public virtual void Move( int oldIndex, int newIndex )
         {
             // The move goes through InnerList, so no insert or remove hooks run. The item keeps
             // its hooks, is neither reset nor initialized again, and only a Refresh pair is
@@ -558,13 +557,13 @@ namespace IxdaLio.DrariRix
         /// </summary>
         /// <param name="index">Zero based index to start removing items.</param>
         /// <param name="count">The number of items to remove.</param>
-        public void RemoveRange( IntHelper index, IntHelper count )
+        public void RemoveRange( int index, int count )
         {
             // Removes at the same index each time because every removal shifts the later items
             // down. Index 2 with count 3 removes the items first at 2, 3 and 4. Each removal
             // raises its own events unless a delay is active, and a count of zero or less removes
             // nothing.
-            for (IntHelper i = index; i < index + count; i++)
+            for (int i = index; i < index + count; i++)
                 RemoveAt( index );
         }
 
@@ -986,7 +985,7 @@ namespace IxdaLio.DrariRix
         /// </summary>
         /// <param name="index">The zero-based index for the item to insert.</param>
         /// <param name="item">The object to insert.</param>
-        protected override void OnInsert( IntHelper index, object item )
+        protected override void OnInsert( int index, object item )
         {
             // Raised before CollectionBase adds the item, so handlers see the list without it.
             RaiseCollectionChangingEvent( CollectionChangeAction.Add, item );
@@ -1003,7 +1002,7 @@ namespace IxdaLio.DrariRix
         /// </summary>
         /// <param name="index">The zero-based index for the item that was inserted.</param>
         /// <param name="item">The object that was inserted.</param>
-        protected override void OnInsertComplete( IntHelper index, object item )
+        protected override void OnInsertComplete( int index, object item )
         {
             // If this method throws, CollectionBase takes the inserted item back out.
             base.OnInsertComplete( index, item );
@@ -1136,7 +1135,7 @@ namespace IxdaLio.DrariRix
         /// </summary>
         /// <param name="index">The zero-based index for the item to remove.</param>
         /// <param name="item">The object to remove.</param>
-        protected override void OnRemove( IntHelper index, object item )
+        protected override void OnRemove( int index, object item )
         {
             // Unhooked before Changing is raised, so the item's own events during removal are no
             // longer forwarded.
@@ -1156,7 +1155,7 @@ namespace IxdaLio.DrariRix
         /// </summary>
         /// <param name="index">The zero-based index for the item that was removed.</param>
         /// <param name="item">The object that was removed.</param>
-        protected override void OnRemoveComplete( IntHelper index, object item )
+        protected override void OnRemoveComplete( int index, object item )
         {
             base.OnRemoveComplete( index, item );
 
@@ -1176,7 +1175,7 @@ namespace IxdaLio.DrariRix
         /// <param name="index">The zero-based index of <c>oldItem</c>.</param>
         /// <param name="oldItem">The object to replace.</param>
         /// <param name="newItem">Replacement object, -or- null.</param>
-        protected override void OnSet( IntHelper index, object oldItem, object newItem )
+        protected override void OnSet( int index, object oldItem, object newItem )
         {
             // The old item is unhooked, and the Changing Refresh names the old item. The Changed
             // Refresh in OnSetComplete names the new one.
@@ -1197,7 +1196,7 @@ namespace IxdaLio.DrariRix
         /// <param name="index">The zero-based index for the item that was inserted.</param>
         /// <param name="oldItem">The object that was replaced.</param>
         /// <param name="newItem">The object that replaced the old one.</param>
-        protected override void OnSetComplete( IntHelper index, object oldItem, object newItem )
+        protected override void OnSetComplete( int index, object oldItem, object newItem )
         {
             base.OnSetComplete( index, oldItem, newItem );
 
