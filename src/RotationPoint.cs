@@ -5,7 +5,6 @@ using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using IxdaLio.DrariRix.Geometry2D;
 using IxdaLio.DrariRix.Measurement;
-using AngleConvert = IxdaLio.DrariRix.Measurement.Angle;
 
 using IxdaLio.Serialization;
 
@@ -482,7 +481,7 @@ namespace IxdaLio.DrariRix
 					if (this.Owner.Angle.UnitType == AngleUnitType.Radian)
 					{
 						double initialAngle = this.Owner.Angle.Degree;
-						double finalAngle = AngleConvert.ConvertValue(rotationAngle, AngleUnitType.Degree);
+						double finalAngle = Angle.ConvertValue(rotationAngle, AngleUnitType.Degree);
 						finalAngle = Math.Round(initialAngle + finalAngle);
 						// The subtraction goes through Decimal to avoid binary rounding left over
 						// in the degree step.
