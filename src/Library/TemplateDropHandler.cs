@@ -3,7 +3,7 @@ using System.ComponentModel;
 using IxdaLio.Serialization ;
 using System.Windows.Forms ;
 
-using DataObject = IxdaLio.DrariRix.Clipboard.TemplatePackageDataObject;
+using IxdaLio.DrariRix.Clipboard;
 using DragKeyStates = IxdaLio.Utility.DragKeyStates ;
 
 namespace IxdaLio.DrariRix.Library
@@ -33,17 +33,17 @@ namespace IxdaLio.DrariRix.Library
 		{
 			// Only template package data objects are handled; anything else is a Failure rather
 			// than a silent None effect.
-			if(!DataObject.IsTemplatePackage(dataObject))
+			if(!TemplatePackageDataObject.IsTemplatePackage(dataObject))
 			{
 				throw new TemplateDropException(TemplateDropSeverityType.Failure, "Invalid data object");
 			}
 
 			// Library files are compared case-insensitively, so "A.lib" and "a.lib" count as the
 			// same library and follow the same-library rules below.
-			if(DataObject.GetTemplatePackageLibraryFilename(dataObject).ToLower() == database.LibraryFilename.ToLower())
+			if(TemplatePackageDataObject.GetTemplatePackageLibraryFilename(dataObject).ToLower() == database.LibraryFilename.ToLower())
 			{
 				//This object is from the same library
-				Guid objectId = DataObject.GetTemplatePackageLibraryId(dataObject);
+				Guid objectId = TemplatePackageDataObject.GetTemplatePackageLibraryId(dataObject);
 
 				if(library == null)
 				{
@@ -127,17 +127,17 @@ namespace IxdaLio.DrariRix.Library
 		[Description("Handles a library package drop.")]
 		internal static bool HandleTemplatePackageDrop(LibraryDatabase database, Library library, IDataObject dataObject, DragDropEffects dropEffect)
 		{
-			if(!DataObject.IsTemplatePackage(dataObject))
+			if(!TemplatePackageDataObject.IsTemplatePackage(dataObject))
 			{
 				throw new TemplateDropException(TemplateDropSeverityType.Failure, "Invalid data object");
 			}
 
 			// The branches here must match GetTemplatePackageDragEffect, so each effect it can
 			// return reaches a merge call; any other effect returns false and nothing changes.
-			if(DataObject.GetTemplatePackageLibraryFilename(dataObject).ToLower() == database.LibraryFilename.ToLower())
+			if(TemplatePackageDataObject.GetTemplatePackageLibraryFilename(dataObject).ToLower() == database.LibraryFilename.ToLower())
 			{
 				//This object is from the same library
-				Guid objectId = DataObject.GetTemplatePackageLibraryId(dataObject);
+				Guid objectId = TemplatePackageDataObject.GetTemplatePackageLibraryId(dataObject);
 
 				if(library != null)
 				{
