@@ -11,8 +11,6 @@ using IxdaLio.DrariRix.Measurement;
 using IxdaLio.DrariRix.Geometry2D;
 using IxdaLio.Serialization;
 
-using Cad = IxdaLio.DrariRix;
-
 namespace IxdaLio.DrariRix
 {
 	/// <summary>
