@@ -557,7 +557,7 @@ namespace IxdaLio.DrariRix {
                     bool overThreshold = false;
                     // With more than 20 selected elements and the threshold enabled, only
                     // connection and plug points are drawn, to keep redraws light.
-                    if (Selected && Page != null && Page.UseSelectedElementThreshold && Page.SelectedElements.Count > 20) {
+                    if (Selected && Page != null && Page.UseSelectedElementThreshold && Page.SelectedElements.Count > Page.SelectedElementThreshold) {
                         overThreshold = true;
                     }
                     if (HasVisibleElementPoints(typeof(ConnectionPoint)) && (showElementAttributes & ShowElementAttributes.ConnectionPoints) != 0) {

@@ -589,7 +589,7 @@ namespace IxdaLio.DrariRix
 			// On a page with more than 20 selected elements and the threshold enabled, the visible
 			// control, pin, rotation and resize points of a selected element are not hit.
 			// Connection and plug points are still searched.
-			if (this.Selected && this.Page != null && this.Page.UseSelectedElementThreshold && this.Page.SelectedElements.Count > 20)
+			if (this.Selected && this.Page != null && this.Page.UseSelectedElementThreshold && this.Page.SelectedElements.Count > Page.SelectedElementThreshold)
 				selectedElementThresholdExceeded = true;
 
 			ElementPoint retVal = null;

@@ -156,7 +156,7 @@ namespace IxdaLio.DrariRix
                 // If more than 20 elements are selected on a page that uses the threshold, visible
                 // control points, the pin point, rotation points and resize handles are ignored.
                 // Plug and connection points can still be hit.
-                if (this.Selected && this.Page != null && this.Page.UseSelectedElementThreshold && this.Page.SelectedElements.Count > 20)
+                if (this.Selected && this.Page != null && this.Page.UseSelectedElementThreshold && this.Page.SelectedElements.Count > Page.SelectedElementThreshold)
                 {
                     usingSelectedElementThreshold = true;
                 }
