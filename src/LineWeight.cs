@@ -166,11 +166,11 @@ namespace IxdaLio.DrariRix
         /// <returns>Returns the dimension from <paramref name="valueToParse"/>.</returns>
         public static LineWeight Parse(string valueToParse, MeasurementUnitType defaultUnitType)
         {
-            TypeConverter converter = new LineWeightConverter();
+            TypeConverter converter = TypeDescriptor.GetConverter(typeof(LineWeight));
             // DefaultUnitType is set on a converter instance created for this call only,
             // so it does not carry over to later Parse calls.
             if (converter is LineWeightConverter)
-                ((LineWeightConverter)converter).DefaultUnitType = defaultUnitType;
+                converter = new LineWeightConverter { DefaultUnitType = defaultUnitType };
             return (LineWeight)converter.ConvertFromString(valueToParse);
         }
 
@@ -198,9 +198,9 @@ namespace IxdaLio.DrariRix
         /// <returns>Returns the dimension from <paramref name="valueToParse"/>.</returns>
         public static LineWeight Parse(string valueToParse, MeasurementUnitType defaultUnitType, CultureInfo culture)
         {
-            TypeConverter converter = new LineWeightConverter();
+            TypeConverter converter = TypeDescriptor.GetConverter(typeof(LineWeight));
             if (converter is LineWeightConverter)
-                ((LineWeightConverter)converter).DefaultUnitType = defaultUnitType;
+                converter = new LineWeightConverter { DefaultUnitType = defaultUnitType };
             return (LineWeight)converter.ConvertFromString(null, culture, valueToParse);
         }
 

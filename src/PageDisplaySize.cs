@@ -187,9 +187,9 @@ namespace IxdaLio.DrariRix
         MeasurementUnitType defaultUnitType)
     {
       // The default unit is set on a converter instance created for this call only.
-      TypeConverter control = new PageDisplaySizeConverter();
+      TypeConverter control = TypeDescriptor.GetConverter(typeof(PageDisplaySize));
       if (control is PageDisplaySizeConverter)
-        (control as PageDisplaySizeConverter).DefaultUnitType = defaultUnitType;
+        control = new PageDisplaySizeConverter { DefaultUnitType = defaultUnitType };
       return (PageDisplaySize)control.ConvertFromString(valueToParse);
     }
 
@@ -215,9 +215,9 @@ namespace IxdaLio.DrariRix
     public static PageDisplaySize Parse(string valueToParse,
         MeasurementUnitType defaultUnitType, CultureInfo culture)
     {
-      TypeConverter control = new PageDisplaySizeConverter();
+      TypeConverter control = TypeDescriptor.GetConverter(typeof(PageDisplaySize));
       if (control is PageDisplaySizeConverter)
-        (control as PageDisplaySizeConverter).DefaultUnitType = defaultUnitType;
+        control = new PageDisplaySizeConverter { DefaultUnitType = defaultUnitType };
       return (PageDisplaySize)control.ConvertFromString(null, culture, valueToParse);
     }
 
