@@ -306,12 +306,7 @@ public class CardinalCurve : Point2DCollection, IGeometry1DPrimitive, IGeometryP
     public override int GetHashCode()
     {
         // Tension is not mixed into the hash, so curves differing only in tension may share one.
-        int hash = this.Count;
-        for (int i = 0; i < this.Count; i++)
-        {
-            hash = unchecked(hash * 31 + this[i].GetHashCode());
-        }
-        return hash;
+        return GetPointsHashCode();
     }
 
     /// <summary>Compares two CardinalCurve objects.</summary>

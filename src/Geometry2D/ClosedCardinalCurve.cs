@@ -227,12 +227,7 @@ public class ClosedCardinalCurve : Point2DCollection, IGeometryPrimitive, IClone
     /// <summary>Returns the hash code for this object.</summary>
     public override int GetHashCode()
     {
-        int hash = this.Count;
-        for (int i = 0; i < this.Count; i++)
-        {
-            hash = unchecked(hash * 31 + this[i].GetHashCode());
-        }
-        return hash;
+        return GetPointsHashCode();
     }
 
     /// <summary>Compares two ClosedCardinalCurve objects.</summary>

@@ -271,12 +271,7 @@ namespace IxdaLio.DrariRix.Geometry2D
         /// <returns>A 32-bit signed integer that is the hash code for this instance.</returns>
         public override int GetHashCode()
         {
-            int hash = this.Count;
-            for (int i = 0; i < this.Count; i++)
-            {
-                hash = unchecked(hash * 31 + this[i].GetHashCode());
-            }
-            return hash;
+            return GetPointsHashCode();
         }
 
         /// <summary>Gets the line defined by the two points specified by

@@ -356,6 +356,19 @@ namespace IxdaLio.DrariRix.Geometry2D
             }
         }
 
+        /// <summary>
+        /// A hash built from the points in order, for subclasses whose Equals compares the points.
+        /// </summary>
+        protected int GetPointsHashCode()
+        {
+            int hash = this.Count;
+            for (int i = 0; i < this.Count; i++)
+            {
+                hash = unchecked(hash * 31 + this[i].GetHashCode());
+            }
+            return hash;
+        }
+
         protected override void OnValidate(object value)
         {
             base.OnValidate(value);

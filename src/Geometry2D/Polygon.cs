@@ -302,12 +302,7 @@ namespace IxdaLio.DrariRix.Geometry2D
         /// </summary>
         public override int GetHashCode()
         {
-            int hash = this.Count;
-            for (int i = 0; i < this.Count; i++)
-            {
-                hash = unchecked(hash * 31 + this[i].GetHashCode());
-            }
-            return hash;
+            return GetPointsHashCode();
         }
 
         public Line GetSide(int index)
