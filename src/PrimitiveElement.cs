@@ -477,15 +477,15 @@ namespace IxdaLio.DrariRix
 
 			if (mergePoint)
 			{
-				// For a loop the point shared at the far end would repeat the first point.
-				// Skipping index Count-1 here, and index 0 in the other branch, keeps each shared
-				// point once.
-				for (int i = cc.Count - 2; i >= 0; i--)
+				// For a loop both ends of the secondary are already ends of the primary, so only
+				// its inner points are added, as in MergeAsPolygon. This keeps each shared point
+				// once.
+				for (int i = cc.Count - 2; i > 0; i--)
 					cardinalCurve.Insert(0, cc[i]);
 			}
 			else
 			{
-				for (int i = 1; i < cc.Count; i++)
+				for (int i = 1; i < cc.Count - 1; i++)
 					cardinalCurve.Add(cc[i]);
 			}
 			

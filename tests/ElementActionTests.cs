@@ -218,6 +218,18 @@ namespace IxdaLio.DrariRix.Tests
 			Near(P(50, 10), merged.EndPoint);
 		}
 
+		[Fact]
+		public void MergingTwoCardinalCurvesIntoALoopKeepsEachJointOnce()
+		{
+			var there = new CardinalCurve(); there.Add(P(10, 10)); there.Add(P(30, 0)); there.Add(P(50, 30));
+			var back = new CardinalCurve(); back.Add(P(50, 30)); back.Add(P(30, 50)); back.Add(P(10, 10));
+			var first = new ElementCardinalCurve(there);
+			var second = new ElementCardinalCurve(back);
+			NewPage(first, second);
+			var loop = Assert.IsType<ElementClosedCardinalCurve>(PrimitiveElementFunctionality.Merge(first, second, true));
+			Assert.Equal(4, loop.Points.Count);
+		}
+
 		[Theory]
 		[InlineData(ElementAlignment.Left, 10, 50)]
 		[InlineData(ElementAlignment.Center, 20, 50)]
