@@ -231,6 +231,19 @@ namespace IxdaLio.DrariRix.Tests
 		}
 
 		[Theory]
+		[InlineData(0, 30, 0, 50, 30)]
+		[InlineData(2, 10, 10, 30, 0)]
+		public void DeletingAPointOfAThreePointCardinalCurveKeepsTheOtherTwo(int index, double x1, double y1, double x2, double y2)
+		{
+			var curve = (ElementCardinalCurve)Make("CardinalCurve");
+			NewPage(curve);
+			Element line = PrimitiveElementFunctionality.DeletePoint(curve, index, true);
+			Assert.IsType<ElementLine>(line);
+			Near(P(x1, y1), line.StartPoint);
+			Near(P(x2, y2), line.EndPoint);
+		}
+
+		[Theory]
 		[InlineData(ElementAlignment.Left, 10, 50)]
 		[InlineData(ElementAlignment.Center, 20, 50)]
 		[InlineData(ElementAlignment.Bottom, 70, 10)]

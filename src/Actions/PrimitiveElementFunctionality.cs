@@ -4657,11 +4657,11 @@ namespace IxdaLio.DrariRix.Actions
 
 			Element element;
 
-			// With 3 points, the result is a line from start to end whatever index was given. The
-			// chosen point is not consulted.
+			// With 3 points, the result is a line through the two points that are left, in their
+			// original order.
 			if (curve.InternalCurve.Count == 3)
 			{
-				element = new ElementLine(new Line(curve.InternalCurve.StartPoint, curve.InternalCurve.EndPoint));
+				element = new ElementLine(new Line(curve.InternalCurve[indexPoint == 0 ? 1 : 0], curve.InternalCurve[indexPoint == 2 ? 1 : 2]));
 				Element.CopyInternalData (curve, element);
 				if ((element.Behavior.ShowInSelectedState & ShowElementAttributes.ForResizing) != 0)
 					element.Behavior.ShowInSelectedState ^= ShowElementAttributes.ForResizing;
