@@ -220,145 +220,150 @@ namespace IxdaLio.DrariRix
 			if (sameContainers && deleteElements)
 				rootContainer.Elements.DelayCollectionChangedEvent(true, true);
 
-			// The union is taken over all elements before any primitive is created. CombineElement
-			// offsets every geometry by ShapeRectangle.Location, so the final origin must already
-			// be set.
-			Rectangle2D boundingBox = this.ShapeRectangle;
-			for (int i = 0 ; i < elements.Count ; i++)
-			{
-				Element element = elements[i];
-				// These checks run for every element before anything is moved, so a refusal throws
-				// while the shape is still unchanged.
-				if (deleteElements && !element.CanBeCombined()) throw new Exception("Tried to include an element in the combine which is protected from being combined");
-				if (deleteElements && !element.CanRemove()) throw new Exception("Tried to include an element in the combine which is protected from being removed");
-
-				IGeometryPrimitive geometry = (IGeometryPrimitive)element.Bounds;
-				// Element bounds are container-relative. An element from another container goes
-				// through world coordinates to land in this shape's container space.
-				if (element.Container != this.Container)
-				{
-					geometry = CoordinateConverter.ContainerToWorld(element, geometry);
-					geometry = CoordinateConverter.WorldToContainer(this, geometry);
-				}
-				boundingBox.Union(geometry.Bounds);
-			}
-			// change the bounding box size
-			ShapeRectangle = boundingBox;
-
-			// we need to sort elements by zorder to have correct render order
-			elements = PageFunctionality.SortElementsByZOrder(firstElementPage, elements);
-			// Records whether the shape already had primitives. If it did, its existing style is
-			// kept and reused; otherwise a style is elected from the new primitives.
-			bool store = this.Primitives.Count > 0;
-			
-			// While this flag is set, primitive change handlers skip cache invalidation and
-			// events. Clearing it in finally performs one invalidation and flushes the delayed
-			// events even if a combine throws.
-			CombiningElements = true;
 			try
 			{
-				for (int i = 0; i < elements.Count; i ++)
+				// The union is taken over all elements before any primitive is created. CombineElement
+				// offsets every geometry by ShapeRectangle.Location, so the final origin must already
+				// be set.
+				Rectangle2D boundingBox = this.ShapeRectangle;
+				for (int i = 0 ; i < elements.Count ; i++)
 				{
 					Element element = elements[i];
+					// These checks run for every element before anything is moved, so a refusal throws
+					// while the shape is still unchanged.
+					if (deleteElements && !element.CanBeCombined()) throw new Exception("Tried to include an element in the combine which is protected from being combined");
+					if (deleteElements && !element.CanRemove()) throw new Exception("Tried to include an element in the combine which is protected from being removed");
 
-					CombineElement(element, "");
-					// Detaching removes the element from its container. The container's
-					// collection-changed event is delayed above only when all elements share one
-					// container.
-					if (deleteElements) element.Container = null;
+					IGeometryPrimitive geometry = (IGeometryPrimitive)element.Bounds;
+					// Element bounds are container-relative. An element from another container goes
+					// through world coordinates to land in this shape's container space.
+					if (element.Container != this.Container)
+					{
+						geometry = CoordinateConverter.ContainerToWorld(element, geometry);
+						geometry = CoordinateConverter.WorldToContainer(this, geometry);
+					}
+					boundingBox.Union(geometry.Bounds);
 				}
+				// change the bounding box size
+				ShapeRectangle = boundingBox;
+
+				// we need to sort elements by zorder to have correct render order
+				elements = PageFunctionality.SortElementsByZOrder(firstElementPage, elements);
+				// Records whether the shape already had primitives. If it did, its existing style is
+				// kept and reused; otherwise a style is elected from the new primitives.
+				bool store = this.Primitives.Count > 0;
+			
+				// While this flag is set, primitive change handlers skip cache invalidation and
+				// events. Clearing it in finally performs one invalidation and flushes the delayed
+				// events even if a combine throws.
+				CombiningElements = true;
+				try
+				{
+					for (int i = 0; i < elements.Count; i ++)
+					{
+						Element element = elements[i];
+
+						CombineElement(element, "");
+						// Detaching removes the element from its container. The container's
+						// collection-changed event is delayed above only when all elements share one
+						// container.
+						if (deleteElements) element.Container = null;
+					}
+				}
+				finally
+				{
+					CombiningElements = false;
+				}
+
+				if (optimizeStylesInPrimitives)
+				{
+					if (store)
+					{
+						// we will try to reuse the existing owner style
+						Style style = Style;
+						foreach (ShapePrimitive primitive in Primitives)
+						{
+							// A primitive whose style equals the owner style by value is switched to
+							// share it, so later owner-style edits reach it.
+							if (!primitive.UsesOwnerStyle && style.CompareValue(primitive.Style))
+								primitive.UsesOwnerStyle = true;
+						}
+					}
+					else
+					{
+						// we try to find what style is used most (probably we could do more sophisticated algorithm that actually chooses
+						// the style from primitives but it looks it looks it would be too much)
+						Hashtable styles = new Hashtable();
+						Style mostOccuring = null;
+						bool mostFound = false;
+						foreach (ShapePrimitive primitive in Primitives)
+						{
+							Style currentStyle = primitive.Style;
+							if (mostFound)
+							{
+								if (currentStyle.CompareValue(mostOccuring))
+									(styles[mostOccuring] as ArrayList).Add(primitive);
+							}
+							else
+							{
+								bool newStyle = true;
+								foreach (DictionaryEntry entry in styles)
+								{
+									Style savedStyle = entry.Key as Style;
+									ArrayList primitives = entry.Value as ArrayList;
+									if (currentStyle.CompareValue(savedStyle))
+									{
+										primitives.Add(primitive);
+										// mostOccuring is set here only when a single style list has
+										// grown to cover every primitive. In all other cases the
+										// fallback count below picks it.
+										if (primitives.Count >= Primitives.Count) mostOccuring = savedStyle;
+										newStyle = false;
+										break;
+									}
+								}
+								if (newStyle)
+								{
+									ArrayList newlist = new ArrayList();
+									newlist.Add(primitive);
+									styles[currentStyle] = newlist;
+								}
+							}
+						}
+
+						// The fallback picks the style with the largest list. With ties, whichever the
+						// hashtable enumerates first wins, so the choice is not ordered.
+						if (mostOccuring == null) // it may be null if no primitive matches any other in the hashtable keys
+						{
+							// ok, let's find out the style which is used most
+							int mostOccured = 0;
+							foreach (DictionaryEntry entry in styles)
+							{
+								ArrayList primitives = entry.Value as ArrayList;
+								if (primitives.Count > mostOccured)
+								{
+									mostOccured = primitives.Count;
+									mostOccuring = entry.Key as Style;
+								}
+							}
+						}
+						// This throws if there are no primitives, because mostOccuring stays null. A
+						// combine with at least one element normally yields at least one primitive.
+						this.Style = mostOccuring.Clone() as Style;
+						this.ownsStyle = true;
+						foreach (ShapePrimitive primitive in styles[mostOccuring] as ArrayList)
+	                        primitive.UsesOwnerStyle = true;
+					}
+				}
+				// Trim shifts primitives so their union starts at 0,0 and shrinks ShapeRectangle to
+				// fit.
+				Trim(true);
 			}
 			finally
 			{
-				CombiningElements = false;
+				// Flushes the event delayed at the top only under the same condition that delayed it.
+				if (sameContainers && deleteElements) rootContainer.Elements.DelayCollectionChangedEvent(false, true);
 			}
-
-			if (optimizeStylesInPrimitives)
-			{
-				if (store)
-				{
-					// we will try to reuse the existing owner style
-					Style style = Style;
-					foreach (ShapePrimitive primitive in Primitives)
-					{
-						// A primitive whose style equals the owner style by value is switched to
-						// share it, so later owner-style edits reach it.
-						if (!primitive.UsesOwnerStyle && style.CompareValue(primitive.Style))
-							primitive.UsesOwnerStyle = true;
-					}
-				}
-				else
-				{
-					// we try to find what style is used most (probably we could do more sophisticated algorithm that actually chooses
-					// the style from primitives but it looks it looks it would be too much)
-					Hashtable styles = new Hashtable();
-					Style mostOccuring = null;
-					bool mostFound = false;
-					foreach (ShapePrimitive primitive in Primitives)
-					{
-						Style currentStyle = primitive.Style;
-						if (mostFound)
-						{
-							if (currentStyle.CompareValue(mostOccuring))
-								(styles[mostOccuring] as ArrayList).Add(primitive);
-						}
-						else
-						{
-							bool newStyle = true;
-							foreach (DictionaryEntry entry in styles)
-							{
-								Style savedStyle = entry.Key as Style;
-								ArrayList primitives = entry.Value as ArrayList;
-								if (currentStyle.CompareValue(savedStyle))
-								{
-									primitives.Add(primitive);
-									// mostOccuring is set here only when a single style list has
-									// grown to cover every primitive. In all other cases the
-									// fallback count below picks it.
-									if (primitives.Count >= Primitives.Count) mostOccuring = savedStyle;
-									newStyle = false;
-									break;
-								}
-							}
-							if (newStyle)
-							{
-								ArrayList newlist = new ArrayList();
-								newlist.Add(primitive);
-								styles[currentStyle] = newlist;
-							}
-						}
-					}
-
-					// The fallback picks the style with the largest list. With ties, whichever the
-					// hashtable enumerates first wins, so the choice is not ordered.
-					if (mostOccuring == null) // it may be null if no primitive matches any other in the hashtable keys
-					{
-						// ok, let's find out the style which is used most
-						int mostOccured = 0;
-						foreach (DictionaryEntry entry in styles)
-						{
-							ArrayList primitives = entry.Value as ArrayList;
-							if (primitives.Count > mostOccured)
-							{
-								mostOccured = primitives.Count;
-								mostOccuring = entry.Key as Style;
-							}
-						}
-					}
-					// This throws if there are no primitives, because mostOccuring stays null. A
-					// combine with at least one element normally yields at least one primitive.
-					this.Style = mostOccuring.Clone() as Style;
-					this.ownsStyle = true;
-					foreach (ShapePrimitive primitive in styles[mostOccuring] as ArrayList)
-                        primitive.UsesOwnerStyle = true;
-				}
-			}
-			// Trim shifts primitives so their union starts at 0,0 and shrinks ShapeRectangle to
-			// fit.
-			Trim(true);
-
-			// Flushes the event delayed at the top only under the same condition that delayed it.
-			if (sameContainers && deleteElements) rootContainer.Elements.DelayCollectionChangedEvent(false, true);
 		}
 
 

@@ -292,6 +292,17 @@ namespace IxdaLio.DrariRix.Tests
 		}
 
 		[Fact]
+		public void ARefusedCombineLeavesThePageRaisingCollectionEvents()
+		{
+			var a = new ElementRectangle(R(10, 10, 40, 20));
+			var b = new ElementRectangle(R(60, 10, 20, 20));
+			b.Behavior.Protection = Protection.FromCombination;
+			Page page = NewPage(a, b);
+			Assert.ThrowsAny<Exception>(() => new Shape().Combine(Set(a, b), true));
+			Assert.False(page.Elements.IsCollectionChangedEventDelayed);
+		}
+
+		[Fact]
 		public void FlipRotateResizeAndDeleteChangeTheElements()
 		{
 			var curve = new ElementBezierCurve(P(10, 10), P(50, 10), P(20, 0), P(30, 0));
