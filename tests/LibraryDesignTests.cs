@@ -292,6 +292,17 @@ namespace IxdaLio.DrariRix.Tests
             Assert.Equal(expected, converter.ConvertToString(null, CultureInfo.InvariantCulture, value));
         }
 
+        [Theory]
+        [InlineData(typeof(Curve), "StartPoint, EndPoint, ControlPoint")]
+        [InlineData(typeof(BezierCurve), "StartPoint, EndPoint, ControlPoint1, ControlPoint2")]
+        [InlineData(typeof(CircularArc), "StartPoint, EndPoint, ControlPoint")]
+        public void CurveConvertersListThePointsWhenAskedWithoutAContext(Type type, string expected)
+        {
+            var properties = TypeDescriptor.GetConverter(type).GetProperties(Activator.CreateInstance(type));
+            string[] names = expected.Split(new[] { ", " }, StringSplitOptions.None);
+            Assert.Equal(names, properties.Cast<PropertyDescriptor>().Take(names.Length).Select(p => p.Name));
+        }
+
         [Fact]
         public void ContainerNameTypedInTheGridPicksThatContainer()
         {

@@ -113,7 +113,7 @@ namespace IxdaLio.DrariRix.Design
 
             // A read-only parent makes every child read-only too, so no editor opens on a point of
             // a locked curve.
-            if (context.PropertyDescriptor is ReadOnlyPropertyDescriptor)
+            if (context != null && context.PropertyDescriptor is ReadOnlyPropertyDescriptor)
             {
                 return ReadOnlyPropertyDescriptor.ConvertToReadOnly(propertydescriptorcollection);
             }

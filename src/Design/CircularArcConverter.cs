@@ -103,7 +103,7 @@ namespace IxdaLio.DrariRix.Design
             }
 
             // A read-only parent locks every point so no editor opens on it.
-            if (context.PropertyDescriptor is ReadOnlyPropertyDescriptor)
+            if (context != null && context.PropertyDescriptor is ReadOnlyPropertyDescriptor)
             {
                 return ReadOnlyPropertyDescriptor.ConvertToReadOnly(propertydescriptorcollection);
             }

@@ -112,9 +112,9 @@ namespace IxdaLio.DrariRix.Design
                 props = props.Sort(new string[] { "StartPoint", "EndPoint", "ControlPoint" });
             }
 
-            // Context is dereferenced without a null check, so this method must only be called
-            // with a context. A read-only parent property makes every child read-only too.
-            if (context.PropertyDescriptor is ReadOnlyPropertyDescriptor)
+            // Without a context there is no parent property. A read-only parent property makes
+            // every child read-only too.
+            if (context != null && context.PropertyDescriptor is ReadOnlyPropertyDescriptor)
             {
                 return ReadOnlyPropertyDescriptor.ConvertToReadOnly(props);
             }
