@@ -14,9 +14,9 @@ namespace IxdaLio.DrariRix
         {
             // Defaults are built once and shared by every item, indexed like the item's own slots.
             defaultImages = new Image[]{
-                new Bitmap(typeof(DiagramFileItem), "Templates.Images.Diagram_List.png"), 
                 new Bitmap(typeof(DiagramFileItem), "Templates.Images.Diagram_Icon.png"),
                 new Bitmap(typeof(DiagramFileItem), "Templates.Images.Diagram_Tile.png"),
+                new Bitmap(typeof(DiagramFileItem), "Templates.Images.Diagram_List.png"), 
                 new Bitmap(typeof(DiagramFileItem), "Templates.Images.Diagram_Thumbnail.png")};
             lock (defaultImages) { }
         }

@@ -18,11 +18,11 @@ namespace IxdaLio.DrariRix
 				defaultImages = new Image[]
 				{
 					new Bitmap(typeof(DiagramFileItem),
-						"Templates.Images.DiagramTemplate_List.png"),
-					new Bitmap(typeof(DiagramFileItem),
 						"Templates.Images.DiagramTemplate_Icon.png"),
 					new Bitmap(typeof(DiagramFileItem),
 						"Templates.Images.DiagramTemplate_Tile.png"),
+					new Bitmap(typeof(DiagramFileItem),
+						"Templates.Images.DiagramTemplate_List.png"),
 					new Bitmap(typeof(DiagramFileItem),
 						"Templates.Images.DiagramTemplate_Thumbnail.png")
 				};

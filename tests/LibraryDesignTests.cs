@@ -463,6 +463,24 @@ namespace IxdaLio.DrariRix.Tests
         }
 
         [Fact]
+        public void DiagramFileItemsShowTheDefaultPictureOfEachView()
+        {
+            string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "item" + Guid.NewGuid().ToString("N") + ".diagram");
+            new Document().SaveDocument(file, new System.Collections.Specialized.StringDictionary(), true);
+            var list = new ToolboxCore.ThumbnailListView();
+            var items = new DiagramFileItemBase[] { new DiagramFileItem(file), new DiagramTemplateFileItem(file) };
+            foreach (var item in items)
+                list.Items.Add(item);
+            foreach (var view in new[] { (ToolboxCore.ThumbnailViewType.LargeIcon, 32), (ToolboxCore.ThumbnailViewType.Tile, 48), (ToolboxCore.ThumbnailViewType.List, 16), (ToolboxCore.ThumbnailViewType.Details, 16) })
+            {
+                list.ViewType = view.Item1;
+                foreach (var item in items)
+                    Assert.Equal(view.Item2, item.Image.Width);
+            }
+            File.Delete(file);
+        }
+
+        [Fact]
         public void ReadOnlyLibraryRefusesChangesButItsLibrariesCanBeDroppedElsewhere()
         {
             string sourceFile;
