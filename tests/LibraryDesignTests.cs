@@ -177,6 +177,23 @@ namespace IxdaLio.DrariRix.Tests
             }
         }
 
+        [Fact]
+        public void ImportWithoutDialogsListsTheExistingTemplateOfAClashingName()
+        {
+            string export = NewLibraryFile() + "export";
+            using (var source = NewDatabase(out string sourceFile, "Flow"))
+                Assert.True(source.ExportLibrary(source.GetLibrary("Flow"), export, false));
+            using (var db = NewDatabase(out string file, "Flow"))
+            {
+                Guid existing = db.GetLibrary("Flow").Templates[0];
+                db.GetLibrary("Flow").Name = "Old";
+                Assert.True(db.ImportLibrary(export, false));
+                Assert.True(db.ImportLibrary(export, false));
+                Assert.Equal(new[] { existing }, db.GetLibrary("Flow").Templates.Cast<Guid>());
+                Assert.Equal(new[] { existing }, db.GetLibrary("Old").Templates.Cast<Guid>());
+            }
+        }
+
         // A box type of this test assembly, so that a template holding one depends on an assembly.
         public class TestBox : ElementRectangle
         {

@@ -335,9 +335,9 @@ namespace IxdaLio.DrariRix.Library
 							}
 							else
 							{
-								// The clashing template has another id, so it is found by name.
-								database.RemoveTemplateById(database.GetTemplate(template.Name).ObjectId);
-								database.AddTemplate(template);
+								// Without UI the existing template of that name is used, as the existing
+								// library is for a library clash; it is listed below like an imported one.
+								template = database.GetTemplate(template.Name);
 							}
 						}
 						else
