@@ -194,6 +194,28 @@ namespace IxdaLio.DrariRix.Tests
             }
         }
 
+        [Fact]
+        public void ImportAndDropIntoTheExistingLibraryListEachTemplateOnce()
+        {
+            string export = NewLibraryFile() + "export";
+            using (var source = NewDatabase(out string sourceFile, "Flow"))
+            using (var db = NewDatabase(out string file))
+            using (var named = NewDatabase(out string namedFile, "Flow"))
+            {
+                Assert.True(source.ExportLibrary(source.GetLibrary("Flow"), export, false));
+                Assert.True(db.ImportLibrary(export, false));
+                // The same id in db, the same name in named; the library and the template are merged into the existing ones.
+                foreach (var merge in new[] { (db, "replaceExistingRadioButton"), (db, "useExistingRadioButton"), (named, "useExistingRadioButton") })
+                {
+                    Answer(Choose("useExistingRadioButton"), Choose(merge.Item2));
+                    Assert.True(merge.Item1.ImportLibrary(export, true));
+                    Answer(Choose("useExistingRadioButton"), Choose(merge.Item2));
+                    Assert.True(merge.Item1.HandleLibraryPackageDrop(LibraryPackageDataObject.BuildDragDropLibraryPackage(source.GetLibrary("Flow"), source), DragDropEffects.Copy));
+                    Assert.Equal(new[] { "FlowItem" }, ToNames(merge.Item1, merge.Item1.GetLibrary("Flow")));
+                }
+            }
+        }
+
         // A box type of this test assembly, so that a template holding one depends on an assembly.
         public class TestBox : ElementRectangle
         {

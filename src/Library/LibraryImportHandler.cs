@@ -169,7 +169,7 @@ namespace IxdaLio.DrariRix.Library
 								break;
 							case LibraryMergeOption.UseExisting:
 								// The existing library keeps its current templates, and imported
-								// ones are appended to it.
+								// ones it does not list yet are appended to it.
 								library = database.GetLibrary(library.ObjectId);
 								break;
 							default:
@@ -264,7 +264,8 @@ namespace IxdaLio.DrariRix.Library
 										database.RemoveTemplateById(template.ObjectId);
 										database.AddTemplate(template);
 
-										library.Templates.Add(template.ObjectId);
+										if (library.Templates.Contains(template.ObjectId) == false)
+											library.Templates.Add(template.ObjectId);
 										break;
 									case LibraryTemplateMergeOption.CreateNew:
 									{
@@ -275,7 +276,8 @@ namespace IxdaLio.DrariRix.Library
 										break;
 									}
 									case LibraryTemplateMergeOption.UseExisting:
-										library.Templates.Add(template.ObjectId);
+										if (library.Templates.Contains(template.ObjectId) == false)
+											library.Templates.Add(template.ObjectId);
 										break;
 								}
 								// Each answer has listed what it keeps; Skip lists nothing.
@@ -327,7 +329,8 @@ namespace IxdaLio.DrariRix.Library
 									case LibraryTemplateNameMergeOption.UseExisting:
 									{
 										Template existing = database.GetTemplate(template.Name);
-										library.Templates.Add(existing.ObjectId);
+										if (library.Templates.Contains(existing.ObjectId) == false)
+											library.Templates.Add(existing.ObjectId);
 										break;
 									}
 								}

@@ -96,7 +96,7 @@ internal class LibraryMergeHandler
                     break;
 
                 case LibraryMergeOption.UseExisting:
-                    // The package's templates are appended to the existing library's list.
+                    // The package's templates not listed yet are appended to the existing library's list.
                     newLibrary = database.GetLibrary(libraryPackage.Library.ObjectId);
                     break;
 
@@ -185,7 +185,7 @@ internal class LibraryMergeHandler
                         // Guid now resolve to the replacement.
                         database.RemoveTemplateById(template.ObjectId);
                         database.AddTemplate(template);
-                        newLibrary.Templates.Add(template.ObjectId);
+                        if (!newLibrary.Templates.Contains(template.ObjectId)) newLibrary.Templates.Add(template.ObjectId);
                         break;
 
                     case LibraryTemplateMergeOption.CreateNew:
@@ -196,7 +196,7 @@ internal class LibraryMergeHandler
 
                     case LibraryTemplateMergeOption.UseExisting:
                         // The existing template's content is kept; only its id is listed.
-                        newLibrary.Templates.Add(template.ObjectId);
+                        if (!newLibrary.Templates.Contains(template.ObjectId)) newLibrary.Templates.Add(template.ObjectId);
                         break;
                 }
             }
@@ -244,7 +244,7 @@ internal class LibraryMergeHandler
                     case LibraryTemplateNameMergeOption.UseExisting:
                         // The library lists the existing template's id, not the incoming one.
                         var existTemplate = database.GetTemplate(template.Name);
-                        newLibrary.Templates.Add(existTemplate.ObjectId);
+                        if (!newLibrary.Templates.Contains(existTemplate.ObjectId)) newLibrary.Templates.Add(existTemplate.ObjectId);
                         break;
                 }
             }
