@@ -91,7 +91,7 @@ namespace IxdaLio.DrariRix.Design
                 // check for context of Readonly Type. If it is readonly, change all of the TypeConverters and
                 // Editors of the propertydescriptors to Readonly. This will stop all of the ellipses and dropdowns
                 // from displaying on the propertygrid.
-                if (context.PropertyDescriptor is ReadOnlyPropertyDescriptor)
+                if (context != null && context.PropertyDescriptor is ReadOnlyPropertyDescriptor)
                 {
                     return ReadOnlyPropertyDescriptor.ConvertToReadOnly(newPropertyDescriptorCollection);
                 }
@@ -104,7 +104,7 @@ namespace IxdaLio.DrariRix.Design
             // check for context of Readonly Type. If it is readonly, change all of the TypeConverters and
             // Editors of the propertydescriptors to Readonly. This will stop all of the ellipses and dropdowns
             // from displaying on the propertygrid.
-            if (context.PropertyDescriptor is ReadOnlyPropertyDescriptor)
+            if (context != null && context.PropertyDescriptor is ReadOnlyPropertyDescriptor)
             {
                 return ReadOnlyPropertyDescriptor.ConvertToReadOnly(propertydescriptorcollection);
             }

@@ -46,7 +46,7 @@ namespace IxdaLio.DrariRix.Design
                 // check for context of Readonly Type. If it is readonly, change all of the TypeConverters and
                 // Editors of the propertydescriptors to Readonly. This will stop all of the ellipses and dropdowns
                 // from displaying on the propertygrid.
-                if (context.PropertyDescriptor is ReadOnlyPropertyDescriptor)
+                if (context != null && context.PropertyDescriptor is ReadOnlyPropertyDescriptor)
                 {
                     return ReadOnlyPropertyDescriptor.ConvertToReadOnly(newPropertyDescriptorCollection);
                 }
@@ -59,7 +59,7 @@ namespace IxdaLio.DrariRix.Design
             // check for context of Readonly Type. If it is readonly, change all of the TypeConverters and
             // Editors of the propertydescriptors to Readonly. This will stop all of the ellipses and dropdowns
             // from displaying on the propertygrid.
-            if (context.PropertyDescriptor is ReadOnlyPropertyDescriptor)
+            if (context != null && context.PropertyDescriptor is ReadOnlyPropertyDescriptor)
             {
                 // A null collection defers to the parent converter, still locking the result when
                 // the field is read-only.

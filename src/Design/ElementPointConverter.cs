@@ -34,9 +34,9 @@ namespace IxdaLio.DrariRix.Design
                 }
                 props = new PropertyDescriptorCollection(properties.ToArray(typeof(PropertyDescriptor)) as PropertyDescriptor[]);
             }
-            // Context is dereferenced without a null check; a read-only parent property makes
+            // Without a context there is no parent property; a read-only parent property makes
             // every child read-only.
-            if (context.PropertyDescriptor is ReadOnlyPropertyDescriptor)
+            if (context != null && context.PropertyDescriptor is ReadOnlyPropertyDescriptor)
             {
                 return ReadOnlyPropertyDescriptor.ConvertToReadOnly(props);
             }

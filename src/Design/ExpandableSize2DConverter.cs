@@ -40,7 +40,7 @@ namespace IxdaLio.DrariRix.Design
 
    // If the parent property descriptor is ReadOnly, then all props are readonly
    //
-   if (context.PropertyDescriptor is ReadOnlyPropertyDescriptor)
+   if (context != null && context.PropertyDescriptor is ReadOnlyPropertyDescriptor)
     return ReadOnlyPropertyDescriptor.ConvertToReadOnly(properties);
 
    return properties;

@@ -51,7 +51,7 @@ namespace IxdaLio.DrariRix.Design
                 collection = collection.Sort(order);
 
                 // If it is a read only property then convert to readonly.
-                if (context.PropertyDescriptor is IxdaLio.Utility.ReadOnlyPropertyDescriptor)
+                if (context != null && context.PropertyDescriptor is IxdaLio.Utility.ReadOnlyPropertyDescriptor)
                 {
                     // A read-only parent makes the child rows read-only as well, so the line style
                     // cannot be edited through the nested rows.
@@ -62,7 +62,7 @@ namespace IxdaLio.DrariRix.Design
             else
             {
                 // If it is a read only property then convert to readonly.
-                if (context.PropertyDescriptor is IxdaLio.Utility.ReadOnlyPropertyDescriptor)
+                if (context != null && context.PropertyDescriptor is IxdaLio.Utility.ReadOnlyPropertyDescriptor)
                 {
                     // This branch only runs if GetProperties returns null, in which case the base
                     // converter supplies the properties.

@@ -52,7 +52,7 @@ namespace IxdaLio.DrariRix.Design
                 collection = collection.Sort(order);
 
                 // If it is a read only property then convert to readonly.
-                if (context.PropertyDescriptor is IxdaLio.Utility.ReadOnlyPropertyDescriptor)
+                if (context != null && context.PropertyDescriptor is IxdaLio.Utility.ReadOnlyPropertyDescriptor)
                 {
                     return IxdaLio.Utility.ReadOnlyPropertyDescriptor.ConvertToReadOnly(collection);
                 }
@@ -61,7 +61,7 @@ namespace IxdaLio.DrariRix.Design
             else
             {
                 // If it is a read only property then convert to readonly.
-                if (context.PropertyDescriptor is IxdaLio.Utility.ReadOnlyPropertyDescriptor)
+                if (context != null && context.PropertyDescriptor is IxdaLio.Utility.ReadOnlyPropertyDescriptor)
                 {
                     return IxdaLio.Utility.ReadOnlyPropertyDescriptor.ConvertToReadOnly(base.GetProperties(context, value, filter));
                 }

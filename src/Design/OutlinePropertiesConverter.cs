@@ -21,7 +21,7 @@ namespace IxdaLio.DrariRix.Design
 			PropertyDescriptorCollection coll = TypeDescriptor.GetProperties(value, filter);
 			if (coll != null) coll = coll.Sort(new string[] { "Color", "DashStyle", "StartCap", "EndCap", "Weight", "CompoundStyle", "Rounding", "JoinStyle", "EnableAntialiasing", "ShadowColor"});
 
-            if (context.PropertyDescriptor is ReadOnlyPropertyDescriptor) return ReadOnlyPropertyDescriptor.ConvertToReadOnly(coll);
+            if (context != null && context.PropertyDescriptor is ReadOnlyPropertyDescriptor) return ReadOnlyPropertyDescriptor.ConvertToReadOnly(coll);
             else return coll;
 		}
 	}

@@ -153,8 +153,8 @@ namespace IxdaLio.DrariRix.Design
 			    // alphabetically.
 			    properties  = properties.Sort(new string[]{"LogicalSize", "DisplaySize", "Orientation", "Scale"});
 			}
-            // context is dereferenced without a null check, so a null context throws here.
-            if(context.PropertyDescriptor is ReadOnlyPropertyDescriptor)
+            // Without a context there is no parent property, so nothing is made read-only.
+            if(context != null && context.PropertyDescriptor is ReadOnlyPropertyDescriptor)
             {
                 return ReadOnlyPropertyDescriptor.ConvertToReadOnly(properties);
             }

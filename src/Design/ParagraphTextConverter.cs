@@ -116,9 +116,9 @@ namespace IxdaLio.DrariRix.Design
                 // Properties not in this list follow after the listed ones.
                 properties  = properties.Sort(new string[]{"Text", "Font", "FontScale", "Format", "X", "Y", "Width", "Height"});
             }
-            // context is used without a null check; a parent read-only descriptor makes all
+            // Without a context there is no parent; a parent read-only descriptor makes all
             // children read-only too.
-            if(context.PropertyDescriptor is ReadOnlyPropertyDescriptor)
+            if(context != null && context.PropertyDescriptor is ReadOnlyPropertyDescriptor)
             {
                 return ReadOnlyPropertyDescriptor.ConvertToReadOnly(properties);
             }

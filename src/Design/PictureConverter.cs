@@ -108,8 +108,8 @@ namespace IxdaLio.DrariRix.Design
                 // Image comes first, then the bounds in the same order CreateInstance reads them.
                 properties  = properties.Sort(new string[]{"Image", "X", "Y", "Width", "Height"});
             }
-            // context must not be null here.
-            if(context.PropertyDescriptor is ReadOnlyPropertyDescriptor)
+            // Without a context there is no parent property to be read-only.
+            if(context != null && context.PropertyDescriptor is ReadOnlyPropertyDescriptor)
             {
                 return ReadOnlyPropertyDescriptor.ConvertToReadOnly(properties);
             }

@@ -113,8 +113,8 @@ namespace IxdaLio.DrariRix.Design
                 // Bounds come before angles, matching the constructor argument order.
                 properties  = properties.Sort(new string[]{"X", "Y", "Width", "Height", "StartAngle", "SweepAngle"});
             }
-            // context is dereferenced without a null check.
-            if(context.PropertyDescriptor is ReadOnlyPropertyDescriptor)
+            // Without a context there is no parent property to be read-only.
+            if(context != null && context.PropertyDescriptor is ReadOnlyPropertyDescriptor)
             {
                 return ReadOnlyPropertyDescriptor.ConvertToReadOnly(properties);
             }

@@ -37,7 +37,7 @@ namespace IxdaLio.DrariRix.Design
 			}
             // The read-only wrap is applied after removal so it covers only the remaining
             // properties.
-            if(context.PropertyDescriptor is ReadOnlyPropertyDescriptor)
+            if(context != null && context.PropertyDescriptor is ReadOnlyPropertyDescriptor)
             {
                 return ReadOnlyPropertyDescriptor.ConvertToReadOnly(col);
             }

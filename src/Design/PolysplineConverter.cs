@@ -28,8 +28,8 @@ namespace IxdaLio.DrariRix.Design
 			    // Points come before Elements in the grid; other properties follow.
 			    properties  = properties.Sort(new string[]{"Points", "Elements"});
 			}
-            // context must not be null here; a read-only parent makes every child read-only.
-            if(context.PropertyDescriptor is ReadOnlyPropertyDescriptor)
+            // Without a context there is no parent; a read-only parent makes every child read-only.
+            if(context != null && context.PropertyDescriptor is ReadOnlyPropertyDescriptor)
             {
                 return ReadOnlyPropertyDescriptor.ConvertToReadOnly(properties);
             }

@@ -44,7 +44,7 @@ namespace IxdaLio.DrariRix.Design
 				// copy.
 				if (dynamicDescriptorList.Count == 0) 
 				{
-					if (context.PropertyDescriptor is ReadOnlyPropertyDescriptor) 
+					if (context != null && context.PropertyDescriptor is ReadOnlyPropertyDescriptor) 
 					{
 						return ReadOnlyPropertyDescriptor.ConvertToReadOnly(originalDescriptors);
 					} 
@@ -61,7 +61,7 @@ namespace IxdaLio.DrariRix.Design
 
 				// When the parent grid item is read-only, every child descriptor is wrapped
 				// read-only too, so nested values cannot be edited through it.
-				if (context.PropertyDescriptor is ReadOnlyPropertyDescriptor) 
+				if (context != null && context.PropertyDescriptor is ReadOnlyPropertyDescriptor) 
 				{
 					return ReadOnlyPropertyDescriptor.ConvertToReadOnly(descs);
 				} 
@@ -74,7 +74,7 @@ namespace IxdaLio.DrariRix.Design
 			{
 				// Non-bag values fall back to the base expandable behaviour, still honouring a
 				// read-only parent.
-				if (context.PropertyDescriptor is ReadOnlyPropertyDescriptor) 
+				if (context != null && context.PropertyDescriptor is ReadOnlyPropertyDescriptor) 
 				{
 					return ReadOnlyPropertyDescriptor.ConvertToReadOnly(base.GetProperties(context, value, filter));
 				} 

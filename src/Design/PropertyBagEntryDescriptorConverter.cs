@@ -28,7 +28,7 @@ namespace IxdaLio.DrariRix.Design
 			// parent.
 			if (value == null || !(value is PropertyBagEntryDescriptor))
 			{
-				if (context.PropertyDescriptor is ReadOnlyPropertyDescriptor) 
+				if (context != null && context.PropertyDescriptor is ReadOnlyPropertyDescriptor) 
 				{
 					return ReadOnlyPropertyDescriptor.ConvertToReadOnly(base.GetProperties(context, value, filter));
 				} 
@@ -56,7 +56,7 @@ namespace IxdaLio.DrariRix.Design
 			}
 
 			// A read-only parent makes every child read-only, including the substituted Value.
-			if (context.PropertyDescriptor is ReadOnlyPropertyDescriptor) 
+			if (context != null && context.PropertyDescriptor is ReadOnlyPropertyDescriptor) 
 			{
 				return ReadOnlyPropertyDescriptor.ConvertToReadOnly(descs);
 			} 

@@ -56,7 +56,7 @@ namespace IxdaLio.DrariRix.Design
 			}
 
 			// A read-only parent makes the device rows read-only too.
-			if (context.PropertyDescriptor is ReadOnlyPropertyDescriptor) 
+			if (context != null && context.PropertyDescriptor is ReadOnlyPropertyDescriptor) 
 			{
 				return ReadOnlyPropertyDescriptor.ConvertToReadOnly(descriptorList);
 			} 

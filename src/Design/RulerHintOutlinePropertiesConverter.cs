@@ -43,7 +43,7 @@ namespace IxdaLio.DrariRix.Design
 				descriptorList = descriptorList.Sort(new string[] {"Color", "DashStyle", "Weight"});
 
 				// A read-only parent turns the reduced set read-only as well.
-				if (context.PropertyDescriptor is ReadOnlyPropertyDescriptor) 
+				if (context != null && context.PropertyDescriptor is ReadOnlyPropertyDescriptor) 
 				{
 					return ReadOnlyPropertyDescriptor.ConvertToReadOnly(descriptorList);
 				} 
@@ -56,7 +56,7 @@ namespace IxdaLio.DrariRix.Design
 			{
 				// When no descriptors are found, the base outline converter result is used, still
 				// honouring a read-only parent.
-				if (context.PropertyDescriptor is ReadOnlyPropertyDescriptor) 
+				if (context != null && context.PropertyDescriptor is ReadOnlyPropertyDescriptor) 
 				{
 					return ReadOnlyPropertyDescriptor.ConvertToReadOnly(base.GetProperties(context, value, filter));
 				} 

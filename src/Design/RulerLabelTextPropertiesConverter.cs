@@ -41,7 +41,7 @@ namespace IxdaLio.DrariRix.Design
 				descriptorList = descriptorList.Sort(new string[] {"Font", "Color"});
 
 				// A read-only parent turns the reduced set read-only as well.
-				if (context.PropertyDescriptor is ReadOnlyPropertyDescriptor) 
+				if (context != null && context.PropertyDescriptor is ReadOnlyPropertyDescriptor) 
 				{
 					return ReadOnlyPropertyDescriptor.ConvertToReadOnly(descriptorList);
 				} 
@@ -54,7 +54,7 @@ namespace IxdaLio.DrariRix.Design
 			{
 				// When no descriptors are found, the base text converter result is used, still
 				// honouring a read-only parent.
-				if (context.PropertyDescriptor is ReadOnlyPropertyDescriptor) 
+				if (context != null && context.PropertyDescriptor is ReadOnlyPropertyDescriptor) 
 				{
 					return ReadOnlyPropertyDescriptor.ConvertToReadOnly(base.GetProperties(context, value, filter));
 				} 

@@ -48,9 +48,9 @@ namespace IxdaLio.DrariRix.Design
 
             // Add the descriptors to a collection
             PropertyDescriptorCollection c = new PropertyDescriptorCollection(all);
-			// A read-only parent row makes every child row read-only. context must be non-null
-			// here.
-			if (context.PropertyDescriptor is ReadOnlyPropertyDescriptor)
+			// A read-only parent row makes every child row read-only. Without a context there
+			// is no parent row.
+			if (context != null && context.PropertyDescriptor is ReadOnlyPropertyDescriptor)
 				return ReadOnlyPropertyDescriptor.ConvertToReadOnly(c);
 			else
 				return c;

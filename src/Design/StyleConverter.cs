@@ -74,7 +74,7 @@ namespace IxdaLio.DrariRix.Design
 
 			// When the parent property is read-only, every sub-property is shown read-only as
 			// well.
-			if(context.PropertyDescriptor is ReadOnlyPropertyDescriptor)
+			if(context != null && context.PropertyDescriptor is ReadOnlyPropertyDescriptor)
 			{
 				return ReadOnlyPropertyDescriptor.ConvertToReadOnly(standardProperties);
 			}

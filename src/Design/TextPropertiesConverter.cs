@@ -35,7 +35,7 @@ namespace IxdaLio.DrariRix.Design
 			}
 
 			// A read-only parent property makes all of these sub-properties read-only.
-			if(context.PropertyDescriptor is ReadOnlyPropertyDescriptor)
+			if(context != null && context.PropertyDescriptor is ReadOnlyPropertyDescriptor)
 			{
 				return ReadOnlyPropertyDescriptor.ConvertToReadOnly(standardProperties);
 			}
