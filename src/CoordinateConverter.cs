@@ -628,12 +628,10 @@ namespace IxdaLio.DrariRix
 				throw new ArgumentNullException("points");
 			}
 
-			// A new array is always allocated, even when there is no page.
-			Point2D[] pts = new Point2D[points.Length];
+			// A copy of the input is always allocated; when there is no page it is returned
+			// unchanged, like the single-point overload returns its point.
+			Point2D[] pts = (Point2D[])points.Clone();
 
-			// When there is no page, the loop is skipped and pts stays filled with default Point2D
-			// values instead of copies of the input. This is unlike the single-point overload,
-			// which returns the point unchanged.
 			if ( element.Page != null )
 			{
 				for ( int i = 0; i < points.Length; ++i )

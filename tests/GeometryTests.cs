@@ -242,6 +242,13 @@ namespace IxdaLio.DrariRix.Tests
 			Assert.Equal(before, Point2D.Parse("3, 4", Inv));
 		}
 
+		[Fact]
+		public void PointsOfAnElementWithoutAPageStayAsTheyAre()
+		{
+			Point2D[] points = { Pt(1, 2), Pt(3, 4) };
+			Assert.Equal(points, CoordinateConverter.WorldToPage(new ElementRectangle(Mm(0, 0, 5, 5)), points));
+		}
+
 		// --- generator, ruler, grid, guides ---
 
 		[Fact]
