@@ -193,6 +193,15 @@ namespace IxdaLio.DrariRix.Tests
 		}
 
 		[Fact]
+		public void ScaleMadeWithoutFactorsLeavesPointsWhereTheyAre()
+		{
+			TransformOperationQueue scale = new TransformOperationQueue();
+			scale.Enqueue(new TransformScale());
+			Assert.Equal(Pt(3, 4), scale.TransformPoint(Pt(3, 4)));
+			Assert.Equal(Pt(3, 4), scale.InvertPoint(Pt(3, 4), out bool invertible));
+		}
+
+		[Fact]
 		public void PrimitivesConvertToPolysplineAndPath()
 		{
 			Rectangle2D rect = Mm(10, 10, 30, 20);

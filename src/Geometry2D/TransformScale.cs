@@ -63,9 +63,9 @@ namespace IxdaLio.DrariRix.Geometry2D
       public TransformScale()
       {
          // IsEmpty is true only when both factors are 1, so an instance made with this constructor
-         // is not empty. Under Apply it would collapse everything to the origin point.
-         this.scaleX = 0;
-         this.scaleY = 0;
+         // is empty and leaves points where they are under Apply.
+         this.scaleX = 1;
+         this.scaleY = 1;
          this.originPoint = Point2D.Empty;
       }
 
