@@ -80,9 +80,39 @@ namespace IxdaLio.DrariRix
 
 		public virtual object Clone()
 		{
-			// Shallow copy: the clone shares the pooled property objects and transform, so
-			// disposing one releases them for both.
-			return this.MemberwiseClone();
+			// The clone takes its own pooled copies of the saved properties and its own transform,
+			// so each state releases only what it owns.
+			RenderGraphicsState state = (RenderGraphicsState)this.MemberwiseClone();
+			if (localTextProperties != null)
+			{
+				lock(TextPropertiesPool)
+				{
+					state.localTextProperties = TextPropertiesPool.GetObject();
+				}
+				localTextProperties.CopyLocalValue(state.localTextProperties);
+				state.HookSavedTextProperties();
+			}
+			if (localFillProperties != null)
+			{
+				lock(FillPropertiesPool)
+				{
+					state.localFillProperties = FillPropertiesPool.GetObject();
+				}
+				localFillProperties.CopyLocalValue(state.localFillProperties);
+				state.HookSavedFillProperties();
+			}
+			if (localOutlineProperties != null)
+			{
+				lock(OutlinePropertiesPool)
+				{
+					state.localOutlineProperties = OutlinePropertiesPool.GetObject();
+				}
+				localOutlineProperties.CopyLocalValue(state.localOutlineProperties);
+				state.HookSavedOutlineProperties();
+			}
+			if (transform != null)
+				state.transform = transform.Clone();
+			return state;
 		}
 
 		/// <summary>

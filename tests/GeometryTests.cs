@@ -258,6 +258,21 @@ namespace IxdaLio.DrariRix.Tests
 			Assert.Equal(points, CoordinateConverter.WorldToPage(new ElementRectangle(Mm(0, 0, 5, 5)), points));
 		}
 
+		[Fact]
+		public void ClonedGraphicsStateRestoresAndReleasesOnItsOwn()
+		{
+			using (Bitmap bitmap = new Bitmap(10, 10))
+			using (ImageRenderGraphics graphics = new ImageRenderGraphics(bitmap, MeasurementUnitType.Millimeter))
+			{
+				IRenderGraphicsState state = graphics.SaveState();
+				IRenderGraphicsState clone = (IRenderGraphicsState)((ICloneable)state).Clone();
+				graphics.RestoreState(state);
+				graphics.Transform = new System.Drawing.Drawing2D.Matrix(2, 0, 0, 2, 0, 0);
+				graphics.RestoreState(clone);
+				Assert.True(graphics.Transform.IsIdentity);
+			}
+		}
+
 		// --- generator, ruler, grid, guides ---
 
 		[Fact]
