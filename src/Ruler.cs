@@ -166,6 +166,8 @@ namespace IxdaLio.DrariRix
 			// and hooked events. The property setters below then swap in copies, and the clone's
 			// defaults are queued for disposal with the clone.
 			Ruler clone = new Ruler(this.UnitType);
+			clone.subdivisionStyle = this.subdivisionStyle;
+			clone.height = this.height;
 
 			if(this.border != null)
 				{

@@ -310,6 +310,17 @@ namespace IxdaLio.DrariRix.Tests
 		}
 
 		[Fact]
+		public void RulerCloneKeepsSubdivisionStyleAndHeight()
+		{
+			Ruler ruler = new Ruler(MeasurementUnitType.Centimeter);
+			ruler.SubdivisionStyle = RulerSubdivisionStyle.Fine;
+			ruler.Height = new MeasurementUnit(10, MeasurementUnitType.Point);
+			Ruler clone = (Ruler)ruler.Clone();
+			Assert.Equal(RulerSubdivisionStyle.Fine, clone.SubdivisionStyle);
+			Assert.Equal(ruler.Height, clone.Height);
+		}
+
+		[Fact]
 		public void GridDrawsLinesAtItsInterval()
 		{
 			Grid grid = new Grid();
