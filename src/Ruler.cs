@@ -116,8 +116,9 @@ namespace IxdaLio.DrariRix
 		]
 		private Ruler(StructuredDeserializationArchive archive)
 			{
-			// This only creates placeholder members. No events are hooked and no styling is
-			// applied. Deserialize does both for the members it reads.
+			// This creates placeholder members with default styling and hooks no events.
+			// Deserialize replaces them with the members it reads, which keep their saved
+			// styling, and hooks those.
 			this.visibility = new RenderVisibility(false);
 			this.border = new Border(true);
 			this.background = new Background(true);
@@ -129,6 +130,8 @@ namespace IxdaLio.DrariRix
 			this.height = UnitPixel.FromPixel(20 ,MeasurementUnitType.Point);
 
 			this.rulerHints = new RulerHintCollection();
+
+			InitializePresentationProperties();
 			}
 		#endregion 
 		
@@ -284,7 +287,6 @@ namespace IxdaLio.DrariRix
 			HookLabelTextPropertiesEvents();
 
 			HookRulerHintsEvents();			
-			InitializePresentationProperties();
 			}
 		#endregion 
 
@@ -899,8 +901,8 @@ namespace IxdaLio.DrariRix
 			{
 			#region Border
 
-			// This runs after Deserialize has read its members too, so a member read as null would
-			// throw here.
+			// This runs from the constructors only, on the members they have just created, so
+			// styling read by Deserialize is kept.
 			this.border.Type = BorderType.Solid;				
 			this.border.Color = Color.FromArgb(150 ,150 ,150);
 

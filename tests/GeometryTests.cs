@@ -321,6 +321,20 @@ namespace IxdaLio.DrariRix.Tests
 		}
 
 		[Fact]
+		public void SavedRulerStylingLoadsBack()
+		{
+			Document document = new Document();
+			document.Pages.Add(new Page());
+			document.Pages[0].HorizontalRuler.MajorTickOutlineProperties.Color = Color.Red;
+			System.IO.MemoryStream stream = new System.IO.MemoryStream();
+			document.SaveDocument(stream);
+			stream.Position = 0;
+			Ruler loaded = Document.LoadDocument(stream).Pages[0].HorizontalRuler;
+			Assert.Equal(Color.Red.ToArgb(), loaded.MajorTickOutlineProperties.Color.ToArgb());
+			Assert.Equal(BorderType.CustomIndividual, loaded.Border.Type);
+		}
+
+		[Fact]
 		public void GridDrawsLinesAtItsInterval()
 		{
 			Grid grid = new Grid();
