@@ -227,7 +227,7 @@ namespace IxdaLio.DrariRix
 			
 				clone.rulerHints = (RulerHintCollection) this.rulerHints.Clone();
 			
-				clone.UnhookRulerHintsEvents();
+				clone.HookRulerHintsEvents();
 				}
 
 			return(clone);

@@ -321,6 +321,16 @@ namespace IxdaLio.DrariRix.Tests
 		}
 
 		[Fact]
+		public void RulerCloneReportsChangesToItsHints()
+		{
+			Ruler clone = (Ruler)new Ruler(MeasurementUnitType.Centimeter).Clone();
+			string changed = null;
+			clone.PropertyChanged += (sender, e) => changed = e.PropertyName;
+			clone.RulerHints.Add(new RulerHint(new MeasurementUnit(2, MeasurementUnitType.Centimeter)));
+			Assert.Equal("RulerHints", changed);
+		}
+
+		[Fact]
 		public void SavedRulerStylingLoadsBack()
 		{
 			Document document = new Document();
