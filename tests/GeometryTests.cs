@@ -252,6 +252,17 @@ namespace IxdaLio.DrariRix.Tests
 		}
 
 		[Fact]
+		public void InchAndMillimeterParsedWithTheirUnitLeaveLaterParsesAlone()
+		{
+			UnitInch inch = UnitInch.Parse("3", Inv);
+			UnitInch.Parse("2");
+			Assert.Equal(inch, UnitInch.Parse("3", Inv));
+			UnitMillimeter millimeter = UnitMillimeter.Parse("3", Inv);
+			UnitMillimeter.Parse("2");
+			Assert.Equal(millimeter, UnitMillimeter.Parse("3", Inv));
+		}
+
+		[Fact]
 		public void PointsOfAnElementWithoutAPageStayAsTheyAre()
 		{
 			Point2D[] points = { Pt(1, 2), Pt(3, 4) };

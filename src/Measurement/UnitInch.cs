@@ -283,11 +283,11 @@ namespace IxdaLio.DrariRix.Measurement {
 		#region Static methods
 
 		public static UnitInch Parse(string valueToParse) {
-			// The converter's default unit is set to Inch so that a number written without a unit
-			// is read as inches.
+			// A converter made for this call only has its default unit set to Inch, so that a
+			// number written without a unit is read as inches.
 			TypeConverter converter = TypeDescriptor.GetConverter(typeof(UnitInch));
 			if(converter is MeasurementUnitConverter) {
-				((MeasurementUnitConverter)converter).DefaultUnitType = MeasurementUnitType.Inch;
+				converter = new MeasurementUnitConverter { DefaultUnitType = MeasurementUnitType.Inch };
 			}
 
 			// The converter returns a MeasurementUnit, so the result needs a second cast to
@@ -296,8 +296,8 @@ namespace IxdaLio.DrariRix.Measurement {
 		}
 
 		public static UnitInch Parse(string valueToParse, CultureInfo culture) {
-			// This overload does not set DefaultUnitType, so a number without a unit uses whatever
-			// default the converter last held.
+			// This overload does not set DefaultUnitType, so a number without a unit uses the
+			// registered converter's own default.
 			return (UnitInch)(MeasurementUnit)TypeDescriptor.GetConverter(typeof(UnitInch)).ConvertFromString(null, culture, valueToParse);
 		}
 

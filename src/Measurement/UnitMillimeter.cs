@@ -284,11 +284,11 @@ namespace IxdaLio.DrariRix.Measurement {
 		#region Static methods
 
 		public static UnitMillimeter Parse(string valueToParse) {
-			// The converter's default unit is set to Millimeter so that a number written without a
-			// unit is read as millimetres.
+			// A converter made for this call only has its default unit set to Millimeter, so that a
+			// number written without a unit is read as millimetres.
 			TypeConverter converter = TypeDescriptor.GetConverter(typeof(UnitMillimeter));
 			if(converter is MeasurementUnitConverter) {
-				((MeasurementUnitConverter)converter).DefaultUnitType = MeasurementUnitType.Millimeter;
+				converter = new MeasurementUnitConverter { DefaultUnitType = MeasurementUnitType.Millimeter };
 			}
 
 			// The converter returns a MeasurementUnit, so the result needs a second cast to
@@ -297,8 +297,8 @@ namespace IxdaLio.DrariRix.Measurement {
 		}
 
 		public static UnitMillimeter Parse(string valueToParse, CultureInfo culture) {
-			// This overload does not set DefaultUnitType, so a number without a unit uses whatever
-			// default the converter last held.
+			// This overload does not set DefaultUnitType, so a number without a unit uses the
+			// registered converter's own default.
 			return (UnitMillimeter)(MeasurementUnit)TypeDescriptor.GetConverter(typeof(UnitMillimeter)).ConvertFromString(null, culture, valueToParse);
 		}
 
